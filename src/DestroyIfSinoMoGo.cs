@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyIfSinoMoGo : MonoBehaviour
+{
+    void Awake()
+    {
+
+    }
+}
