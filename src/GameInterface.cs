@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
+using IXBERO.Cloud.Extensions;
 using IXBERO.Core;
 using IXBERO.Core.Utilities;
 using IXBERO.Storage;

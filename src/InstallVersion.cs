@@ -29,9 +29,9 @@ public class InstallVersion
         var d = storage.GetDictionary(StorageKey);
         if (isnewinstall == true)
         {
-            Debug.Log($"Install version: {BuildConfig.Version} ({BuildConfig.BuildNo})");
-            d[InstallBuildKey] = BuildConfig.BuildNo;
-            d[InstallVersionNameKey] = BuildConfig.Version;
+            Debug.Log($"Install version: {GameVersion.Version} ({GameVersion.Build})");
+            d[InstallBuildKey] = GameVersion.Build;
+            d[InstallVersionNameKey] = GameVersion.Version;
         }
         else
         {

@@ -1,5 +1,6 @@
 using System;
 using IXBERO.Cloud.Boomlagoon.JSON;
+using Boomlagoon.JSON;
 
 namespace IXBERO.Cloud
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using Boomlagoon.JSON;
 
 namespace IXBERO.Cloud.Boomlagoon.JSON
 {
@@ -95,7 +96,7 @@ namespace IXBERO.Cloud.Boomlagoon.JSON
             // The text becomes the value of a one-key object, so jsonString must be a whole JSON
             // array; when the object parse returns null, this returns null too.
             JSONObject jsonObject = JSONObject.Parse("{ \"array\" :" + jsonString + "}");
-            return (jsonObject == null ? null : jsonObject.GetValue("array").Array);
+            return jsonObject?.GetValue("array").Array is { } array ? [.. array] : null;
         }
 
         #endregion

@@ -1,0 +1,9 @@
+namespace CIG
+{
+    /// <summary>
+    /// Gives the player what a bought product contains (see IAPShopProductConsumer.ConsumeProduct).
+    /// </summary>
+    public interface IProductConsumer
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace IXBERO.Cloud
+{
+    /// <summary>
+    /// Why a message request failed.
+    /// </summary>
+    public enum MessageErrors
+    {
+        GeneralError,
+        ConcurrencyError,
+        NoInternet,
+        PlayernamesNotLoggedIn
+    }
+}

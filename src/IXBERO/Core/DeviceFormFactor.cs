@@ -1,0 +1,8 @@
+namespace IXBERO.Core
+{
+    public enum DeviceFormFactor
+    {
+        Phone,
+        Tablet
+    }
+}

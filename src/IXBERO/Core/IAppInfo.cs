@@ -1,0 +1,13 @@
+namespace IXBERO.Core
+{
+    public interface IAppInfo
+    {
+        string GetApplicationId();
+
+        string GetApplicationUrlScheme();
+
+        string GetApplicationVersion();
+
+        int GetApplicationBuildNumber();
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXBERO.Core
+{
+    /// <summary>
+    /// The platform's social features; no member is used yet.
+    /// </summary>
+    public interface ISocialBindings
+    {
+    }
+}

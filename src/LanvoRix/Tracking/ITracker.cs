@@ -1,0 +1,10 @@
+namespace LanvoRix.Tracking
+{
+    /// <summary>
+    /// An analytics backend that Trackers hands every event to.
+    /// </summary>
+    public interface ITracker
+    {
+        void Track(TrackingEvent trackingEvent);
+    }
+}

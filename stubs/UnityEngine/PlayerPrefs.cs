@@ -1,0 +1,68 @@
+// Stand-in for UnityEngine.PlayerPrefs (Unity engine): small saved values, in PlayerPrefs.txt of Engine.DataPath.
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    /// <summary>Written to the file at each change; kept in memory only while no DataPath is set.</summary>
+    public static class PlayerPrefs
+    {
+        private static Dictionary<string, int> s_values;
+
+        public static int GetInt(string key, int defaultValue)
+        {
+            return Values.TryGetValue(key, out int value) ? value : defaultValue;
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            Values[key] = value;
+            string file = FilePath;
+            if (file != null)
+            {
+                List<string> lines = new List<string>();
+                foreach (KeyValuePair<string, int> pair in s_values)
+                {
+                    lines.Add(pair.Key + "\t" + pair.Value);
+                }
+                Directory.CreateDirectory(Engine.DataPath);
+                File.WriteAllLines(file, lines);
+            }
+        }
+
+        /// <summary>Forgets the cache; the values are read from the file again when next needed.</summary>
+        internal static void Unload()
+        {
+            s_values = null;
+        }
+
+        private static string FilePath
+        {
+            get { return string.IsNullOrEmpty(Engine.DataPath) ? null : Path.Combine(Engine.DataPath, "PlayerPrefs.txt"); }
+        }
+
+        private static Dictionary<string, int> Values
+        {
+            get
+            {
+                if (s_values == null)
+                {
+                    s_values = new Dictionary<string, int>();
+                    string file = FilePath;
+                    if (file != null && File.Exists(file))
+                    {
+                        foreach (string line in File.ReadAllLines(file))
+                        {
+                            int tab = line.LastIndexOf('\t');
+                            if (tab > 0 && int.TryParse(line.Substring(tab + 1), out int value))
+                            {
+                                s_values[line.Substring(0, tab)] = value;
+                            }
+                        }
+                    }
+                }
+                return s_values;
+            }
+        }
+    }
+}
