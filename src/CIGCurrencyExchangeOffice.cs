@@ -5,7 +5,6 @@ using System;
 using IXBERO.Core;
 using IXBERO.Scheduling;
 using LanvoRix;
-using LanvoRix.Clickable;
 using LanvoRix.Tracking;
 using CIGEnums;
 

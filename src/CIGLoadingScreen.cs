@@ -163,7 +163,7 @@ public class CIGLoadingScreen : MonoBehaviour
 
         InitLoadingBar();
 
-        VersionLabel.text = string.Format(Localization.Get("your_game_version", true), NativeGameVersion.Version);
+        VersionLabel.text = string.Format(Localization.Get("your_game_version", true), GameVersion.Version);
 
         AdjustBottomBarButtons();
 

@@ -90,7 +90,7 @@ public class CIGPowerBuilding : CIGBuilding
          remainder *= UpgradePowerProduction(CurrentLevel + 1);
          remainder /= basePowerProduction;
 
-         remainder *= vars.UpgradeCostFactorPowerBuilding(CurrentLevel);
+         remainder *= (decimal)vars.UpgradeCostFactorPowerBuilding(CurrentLevel);
 
          // Rounded up, so any fraction costs one more cash.
          return new Currencies("Cash", System.Math.Ceiling(remainder));

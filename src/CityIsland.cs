@@ -19,7 +19,7 @@ public class CityIsland : MonoBehaviour, IHasNotification
 		{
 			// The "Debug " part appears only in debug builds, giving "version (Debug Build n)"
 			// there and "version (Build n)" otherwise.
-			return string.Format("{0} ({1}Build {2})", NativeGameVersion.Version, Debug.isDebugBuild ? "Debug " : string.Empty, NativeGameVersion.Build);
+			return string.Format("{0} ({1}Build {2})", GameVersion.Version, Debug.isDebugBuild ? "Debug " : string.Empty, GameVersion.Build);
 		}
 	}
 	

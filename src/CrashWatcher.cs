@@ -112,3 +112,20 @@ public class CrashWatchingVideoManager : DefaultVideoManager<CrashWatchingVideoM
         return Singleton<CrashWatcher>.Instance.IsProviderEnabled(GetProviderName(type));
     }
 }
+
+/// Remembers which ad provider activity was running, so that a provider that keeps the app
+/// from coming back can be turned off.
+public sealed class CrashWatcher : Singleton<CrashWatcher>
+{
+    /// Records that an activity, e.g. "AdMobProvider(Interstitial)", starts now.
+    public void ActivityWillStart(string activity)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// Returns false for a provider that has been turned off.
+    public bool IsProviderEnabled(string provider)
+    {
+        throw new NotImplementedException();
+    }
+}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using IXBERO.Core;
 using CIGEnums;
+using UnityEngine;
 
 using LanvoRix.Tracking;
 
@@ -108,7 +109,7 @@ public sealed class PopupManager : SingletonMonobehaviour<PopupManager> {
 	/// Like RequestPopup, but a delayed request jumps ahead of all queued ones instead of waiting
 	/// at the end.
 	/// </summary>
-	public bool RequestFirstPopup<T>(PopupOpened callback) where T : State {
+	public bool RequestFirstPopup<T>(PopupOpened callback = null) where T : State {
 		PopupRequest request = new PopupRequest(this.fsm.GetState<T>(), callback);
 		if (this.PopupsMayOpen)
 		{
@@ -295,7 +296,7 @@ public sealed class PopupManager : SingletonMonobehaviour<PopupManager> {
 			((GenericPopupState)state).UpdateInfo(null, sprite, title, body, greentext, redtext, greenButtonAction, redButtonAction, closeAction, dismissable);
 		});
 	}
-	public void RequestGenericPopup(string sprite, string title, string body, string greentext, string redtext, Action greenButtonAction, Action redButtonAction, Action closeAction, bool dismissable = true) {
+	public void RequestGenericPopup(string sprite, string title, string body, string greentext, string redtext, Action greenButtonAction, Action redButtonAction = null, Action closeAction = null, bool dismissable = true) {
 		this.RequestPopup<GenericPopupState>(delegate(State state) {
 			((GenericPopupState)state).UpdateInfo(sprite, null, title, body, greentext, redtext, greenButtonAction, redButtonAction, closeAction, dismissable);
 		});
@@ -307,7 +308,7 @@ public sealed class PopupManager : SingletonMonobehaviour<PopupManager> {
 		});
 	}
 	
-	public void RequestFirstGenericPopup(string sprite, string title, string body, string greentext, string redtext, Action greenButtonAction, Action redButtonAction, Action closeAction, bool dismissable = true) {
+	public void RequestFirstGenericPopup(string sprite, string title, string body, string greentext, string redtext, Action greenButtonAction, Action redButtonAction = null, Action closeAction = null, bool dismissable = true) {
 		this.RequestFirstPopup<GenericPopupState>(delegate(State state) {
 			((GenericPopupState)state).UpdateInfo(sprite, null, title, body, greentext, redtext, greenButtonAction, redButtonAction, closeAction, dismissable);
 		});

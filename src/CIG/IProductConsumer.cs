@@ -5,5 +5,9 @@ namespace CIG
     /// </summary>
     public interface IProductConsumer
     {
+        /// <summary>
+        /// False when the product was not given, e.g. a category it does not handle.
+        /// </summary>
+        bool ConsumeProduct(TROTOStoreProduct product);
     }
 }

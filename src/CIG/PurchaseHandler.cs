@@ -7,5 +7,11 @@ namespace CIG
     /// </summary>
     public class PurchaseHandler : MonoBehaviour
     {
+        private IAPStore<TROTOStoreProduct> _store;
+
+        public void Init(IAPStore<TROTOStoreProduct> store)
+        {
+            _store = store;
+        }
     }
 }

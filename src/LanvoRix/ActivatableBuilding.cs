@@ -1,0 +1,46 @@
+using System;
+using UnityEngine;
+
+namespace LanvoRix
+{
+    /// <summary>
+    /// A building that may have to be activated before it works: activation is its upgrade from
+    /// level 0 to level 1 (costing activationCost and taking activationTime seconds in the buildings
+    /// that say so), and only then is it offered real upgrades.
+    /// </summary>
+    public class ActivatableBuilding : UpgradableBuilding
+    {
+        public bool activatable;
+        public Currencies activationCost;
+
+        /// <summary>
+        /// Seconds the activation takes.
+        /// </summary>
+        public int activationTime;
+
+        public GameObject activateHintIconPrefab;
+
+        /// <summary>
+        /// A building that needs no activation counts as activated; the others are once they are
+        /// past level 0.
+        /// </summary>
+        public bool Activated
+        {
+            get { return !activatable || CurrentLevel > 0; }
+        }
+
+        public virtual bool CanActivate
+        {
+            get { return activatable && !Activated; }
+        }
+
+        /// <summary>
+        /// Shows the activation hint over the building while it can be activated, and removes it
+        /// otherwise.
+        /// </summary>
+        protected void UpdateActivateHintIcon()
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
