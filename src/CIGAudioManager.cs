@@ -1,25 +1,37 @@
-using System;
 using CIGEnums;
 using IXBERO.Core;
 
 /// <summary>
-/// Plays the game's music and sound effects, as the settings allow.
+/// Plays the game's music and sound effects, as the settings allow. Sound is a blank placeholder
+/// here: it keeps what the settings and the ads switch on and off, and a played clip makes no
+/// sound.
 /// </summary>
 public class CIGAudioManager : SingletonMonobehaviour<CIGAudioManager>
 {
+    public bool MusicEnabled { get; private set; }
+
+    public bool SFXEnabled { get; private set; }
+
+    /// <summary>
+    /// True between Mute and Unmute.
+    /// </summary>
+    public bool Muted { get; private set; }
+
+    /// <summary>
+    /// Plays the clip once, unless effects are off or all sound is muted.
+    /// </summary>
     public void PlayAudioClip(AudioClipType clip)
     {
-        throw new NotImplementedException();
     }
 
     public void EnableMusic(bool enable)
     {
-        throw new NotImplementedException();
+        MusicEnabled = enable;
     }
 
     public void EnableSFX(bool enable)
     {
-        throw new NotImplementedException();
+        SFXEnabled = enable;
     }
 
     /// <summary>
@@ -27,11 +39,11 @@ public class CIGAudioManager : SingletonMonobehaviour<CIGAudioManager>
     /// </summary>
     public void Mute()
     {
-        throw new NotImplementedException();
+        Muted = true;
     }
 
     public void Unmute()
     {
-        throw new NotImplementedException();
+        Muted = false;
     }
 }

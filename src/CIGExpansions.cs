@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
+using IXBERO.Storage;
 using LanvoRix;
 using UnityEngine;
 
 /// <summary>
 /// The island's land in purchasable blocks: BlocksU × BlocksV blocks of blockSizeU × blockSizeV
 /// cells that tile the grid from cell (0, 0), so block (U, V) starts at cell
-/// (U * blockSizeU, V * blockSizeV).
+/// (U * blockSizeU, V * blockSizeV). Block (U, V) has the number V * blocksU + U; the numbers of
+/// the unlocked blocks are saved in Game storage, and a new game starts with unlockedBlocks.
 /// </summary>
 public class CIGExpansions : MonoBehaviour
 {
@@ -14,8 +17,11 @@ public class CIGExpansions : MonoBehaviour
     /// </summary>
     public class ExpansionBlock
     {
-        public ExpansionBlock(int u, int v, GridIndex origin, GridSize size)
+        private readonly CIGExpansions _expansions;
+
+        public ExpansionBlock(CIGExpansions expansions, int u, int v, GridIndex origin, GridSize size)
         {
+            _expansions = expansions;
             U = u;
             V = v;
             Origin = origin;
@@ -45,27 +51,51 @@ public class CIGExpansions : MonoBehaviour
         public bool Unlocked { get; internal set; }
 
         /// <summary>
-        /// Whether the block may be unlocked now.
+        /// Whether the block may be unlocked now: it is locked and borders an unlocked block on
+        /// one of its four sides.
         /// </summary>
         public bool CanUnlock
         {
-            get { throw new NotImplementedException(); }
+            get
+            {
+                return !Unlocked && (_expansions.IsUnlocked(U - 1, V) || _expansions.IsUnlocked(U + 1, V)
+                                     || _expansions.IsUnlocked(U, V - 1) || _expansions.IsUnlocked(U, V + 1));
+            }
         }
 
         /// <summary>
-        /// The part of the block's cells that can be built on, 0 to 1.
+        /// The part of the block's cells that can be built on (land: road or building land),
+        /// 0 to 1.
         /// </summary>
         public float AvailableFraction
         {
-            get { throw new NotImplementedException(); }
+            get { return FractionOfCells(1); }
         }
 
         /// <summary>
-        /// The part of the block's cells that can be seen, 0 to 1.
+        /// The part of the block's cells that can be seen (on the island: land or water), 0 to 1.
         /// </summary>
         public float VisibleFraction
         {
-            get { throw new NotImplementedException(); }
+            get { return FractionOfCells(0); }
+        }
+
+        private float FractionOfCells(int minimumType)
+        {
+            IsometricGrid grid = IsometricIsland.Current(_expansions).grid;
+            int count = 0;
+            for (int v = Origin.v; v < Origin.v + Size.v; ++v)
+            {
+                for (int u = Origin.u; u < Origin.u + Size.u; ++u)
+                {
+                    GridElement element = grid[u, v];
+                    if (element != null && element.Type >= minimumType)
+                    {
+                        count++;
+                    }
+                }
+            }
+            return Size.u * Size.v > 0 ? (float)count / (Size.u * Size.v) : 0f;
         }
 
         public Currencies CalculatePrice()
@@ -78,6 +108,13 @@ public class CIGExpansions : MonoBehaviour
     public int blocksV;
     public int blockSizeU;
     public int blockSizeV;
+
+    /// <summary>
+    /// The numbers (V * blocksU + U) of the blocks unlocked in a new game.
+    /// </summary>
+    public int[] unlockedBlocks;
+
+    private const string StorageKey = "Expansions";
 
     private ExpansionBlock[,] _blocks;
 
@@ -92,7 +129,8 @@ public class CIGExpansions : MonoBehaviour
     }
 
     /// <summary>
-    /// Made at first use, so the scene's layout fields are set by then.
+    /// Made at first use, so the scene's layout fields are set by then. The blocks unlocked in
+    /// the saved game (or, in a new game, unlockedBlocks) are unlocked with their cells.
     /// </summary>
     private ExpansionBlock[,] Blocks
     {
@@ -105,12 +143,54 @@ public class CIGExpansions : MonoBehaviour
                 {
                     for (int u = 0; u < blocksU; ++u)
                     {
-                        _blocks[u, v] = new ExpansionBlock(u, v, new GridIndex(u * blockSizeU, v * blockSizeV), new GridSize(blockSizeU, blockSizeV));
+                        _blocks[u, v] = new ExpansionBlock(this, u, v, new GridIndex(u * blockSizeU, v * blockSizeV), new GridSize(blockSizeU, blockSizeV));
+                    }
+                }
+                object saved;
+                Storage.Get(StorageLifecycle.Game).GetDictionary(StorageKey).TryGetValue("unlocked", out saved);
+                List<int> unlocked = new List<int>(unlockedBlocks ?? new int[0]);
+                if (saved is List<object>)
+                {
+                    unlocked = ((List<object>)saved).ConvertAll(number => (int)number);
+                }
+                IsometricGrid grid = IsometricIsland.Current(this).grid;
+                foreach (int number in unlocked)
+                {
+                    ExpansionBlock block = GetBlockWithNumber(number);
+                    if (block == null || block.Unlocked)
+                    {
+                        continue;
+                    }
+                    block.Unlocked = true;
+                    for (int v = block.Origin.v; v < block.Origin.v + block.Size.v; ++v)
+                    {
+                        for (int u = block.Origin.u; u < block.Origin.u + block.Size.u; ++u)
+                        {
+                            GridElement element = grid[u, v];
+                            if (element != null)
+                            {
+                                element.Unlocked = true;
+                            }
+                        }
                     }
                 }
             }
             return _blocks;
         }
+    }
+
+    private ExpansionBlock GetBlockWithNumber(int number)
+    {
+        if (number < 0 || blocksU <= 0 || number >= blocksU * blocksV)
+        {
+            return null;
+        }
+        return _blocks[number % blocksU, number / blocksU];
+    }
+
+    private bool IsUnlocked(int u, int v)
+    {
+        return u >= 0 && v >= 0 && u < blocksU && v < blocksV && Blocks[u, v].Unlocked;
     }
 
     public ExpansionBlock GetBlock(int u, int v)
@@ -142,15 +222,28 @@ public class CIGExpansions : MonoBehaviour
     /// </summary>
     public void UnlockBlock(ExpansionBlock block, Currencies pricePaid)
     {
+        if (block.Unlocked)
+        {
+            return;
+        }
         block.Unlocked = true;
+        List<object> unlocked = new List<object>();
+        foreach (ExpansionBlock each in Blocks)
+        {
+            if (each.Unlocked)
+            {
+                unlocked.Add(each.V * blocksU + each.U);
+            }
+        }
+        Storage.Get(StorageLifecycle.Game).GetDictionary(StorageKey)["unlocked"] = unlocked;
         ((CIGBuilder)IsometricIsland.Current(this).builder).ExpansionBlockDidUnlock(this, block);
     }
 
     /// <summary>
-    /// Counts one newly unlocked cell of the element type.
+    /// Told of each newly unlocked cell. The unlocked land is counted from the grid's elements
+    /// when asked (CIGGameStats.NumberOfUnlockedLandElements), so nothing is kept here.
     /// </summary>
     public void DidUnlockTileWithType(int type)
     {
-        throw new NotImplementedException();
     }
 }

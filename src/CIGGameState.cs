@@ -3,16 +3,32 @@ using System.Collections.Generic;
 using IXBERO.Core;
 using IXBERO.Storage;
 using LanvoRix;
+using UnityEngine;
 
 /// <summary>
 /// The player's economy, level and city totals, and a store of named values. Everything is kept
 /// in the "GameState" dictionary of the Game storage (CIGFirst migrates keys in the same place);
 /// each value is stored under the name of its property, which is also the key ValueChanged
-/// reports.
+/// reports. XP is kept in Balance; reaching level L takes 50·L·(L−1) XP in all, divided by
+/// CIGVariables.FactorForUpLevellingSpeed (100 XP to level 2, 300 to level 3, 600 to level 4...),
+/// and each level reached pays LevelUpReward and shows LevelUpPopupState.
 /// </summary>
 public class CIGGameState : SingletonMonobehaviour<CIGGameState>
 {
     private const string StorageKey = "GameState";
+
+    /// <summary>
+    /// What each level reached pays.
+    /// </summary>
+    public static readonly Currencies LevelUpReward = new Currencies("Gold", 1m);
+
+    /// <summary>
+    /// The balance a new game (empty Game storage) starts with.
+    /// </summary>
+    public Currencies initialBalance = new Currencies("Cash", 20000m, "Gold", 10m);
+
+    private float _secondsOfMinute;
+    private long _minutesPlayedInThisSession;
 
     /// <summary>
     /// Raised with key, old value and new value when a stored value changes.
@@ -31,7 +47,7 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
 
     public int Level
     {
-        get { throw new NotImplementedException(); }
+        get { return PeekValue("Level", 1); }
     }
 
     /// <summary>
@@ -39,7 +55,13 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     /// </summary>
     public float LevelProgress
     {
-        get { throw new NotImplementedException(); }
+        get
+        {
+            int level = Level;
+            decimal from = XPForLevel(level);
+            decimal progress = (Balance.GetValue("XP") - from) / (XPForLevel(level + 1) - from);
+            return Mathf.Clamp01((float)progress);
+        }
     }
 
     public int Population
@@ -90,9 +112,13 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
         get { return PeekValue("TotalMinutesPlayed", 0L); }
     }
 
+    /// <summary>
+    /// Whole minutes of real time played since this island was loaded or the app last came back
+    /// from the background.
+    /// </summary>
     public long MinutesPlayedInThisSession
     {
-        get { throw new NotImplementedException(); }
+        get { return _minutesPlayedInThisSession; }
     }
 
     /// <summary>
@@ -102,6 +128,46 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     {
         get { return PeekValue("UnprocessedChestGold", 0m); }
         set { SetValue("UnprocessedChestGold", value); }
+    }
+
+    /// <summary>
+    /// A new game starts at level 1 with initialBalance.
+    /// </summary>
+    protected override void Awake()
+    {
+        base.Awake();
+        if (!Values.ContainsKey("Balance"))
+        {
+            SetValue("Balance", new Currencies(initialBalance ?? Currencies.Zero));
+            SetValue("Level", 1);
+        }
+    }
+
+    /// <summary>
+    /// Counts real time played, whatever the time scale: each full minute adds one
+    /// to TotalMinutesPlayed and MinutesPlayedInThisSession.
+    /// </summary>
+    private void Update()
+    {
+        _secondsOfMinute += Time.unscaledDeltaTime;
+        while (_secondsOfMinute >= 60f)
+        {
+            _secondsOfMinute -= 60f;
+            _minutesPlayedInThisSession++;
+            SetValue("TotalMinutesPlayed", TotalMinutesPlayed + 1);
+        }
+    }
+
+    /// <summary>
+    /// Coming back from the background starts a new session.
+    /// </summary>
+    private void OnApplicationPause(bool pause)
+    {
+        if (!pause)
+        {
+            _secondsOfMinute = 0f;
+            _minutesPlayedInThisSession = 0;
+        }
     }
 
     /// <summary>
@@ -166,12 +232,50 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     /// </summary>
     public void LoadValuesFromBuildings()
     {
-        throw new NotImplementedException();
+        int happiness = 0;
+        int power = 0;
+        int powerConsumption = 0;
+        int powerNeeded = 0;
+        int employees = 0;
+        int jobs = 0;
+        foreach (CIGBuilding building in PlacedBuildings())
+        {
+            happiness += building.Happiness;
+            powerConsumption += building.PowerConsumed;
+            powerNeeded += building.PowerNeeded;
+            if (building is CIGPowerBuilding)
+            {
+                power += ((CIGPowerBuilding)building).PowerProduction;
+            }
+            if (building is CIGCommercialBuilding)
+            {
+                employees += ((CIGCommercialBuilding)building).Employees;
+                jobs += ((CIGCommercialBuilding)building).MaxEmployees;
+            }
+        }
+        SetValue("Happiness", happiness);
+        SetValue("Power", power);
+        SetValue("PowerConsumption", powerConsumption);
+        SetValue("PowerNeeded", powerNeeded);
+        SetValue("Employees", employees);
+        SetValue("Jobs", jobs);
     }
 
+    /// <summary>
+    /// What the commercial buildings earn in an hour, each its Profit every profitTime seconds.
+    /// </summary>
     public Currencies CalculateProfitPerHour()
     {
-        throw new NotImplementedException();
+        Currencies profit = Currencies.Zero;
+        foreach (CIGBuilding building in PlacedBuildings())
+        {
+            CIGCommercialBuilding commercial = building as CIGCommercialBuilding;
+            if (commercial != null && commercial.profitTime > 0)
+            {
+                profit += commercial.Profit * (3600m / commercial.profitTime);
+            }
+        }
+        return profit;
     }
 
     /// <summary>
@@ -179,7 +283,14 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     /// </summary>
     public void EarnCurrencies(Currencies currencies)
     {
-        throw new NotImplementedException();
+        SetValue("Balance", Balance + currencies);
+        int level = Level;
+        while (Balance.GetValue("XP") >= XPForLevel(level + 1))
+        {
+            level++;
+            SetValue("Level", level);
+            OnLevelReached(level);
+        }
     }
 
     /// <summary>
@@ -187,7 +298,7 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     /// </summary>
     public void GiveCurrencies(Currencies currencies)
     {
-        throw new NotImplementedException();
+        EarnCurrencies(currencies);
     }
 
     /// <summary>
@@ -197,6 +308,57 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     /// </summary>
     public bool SpendCurrencies(Currencies cost, bool enableGoldAsAlternativeForCash, Action<bool, Currencies> callback)
     {
-        throw new NotImplementedException();
+        Currencies missing = Balance.MissingCurrencies(cost);
+        if (!missing.IsEmpty())
+        {
+            // The popup answers the callback once the player has bought more or given up.
+            PopupManager.Instance.OpenYouNeedMore(missing, enableGoldAsAlternativeForCash, callback);
+            return false;
+        }
+        SetValue("Balance", Balance - cost);
+        if (callback != null)
+        {
+            callback(true, cost);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The XP it takes in all to reach level.
+    /// </summary>
+    private static decimal XPForLevel(int level)
+    {
+        CIGVariables variables = CIGVariables.Instance;
+        double factor = variables != null ? variables.FactorForUpLevellingSpeed : 1d;
+        return 50m * level * (level - 1) / (decimal)factor;
+    }
+
+    /// <summary>
+    /// Pays the level's reward and shows it in the level-up popup.
+    /// </summary>
+    private void OnLevelReached(int level)
+    {
+        EarnCurrencies(LevelUpReward);
+        PopupManager popupManager = PopupManager.Instance;
+        if (popupManager != null)
+        {
+            popupManager.RequestPopup<LevelUpPopupState>(state => ((LevelUpPopupState)state).UpdateElements(level, LevelUpReward));
+        }
+    }
+
+    /// <summary>
+    /// The buildings on the island's grid.
+    /// </summary>
+    private static List<CIGBuilding> PlacedBuildings()
+    {
+        List<CIGBuilding> buildings = new List<CIGBuilding>();
+        foreach (Building building in CIGGameStats.Instance.BuildingsBuilt)
+        {
+            if (building is CIGBuilding)
+            {
+                buildings.Add((CIGBuilding)building);
+            }
+        }
+        return buildings;
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text.Json;
 using IXBERO.Cloud.Extensions;
 using IXBERO.Core;
 using IXBERO.Storage;
@@ -7,12 +10,32 @@ using LanvoRix;
 using UnityEngine;
 
 /// <summary>
-/// Client of the game's web service. A pull request fetches the player's id and friend code,
-/// the server settings, the current sale, multipliers and currencies waiting to be delivered;
-/// PullRequestCompleted is raised when one finishes.
+/// Client of the game's web service (CIGGameConstants.ServerUrl + "/pull"). A pull request sends
+/// the player's id and friend code (none yet: the service gives new ones) and gets back id, code,
+/// the server settings (Properties) and the currencies waiting to be delivered; sale, multipliers,
+/// badge and update come from settings. PullRequestCompleted is raised when one succeeds. Pulls
+/// start with the service, repeat every PullInterval seconds, and after a failure (server away)
+/// are retried every RetryInterval seconds while the game goes on.
 /// </summary>
+[PersistentManager]
 public class CIGWebService : SingletonMonobehaviour<CIGWebService>
 {
+    private const float PullInterval = 300f;
+    private const float RetryInterval = 30f;
+
+    /// <summary>
+    /// Settings the client reads itself: the sale's types (comma-separated) and its end (UTC
+    /// seconds since 1970), the newest game version, the badge flag and the speed-up multipliers.
+    /// </summary>
+    private const string SaleKey = "sale";
+    private const string SaleExpiryKey = "sale_expiry";
+    private const string LatestVersionKey = "latest_version";
+    private const string UseBadgeKey = "use_badge";
+    private const string CashMultiplierKey = "upspeed_cost_cash_multiplier";
+    private const string GoldMultiplierKey = "upspeed_cost_gold_multiplier";
+
+    private bool _pullNow;
+
     /// <summary>
     /// Price multipliers the server sets; 1 until it says otherwise.
     /// </summary>
@@ -87,7 +110,7 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
     /// </summary>
     public void ForcePullRequest()
     {
-        throw new NotImplementedException();
+        _pullNow = true;
     }
 
     /// <summary>
@@ -113,6 +136,120 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
     /// </summary>
     public static Currencies ParseCurrencies(string json)
     {
-        throw new NotImplementedException();
+        Currencies currencies = new Currencies();
+        try
+        {
+            using (JsonDocument document = JsonDocument.Parse(json))
+            {
+                if (document.RootElement.ValueKind == JsonValueKind.Object)
+                {
+                    foreach (JsonProperty entry in document.RootElement.EnumerateObject())
+                    {
+                        decimal value;
+                        if (entry.Value.ValueKind == JsonValueKind.Number && entry.Value.TryGetDecimal(out value))
+                        {
+                            currencies += new Currencies(entry.Name, value);
+                        }
+                    }
+                }
+            }
+        }
+        catch (JsonException)
+        {
+        }
+        return currencies;
+    }
+
+    private void Start()
+    {
+        StartCoroutine(PullLoop());
+    }
+
+    /// <summary>
+    /// Pulls, then waits the interval (shorter after a failure) unless a pull is forced; a pull
+    /// forced while one is under way is answered by that one.
+    /// </summary>
+    private IEnumerator PullLoop()
+    {
+        while (true)
+        {
+            WWWForm form = new WWWForm();
+            form.AddField("user_id", UserId.ToString(CultureInfo.InvariantCulture));
+            form.AddField("user_key", UserKey);
+            WWW request = new WWW(CIGGameConstants.ServerUrl + "/pull", form);
+            yield return request;
+            _pullNow = false;
+
+            bool succeeded = request.error == null && ReadPull(request.text);
+            if (succeeded)
+            {
+                if (PullRequestCompleted != null)
+                {
+                    PullRequestCompleted();
+                }
+            }
+            else
+            {
+                Debug.LogWarning("CIGWebService: pull request failed (" + (request.error ?? "unreadable reply") + "), retrying in " + RetryInterval + " s.");
+            }
+
+            float waited = 0f;
+            float interval = succeeded ? PullInterval : RetryInterval;
+            while (waited < interval && !_pullNow)
+            {
+                yield return null;
+                waited += Time.unscaledDeltaTime;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Takes in a pull reply {"user_id", "user_key", "properties": {name: text},
+    /// "undelivered": {currency: amount}}; false when it is not one.
+    /// </summary>
+    private bool ReadPull(string json)
+    {
+        try
+        {
+            using (JsonDocument document = JsonDocument.Parse(json))
+            {
+                JsonElement reply = document.RootElement;
+                Dictionary<string, object> player = Storage.Get(StorageLifecycle.Player).Root;
+                player["userId"] = reply.GetProperty("user_id").GetInt64();
+                player["userKey"] = reply.GetProperty("user_key").GetString();
+                Storage.SaveLifecycle(StorageLifecycle.Player, true);
+
+                Dictionary<string, string> properties = new Dictionary<string, string>();
+                foreach (JsonProperty property in reply.GetProperty("properties").EnumerateObject())
+                {
+                    properties[property.Name] = property.Value.GetString();
+                }
+                Properties = properties;
+                Undelivered += ParseCurrencies(reply.GetProperty("undelivered").GetRawText());
+            }
+        }
+        catch (Exception e) when (e is JsonException || e is InvalidOperationException || e is KeyNotFoundException || e is FormatException)
+        {
+            return false;
+        }
+
+        Sale = GetApiProperty(SaleKey) ?? string.Empty;
+        SaleExpiry = DateTime.UnixEpoch.AddSeconds(Properties.GetLong(SaleExpiryKey, 0));
+        string latest = GetApiProperty(LatestVersionKey);
+        Version latestVersion;
+        UpdateAvailable = Version.TryParse(latest, out latestVersion) && latestVersion > new Version(GameVersion.Version);
+        UseBadge = GetApiProperty(UseBadgeKey) == "true";
+        Multipliers = new WebMultipliers
+        {
+            UpspeedCostCashMultiplier = Multiplier(CashMultiplierKey),
+            UpspeedCostGoldMultiplier = Multiplier(GoldMultiplierKey)
+        };
+        return true;
+    }
+
+    private decimal Multiplier(string key)
+    {
+        decimal value;
+        return decimal.TryParse(GetApiProperty(key), NumberStyles.Number, CultureInfo.InvariantCulture, out value) ? value : 1m;
     }
 }

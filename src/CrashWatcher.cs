@@ -3,6 +3,8 @@ using IXBERO.Core;
 using LanvoRix;
 using LanvoRix.Ads;
 using System;
+using System.Collections.Generic;
+using IXBERO.Storage;
 
 /// Interstitial manager that stores provider names when shown.
 public sealed class CrashWatchingInterstitialManager : DefaultInterstitialManager<CrashWatchingInterstitialManager>
@@ -117,15 +119,100 @@ public class CrashWatchingVideoManager : DefaultVideoManager<CrashWatchingVideoM
 /// from coming back can be turned off.
 public sealed class CrashWatcher : Singleton<CrashWatcher>
 {
+    /// A provider is turned off after this many crashes in a row.
+    private const int MaxCrashes = 3;
+    private const string StorageKey = "CrashWatcher";
+    private const string RunningKey = "Running";
+
+    private Listener _listener;
+
+    /// An activity still recorded from the last run was running when the app went down, so it
+    /// counts as a crash of that provider.
+    public CrashWatcher()
+    {
+        string running = Running;
+        if (running != null)
+        {
+            State[running] = Crashes(running) + 1;
+            State.Remove(RunningKey);
+            Save();
+            Debug.LogWarning(string.Format("[CrashWatcher] The app went down during {0} ({1} in a row).", running, Crashes(running)));
+        }
+    }
+
     /// Records that an activity, e.g. "AdMobProvider(Interstitial)", starts now.
     public void ActivityWillStart(string activity)
     {
-        throw new NotImplementedException();
+        if (_listener == null)
+        {
+            var go = new GameObject("CrashWatcher");
+            GameObject.DontDestroyOnLoad(go);
+            _listener = go.AddComponent<Listener>();
+        }
+        State[RunningKey] = activity;
+        // Written at once: a crash leaves no later save.
+        Save();
     }
 
     /// Returns false for a provider that has been turned off.
     public bool IsProviderEnabled(string provider)
     {
-        throw new NotImplementedException();
+        return Crashes(provider) < MaxCrashes;
+    }
+
+    /// The app came back to the foreground or quits: the running activity did not take it down,
+    /// so that provider's count starts again.
+    private void ActivityDidEnd()
+    {
+        string running = Running;
+        if (running != null)
+        {
+            State.Remove(RunningKey);
+            State.Remove(running);
+            Save();
+        }
+    }
+
+    private string Running
+    {
+        get
+        {
+            object value;
+            return State.TryGetValue(RunningKey, out value) ? value as string : null;
+        }
+    }
+
+    private int Crashes(string provider)
+    {
+        object value;
+        return State.TryGetValue(provider, out value) && value is int ? (int)value : 0;
+    }
+
+    private static Dictionary<string, object> State
+    {
+        get { return Storage.Get(StorageLifecycle.Forever).GetDictionary(StorageKey); }
+    }
+
+    private static void Save()
+    {
+        Storage.SaveLifecycle(StorageLifecycle.Forever, false);
+    }
+
+    /// An ad shows in an activity of its own, which sends the app to the background; the app's
+    /// return (or a clean quit) ends it.
+    private sealed class Listener : MonoBehaviour
+    {
+        private void OnApplicationPause(bool paused)
+        {
+            if (!paused)
+            {
+                Singleton<CrashWatcher>.Instance.ActivityDidEnd();
+            }
+        }
+
+        private void OnApplicationQuit()
+        {
+            Singleton<CrashWatcher>.Instance.ActivityDidEnd();
+        }
     }
 }

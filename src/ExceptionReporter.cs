@@ -26,7 +26,7 @@ public sealed class ExceptionReporter : SingletonMonobehaviour<ExceptionReporter
 	{
 		get
 		{
-			return "https://api.game-studio.example/cig2-loc/error.php";
+			return CIGGameConstants.ServerUrl + "/cig2-loc/error.php";
 		}
 	}
 

@@ -87,7 +87,7 @@ namespace LanvoRix
             return Levels[level];
         }
 
-        /// <summary>Adds to the value and tells the manager of each level reached by it.</summary>
+        /// <summary>Adds to the value and tells the manager of each level reached by it, then of the change.</summary>
         public void Add(int n)
         {
             int oldLevel = Level;
@@ -99,6 +99,7 @@ namespace LanvoRix
                 {
                     Manager.OnLevelReached(this, level);
                 }
+                Manager.OnValueChanged(this);
             }
         }
     }

@@ -33,7 +33,13 @@ namespace LanvoRix
         {
         }
 
-        internal void OnShownChanged(AchievementDefinition achievement)
+        /// <summary>Called by AchievementDefinition.Add once the value has changed.</summary>
+        protected internal virtual void OnValueChanged(AchievementDefinition achievement)
+        {
+        }
+
+        /// <summary>Called when an achievement's Shown changes; raises AchievementShownChanged.</summary>
+        protected internal virtual void OnShownChanged(AchievementDefinition achievement)
         {
             if (AchievementShownChanged != null)
             {

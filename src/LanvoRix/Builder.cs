@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using IXBERO.Storage;
 using UnityEngine;
 
 namespace LanvoRix
@@ -44,8 +46,36 @@ namespace LanvoRix
             set { throw new NotImplementedException(); }
         }
 
+        /// <summary>
+        /// Rebuilds the saved city: each tile in the grid's SavedTiles is made again from the
+        /// prefab of that name (island.gameobjectManager) at its index, and loads its saved state
+        /// at once, so the city is whole before the other scripts start.
+        /// </summary>
         protected virtual void Start()
         {
+            IsometricIsland island = IsometricIsland.Current(this);
+            IsometricGrid grid = island.grid;
+            grid.StartImport();
+            foreach (object saved in grid.SavedTiles)
+            {
+                Dictionary<string, object> entry = (Dictionary<string, object>)saved;
+                string prefabName = (string)entry["prefab"];
+                GameObject prefab = island.gameobjectManager.GetPrefabWithName(prefabName);
+                if (prefab == null || prefab.GetComponent<GridTile>() == null)
+                {
+                    Debug.LogWarning(string.Format("Builder: no tile prefab named {0}; the saved tile is dropped", prefabName));
+                    continue;
+                }
+                object key;
+                entry.TryGetValue("key", out key);
+                GridTile tile = Place(prefab, new GridIndex((int)entry["u"], (int)entry["v"]), (bool)entry["mirrored"], key as string ?? NewKey());
+                Serializing serializing = tile.GetComponent<Serializing>();
+                if (serializing != null)
+                {
+                    serializing.Deserialize();
+                }
+            }
+            grid.FinishImport();
         }
 
         /// <summary>
@@ -126,15 +156,154 @@ namespace LanvoRix
         /// </summary>
         public GridTile BuildAt(GameObject prefab, GridIndex index, bool mirrored, bool forced)
         {
-            throw new NotImplementedException();
+            IsometricGrid grid = IsometricIsland.Current(this).grid;
+            GridTile prefabTile = prefab.GetComponent<GridTile>();
+            if (prefabTile == null)
+            {
+                Debug.LogError(string.Format("Builder: {0} has no GridTile", prefab.name));
+                return null;
+            }
+            if (!CanBuildTile(prefabTile, grid, index, mirrored, forced, false))
+            {
+                return null;
+            }
+            // Its Serializing loads (nothing) in its Start and saves under the new key.
+            GridTile tile = Place(prefab, index, mirrored, NewKey());
+            if (tile.GetComponent<Road>() != null)
+            {
+                RoadsChanged(grid.GetNeighbourTiles(tile), tile);
+            }
+            grid.SaveTiles();
+            return tile;
         }
 
         /// <summary>
-        /// Removes the tile from the grid and destroys its object.
+        /// Removes the tile from the grid and destroys its object, with its saved state.
         /// </summary>
         public void DestroyTile(GridTile tile)
         {
-            throw new NotImplementedException();
+            if (tile == null)
+            {
+                return;
+            }
+            IsometricIsland island = IsometricIsland.Current(this);
+            IsometricGrid grid = island.grid;
+            GridIndex index = tile.index;
+            GridSize size = Footprint(tile.size, tile.mirrored);
+            Road road = tile.GetComponent<Road>();
+            if (!index.isInvalid && island.vehicleManager != null)
+            {
+                if (road != null)
+                {
+                    island.vehicleManager.WillDestroyRoadAt(index, road);
+                }
+                island.vehicleManager.WillDestroyTileAt(index, tile);
+            }
+            List<GridTile> neighbours = new List<GridTile>();
+            if (!index.isInvalid)
+            {
+                if (road != null)
+                {
+                    neighbours = grid.GetNeighbourTiles(tile);
+                }
+                for (int v = index.v; v > index.v - size.v; --v)
+                {
+                    for (int u = index.u; u > index.u - size.u; --u)
+                    {
+                        GridElement element = grid[u, v];
+                        if (element != null && element.Tile == tile)
+                        {
+                            element.Tile = null;
+                        }
+                    }
+                }
+            }
+            tile.element = null;
+            Serializing serializing = tile.GetComponent<Serializing>();
+            if (serializing != null && !string.IsNullOrEmpty(serializing.key))
+            {
+                Storage.Get(StorageLifecycle.Game).GetDictionary("Serializing").Remove(serializing.key);
+            }
+            Destroy(tile.gameObject);
+            DidDestroyTile(tile, index, size);
+            grid.SaveTiles();
+            RoadsChanged(neighbours, tile);
+        }
+
+        /// <summary>
+        /// Makes the prefab's object under the island with its far corner at the index: it covers
+        /// its footprint's cells, stands at the footprint's centre with the index's depth, has
+        /// status Created and, when it has a Serializing, that key.
+        /// </summary>
+        private GridTile Place(GameObject prefab, GridIndex index, bool mirrored, string key)
+        {
+            IsometricIsland island = IsometricIsland.Current(this);
+            IsometricGrid grid = island.grid;
+            GameObject instance = Instantiate(prefab);
+            // Named as its prefab: the name finds the prefab again on load and counts the building.
+            instance.name = prefab.name;
+            instance.transform.SetParent(grid.transform);
+            GridTile tile = instance.GetComponent<GridTile>();
+            GridSize size = Footprint(tile.size, mirrored);
+            tile.mirrored = mirrored;
+            tile.element = grid[index];
+            for (int v = index.v; v > index.v - size.v; --v)
+            {
+                for (int u = index.u; u > index.u - size.u; --u)
+                {
+                    grid[u, v].Tile = tile;
+                }
+            }
+            Vector2 position = grid.GetPositionForGridPoint(new GridPoint(index.u + 1 - size.u / 2f, index.v + 1 - size.v / 2f));
+            instance.transform.localPosition = new Vector3(position.x, position.y, grid.GetZForGridIndex(index));
+            Serializing serializing = instance.GetComponent<Serializing>();
+            if (serializing != null)
+            {
+                serializing.key = key;
+            }
+            tile.status = GridTile.Status.Created;
+            DidBuildTile(tile, index, size, mirrored);
+            if (island.vehicleManager != null)
+            {
+                Road road = tile.GetComponent<Road>();
+                if (road != null)
+                {
+                    island.vehicleManager.DidBuildRoadAt(index, road);
+                }
+                island.vehicleManager.DidBuildTileAt(index, tile);
+            }
+            return tile;
+        }
+
+        /// <summary>
+        /// Tells the buildings among the neighbours of a road that was built or removed.
+        /// </summary>
+        private static void RoadsChanged(List<GridTile> neighbours, GridTile road)
+        {
+            foreach (GridTile neighbour in neighbours)
+            {
+                Building building = neighbour.GetComponent<Building>();
+                if (building != null)
+                {
+                    building.OnAdjacentRoadsChanged(road);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A Serializing key no other tile has.
+        /// </summary>
+        private static string NewKey()
+        {
+            return Guid.NewGuid().ToString("N");
+        }
+
+        /// <summary>
+        /// The cells a tile covers: its size, swapped when mirrored.
+        /// </summary>
+        private static GridSize Footprint(GridSize size, bool mirrored)
+        {
+            return mirrored ? new GridSize(size.v, size.u) : size;
         }
 
         /// <summary>

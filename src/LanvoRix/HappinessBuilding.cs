@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace LanvoRix
 {
@@ -12,7 +13,13 @@ namespace LanvoRix
         /// </summary>
         public int baseHappinessValue;
 
-        public virtual int Happiness { get; protected set; }
+        private int currentHappiness;
+
+        public virtual int Happiness
+        {
+            get { return currentHappiness; }
+            protected set { currentHappiness = value; }
+        }
 
         /// <summary>
         /// The happiness added on top of Happiness once the building reaches toLevel.
@@ -20,6 +27,24 @@ namespace LanvoRix
         protected virtual int UpgradeHappiness(int toLevel)
         {
             throw new NotImplementedException();
+        }
+
+        protected override void OnSerialize(Dictionary<string, object> values)
+        {
+            base.OnSerialize(values);
+            values["happiness"] = currentHappiness;
+        }
+
+        /// <summary>
+        /// Sets the field directly, so loading adds nothing to the game state's happiness.
+        /// </summary>
+        protected override void OnDeserialize(Dictionary<string, object> values)
+        {
+            base.OnDeserialize(values);
+            if (values.ContainsKey("happiness"))
+            {
+                currentHappiness = (int)values["happiness"];
+            }
         }
     }
 }

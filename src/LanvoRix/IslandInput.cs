@@ -1,19 +1,171 @@
-using System;
+using System.Collections;
 using UnityEngine;
 
 namespace LanvoRix
 {
     /// <summary>
-    /// Camera pan and zoom over the island, and taps on it (island.input).
+    /// Camera pan and zoom over the island, and taps on it (island.input). A press that moves
+    /// less than DragDistance pixels before its release is a tap: the tile on the cell under it
+    /// gets a click through its Clickable. A press that moves further drags the camera. Presses
+    /// start only while ShouldProcessInput holds, and a tap needs it again at the release.
     /// </summary>
     public class IslandInput : MonoBehaviour
     {
+        /// <summary>
+        /// How far, in screen pixels, a press may move and still be a tap.
+        /// </summary>
+        private const float DragDistance = 10f;
+
+        /// <summary>
+        /// How long an animated CenterViewOn takes, in seconds.
+        /// </summary>
+        private const float CenterDuration = 0.5f;
+
+        private bool _pressed;
+        private bool _dragging;
+        private Vector3 _pressPosition;
+        private Vector3 _lastPosition;
+        private Coroutine _centering;
+
+        /// <summary>
+        /// Sets the island camera's zoom and position from GetInitialCameraPPI and
+        /// GetInitialCameraPosition.
+        /// </summary>
+        private void Start()
+        {
+            Camera camera = IsometricIsland.Current(this).islandCamera;
+            if (camera == null)
+            {
+                return;
+            }
+            // PPI world units show on each inch of the screen.
+            camera.orthographicSize = GetInitialCameraPPI() * Screen.height / Screen.dpi / 2f;
+            Vector2 position = GetInitialCameraPosition();
+            MoveCamera(camera, new Vector3(position.x, position.y, camera.transform.position.z));
+        }
+
+        /// <summary>
+        /// After the Updates, so that NGUI has told InputManager whether the press is game input.
+        /// </summary>
+        private void LateUpdate()
+        {
+            Camera camera = IsometricIsland.Current(this).islandCamera;
+            if (camera == null)
+            {
+                return;
+            }
+            Vector3 pointer = Input.mousePosition;
+            if (Input.GetMouseButtonDown(0))
+            {
+                _pressed = ShouldProcessInput();
+                _dragging = false;
+                _pressPosition = _lastPosition = pointer;
+            }
+            if (!_pressed)
+            {
+                return;
+            }
+            float dx = pointer.x - _pressPosition.x;
+            float dy = pointer.y - _pressPosition.y;
+            if (!_dragging && dx * dx + dy * dy > DragDistance * DragDistance)
+            {
+                _dragging = true;
+            }
+            if (_dragging)
+            {
+                // The world point under the pointer stays under it.
+                Vector3 from = camera.ScreenToWorldPoint(_lastPosition);
+                Vector3 to = camera.ScreenToWorldPoint(pointer);
+                Vector3 position = camera.transform.position;
+                MoveCamera(camera, new Vector3(position.x + from.x - to.x, position.y + from.y - to.y, position.z));
+            }
+            _lastPosition = pointer;
+            if (Input.GetMouseButtonUp(0))
+            {
+                _pressed = false;
+                if (!_dragging && ShouldProcessInput())
+                {
+                    Tap(camera.ScreenToWorldPoint(pointer));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Clicks the tile on the cell at the world point: the last shown Clickable on the tile's
+        /// object or its children (e.g. a construction overlay over the hidden building).
+        /// </summary>
+        private void Tap(Vector3 world)
+        {
+            IsometricGrid grid = IsometricIsland.Current(this).grid;
+            Vector3 origin = grid.transform.position;
+            GridElement element = grid[new GridIndex(grid.GetGridPointForPosition(new Vector2(world.x - origin.x, world.y - origin.y)))];
+            if (element == null || element.Tile == null)
+            {
+                return;
+            }
+            Clickable[] clickables = element.Tile.GetComponentsInChildren<Clickable>();
+            for (int i = clickables.Length - 1; i >= 0; --i)
+            {
+                Renderer renderer = clickables[i].GetComponent<Renderer>();
+                Collider2D collider = clickables[i].GetComponent<Collider2D>();
+                if ((renderer == null || renderer.enabled) && (collider == null || collider.enabled))
+                {
+                    clickables[i].OnClick(clickables[i].gameObject);
+                    return;
+                }
+            }
+        }
+
         /// <summary>
         /// Moves the camera so the object is in the middle of the view.
         /// </summary>
         public void CenterViewOn(GameObject target, bool animated)
         {
-            throw new NotImplementedException();
+            Camera camera = IsometricIsland.Current(this).islandCamera;
+            if (target == null || camera == null)
+            {
+                return;
+            }
+            if (_centering != null)
+            {
+                StopCoroutine(_centering);
+                _centering = null;
+            }
+            Vector3 to = new Vector3(target.transform.position.x, target.transform.position.y, camera.transform.position.z);
+            if (animated)
+            {
+                _centering = StartCoroutine(Center(camera, to));
+            }
+            else
+            {
+                MoveCamera(camera, to);
+            }
+        }
+
+        private IEnumerator Center(Camera camera, Vector3 to)
+        {
+            Vector3 from = camera.transform.position;
+            for (float t = 0f; t < CenterDuration; t += Time.unscaledDeltaTime)
+            {
+                MoveCamera(camera, Vector3.Lerp(from, to, t / CenterDuration));
+                yield return null;
+            }
+            MoveCamera(camera, to);
+            _centering = null;
+        }
+
+        /// <summary>
+        /// Places the camera, kept inside the island's world bounds when those are set.
+        /// </summary>
+        private void MoveCamera(Camera camera, Vector3 position)
+        {
+            Bounds bounds = IsometricIsland.Current(this).islandWorldBounds;
+            if (bounds.size.x > 0f && bounds.size.y > 0f)
+            {
+                position.x = Mathf.Clamp(position.x, bounds.min.x, bounds.max.x);
+                position.y = Mathf.Clamp(position.y, bounds.min.y, bounds.max.y);
+            }
+            camera.transform.position = position;
         }
 
         /// <summary>
@@ -25,19 +177,22 @@ namespace LanvoRix
         }
 
         /// <summary>
-        /// The camera's zoom at start, in pixels per inch.
+        /// The camera's zoom at start: world units shown per inch of screen. Here one world unit
+        /// per screen pixel.
         /// </summary>
         protected virtual float GetInitialCameraPPI()
         {
-            throw new NotImplementedException();
+            return Screen.dpi;
         }
 
         /// <summary>
-        /// The camera's world position at start.
+        /// The camera's world position at start: above the middle of the grid.
         /// </summary>
         protected virtual Vector2 GetInitialCameraPosition()
         {
-            throw new NotImplementedException();
+            IsometricGrid grid = IsometricIsland.Current(this).grid;
+            Vector2 middle = grid.GetPositionForGridPoint(new GridPoint(grid.Size.u / 2f, grid.Size.v / 2f));
+            return (Vector2)grid.transform.position + middle;
         }
     }
 }

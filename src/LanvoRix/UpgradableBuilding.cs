@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using CIGEnums;
 using IXBERO.Scheduling;
@@ -157,6 +158,35 @@ namespace LanvoRix
 
         protected virtual void OnUpgradeIconClicked(GameObject go)
         {
+        }
+
+        protected override void OnSerialize(Dictionary<string, object> values)
+        {
+            base.OnSerialize(values);
+            values["level"] = CurrentLevel;
+            values["powerNeeded"] = currentPowerNeeded;
+            values["powerConsumed"] = currentPowerConsumed;
+        }
+
+        /// <summary>
+        /// Sets the fields directly, so loading adds nothing to the game state's totals
+        /// (CIGGameState.LoadValuesFromBuildings sums them at start).
+        /// </summary>
+        protected override void OnDeserialize(Dictionary<string, object> values)
+        {
+            base.OnDeserialize(values);
+            if (values.ContainsKey("level"))
+            {
+                CurrentLevel = (int)values["level"];
+            }
+            if (values.ContainsKey("powerNeeded"))
+            {
+                currentPowerNeeded = (int)values["powerNeeded"];
+            }
+            if (values.ContainsKey("powerConsumed"))
+            {
+                currentPowerConsumed = (int)values["powerConsumed"];
+            }
         }
     }
 }

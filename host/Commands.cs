@@ -1,0 +1,399 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using LanvoRix;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// What a player does, one command a line: tap a button, touch or drag on the island, type,
+    /// let time pass, look at the screen, press back, send the app away and back, quit.
+    /// </summary>
+    public static class Commands
+    {
+        public const string Help =
+            "tap View.Method [arg] | touch u v | drag u v | type View.field text | wait seconds | look | back | pause | resume | quit";
+
+        /// <summary>Runs one command line (after its frame) and returns what it shows.</summary>
+        public static string Execute(string line)
+        {
+            string[] words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal))
+            {
+                return string.Empty;
+            }
+            try
+            {
+                switch (words[0])
+                {
+                    case "tap":
+                        return Tap(Arg(words, 1), words.Length > 2 ? words[2] : null);
+                    case "touch":
+                        return Touch(Cell(words), false);
+                    case "drag":
+                        return Touch(Cell(words), true);
+                    case "type":
+                        return Type(Arg(words, 1), words.Length > 2 ? words[2] : string.Empty);
+                    case "wait":
+                        Engine.Run(float.Parse(Arg(words, 1), CultureInfo.InvariantCulture));
+                        return string.Empty;
+                    case "look":
+                        return Look();
+                    case "back":
+                        Input.SetFrameState(Input.mousePosition, false, KeyCode.Escape);
+                        Engine.Frame();
+                        return string.Empty;
+                    case "pause":
+                        Engine.Pause(true);
+                        return string.Empty;
+                    case "resume":
+                        Engine.Pause(false);
+                        Engine.Frame();
+                        return string.Empty;
+                    case "quit":
+                        Engine.Quit();
+                        return string.Empty;
+                    default:
+                        return "unknown command; commands: " + Help;
+                }
+            }
+            catch (Refusal e)
+            {
+                return e.Message;
+            }
+            catch (TargetInvocationException e)
+            {
+                // As in the player: an exception in a handler is logged (and the game's crash
+                // reporter hears of it).
+                Debug.LogException(e.InnerException ?? e);
+                return Failure(e.InnerException ?? e);
+            }
+            catch (Exception e)
+            {
+                return Failure(e);
+            }
+        }
+
+        /// <summary>"Type: message at method in file:line" for the first frame that has a line.</summary>
+        public static string Failure(Exception e)
+        {
+            return "error: " + e.GetType().Name + ": " + e.Message + Where(e.StackTrace);
+        }
+
+        /// <summary>The first frame of a stack trace that names a file and line, as " at ...".</summary>
+        public static string Where(string stackTrace)
+        {
+            foreach (string frame in (stackTrace ?? string.Empty).Split('\n'))
+            {
+                int at = frame.IndexOf(" in ", StringComparison.Ordinal);
+                if (at >= 0)
+                {
+                    string file = frame.Substring(at + 4).Trim();
+                    int cut = Math.Max(file.IndexOf("/src/", StringComparison.Ordinal), file.IndexOf("/stubs/", StringComparison.Ordinal));
+                    return " at " + frame.Substring(0, at).Trim().Replace("at ", string.Empty) + " (" + (cut >= 0 ? file.Substring(cut + 1) : file) + ")";
+                }
+            }
+            return string.Empty;
+        }
+
+        private static string Arg(string[] words, int index)
+        {
+            if (words.Length <= index)
+            {
+                throw new Refusal("missing argument; commands: " + Help);
+            }
+            return words[index];
+        }
+
+        private static GridIndex Cell(string[] words)
+        {
+            string[] numbers = (Arg(words, 1) + " " + (words.Length > 2 ? words[2] : string.Empty)).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (numbers.Length != 2)
+            {
+                throw new Refusal("give a cell: u v");
+            }
+            return new GridIndex(int.Parse(numbers[0], CultureInfo.InvariantCulture), int.Parse(numbers[1], CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The active component of that class (by simple name, or a base class's name).</summary>
+        public static MonoBehaviour FindActive(string typeName)
+        {
+            MonoBehaviour derived = null;
+            foreach (GameObject go in Engine.AllObjects)
+            {
+                if (!go.activeInHierarchy)
+                {
+                    continue;
+                }
+                foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
+                {
+                    if (behaviour.GetType().Name == typeName)
+                    {
+                        return behaviour;
+                    }
+                    for (Type t = behaviour.GetType().BaseType; derived == null && t != null; t = t.BaseType)
+                    {
+                        if (t.Name == typeName)
+                        {
+                            derived = behaviour;
+                        }
+                    }
+                }
+            }
+            return derived;
+        }
+
+        private static MonoBehaviour Target(string name, out string member)
+        {
+            int dot = name.LastIndexOf('.');
+            if (dot <= 0)
+            {
+                throw new Refusal("name it View.Member, e.g. HUDView.OnSettingsClicked");
+            }
+            member = name.Substring(dot + 1);
+            MonoBehaviour target = FindActive(name.Substring(0, dot));
+            if (target == null)
+            {
+                throw new Refusal("nothing on screen is a " + name.Substring(0, dot));
+            }
+            return target;
+        }
+
+        /// <summary>
+        /// Runs the handler the tapped button is wired to, on the active object holding the view;
+        /// a wired button must be shown and enabled. A GameObject argument is the view's child of
+        /// that name (the buttons that pass themselves, such as the language items).
+        /// </summary>
+        private static string Tap(string name, string arg)
+        {
+            string methodName;
+            MonoBehaviour target = Target(name, out methodName);
+            List<ClickTarget> wired = new List<ClickTarget>();
+            foreach (GameObject go in Engine.AllObjects)
+            {
+                wired.AddRange(Array.FindAll(go.GetComponents<ClickTarget>(), click => click.target == target && click.method == methodName));
+            }
+            if (wired.Count > 0 && !wired.Exists(Pressable))
+            {
+                return "the button for " + name + " is not shown or is disabled; nothing happens";
+            }
+            MethodInfo method = null;
+            foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1))
+                {
+                    method = m;
+                }
+            }
+            if (method == null)
+            {
+                return target.GetType().Name + " has no handler " + methodName + (arg == null ? "()" : "(arg)");
+            }
+            object[] args = arg == null ? null : new[] { Convert(arg, method.GetParameters()[0].ParameterType, target) };
+            method.Invoke(target, args);
+            Engine.Frame();
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Shown and enabled, and not under an open popup: a popup's overlay covers the buttons of
+        /// every other view.
+        /// </summary>
+        private static bool Pressable(ClickTarget click)
+        {
+            if (!click.Pressable)
+            {
+                return false;
+            }
+            FiniteStateMachine fsm = FindActive("FiniteStateMachine") as FiniteStateMachine;
+            GUIView view = click.GetComponentInParent<GUIView>();
+            return fsm == null || view == null || !(fsm.CurrentState is PopupBaseState) || view == fsm.CurrentState.View;
+        }
+
+        private static object Convert(string text, Type type, MonoBehaviour target)
+        {
+            if (type == typeof(GameObject))
+            {
+                foreach (Transform t in target.GetComponentsInChildren<Transform>())
+                {
+                    if (t.name == text)
+                    {
+                        return t.gameObject;
+                    }
+                }
+                throw new Refusal(target.GetType().Name + " shows nothing named " + text);
+            }
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, text, true);
+            }
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        private static string Type(string name, string text)
+        {
+            string fieldName;
+            MonoBehaviour target = Target(name, out fieldName);
+            UIInput input = SceneKit.FindField(target.GetType(), fieldName)?.GetValue(target) as UIInput;
+            if (input == null)
+            {
+                return target.GetType().Name + " has no input field " + fieldName;
+            }
+            if (!input.gameObject.activeInHierarchy)
+            {
+                return "the field " + name + " is not shown";
+            }
+            input.value = text;
+            Engine.Frame();
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// A tap on cell (u, v) of the island, or a drag there from what is being placed: the
+        /// finger goes down and up through the engine's input at the cell's place on screen (by
+        /// the island camera), and NGUI, finding no widget there, passes OnPress to its
+        /// fall-through object, the game's InputManager.
+        /// </summary>
+        private static string Touch(GridIndex cell, bool drag)
+        {
+            IsometricIsland island = FindActive("IsometricIsland") as IsometricIsland;
+            if (island == null)
+            {
+                return "there is no island on screen";
+            }
+            Vector3 to = ScreenPoint(island, cell);
+            Vector3 from = to;
+            if (drag)
+            {
+                GridTile tile = island.builder.currentTile;
+                if (tile == null)
+                {
+                    return "nothing is being placed";
+                }
+                from = ScreenPoint(island, tile.index);
+            }
+            Press(from, true);
+            Engine.Frame();
+            const int Steps = 5;
+            for (int i = 1; drag && i <= Steps; i++)
+            {
+                Press(Vector3.Lerp(from, to, (float)i / Steps), true);
+                Engine.Frame();
+            }
+            Press(to, false);
+            Engine.Frame();
+            bool onScreen = to.x >= 0 && to.y >= 0 && to.x <= Screen.width && to.y <= Screen.height;
+            return onScreen ? string.Empty : "(cell " + cell + " is off screen at " + to + ")";
+        }
+
+        private static Vector3 ScreenPoint(IsometricIsland island, GridIndex cell)
+        {
+            Vector3 world = island.grid.transform.position + (Vector3)island.grid.GetPositionForGridPoint(new GridPoint(cell, true));
+            return island.islandCamera.WorldToScreenPoint(world);
+        }
+
+        private static void Press(Vector3 position, bool down)
+        {
+            bool wasDown = Input.GetMouseButton(0);
+            Input.SetFrameState(position, down);
+            if (down != wasDown && UICamera.fallThrough != null)
+            {
+                UICamera.fallThrough.SendMessage("OnPress", down, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        /// <summary>
+        /// The screen: the state and whether a popup is open, every shown label's text, every
+        /// button a player can press (as the tap that presses it, with its label).
+        /// </summary>
+        private static string Look()
+        {
+            StringBuilder screen = new StringBuilder();
+            FiniteStateMachine fsm = FindActive("FiniteStateMachine") as FiniteStateMachine;
+            if (fsm != null)
+            {
+                PopupManager popups = PopupManager.InstanceIfAvailable;
+                screen.Append("state: ").Append(fsm.CurrentState == null ? "(none)" : fsm.CurrentState.GetType().Name);
+                screen.Append(popups != null && popups.PopupIsOpen() ? " (popup open)" : string.Empty).AppendLine();
+            }
+            else if (FindActive("CIGLoadingScreen") != null)
+            {
+                screen.AppendLine("state: loading screen");
+            }
+            List<string> buttons = new List<string>();
+            foreach (GameObject go in Engine.AllObjects)
+            {
+                if ((object)go.transform.parent == null)
+                {
+                    Walk(go, screen, buttons, false);
+                }
+            }
+            foreach (string button in buttons)
+            {
+                screen.Append("  [").Append(button).AppendLine("]");
+            }
+            return screen.ToString().TrimEnd();
+        }
+
+        private static void Walk(GameObject go, StringBuilder labels, List<string> buttons, bool inButton)
+        {
+            if (!go.activeInHierarchy)
+            {
+                return;
+            }
+            ClickTarget click = go.GetComponent<ClickTarget>();
+            ButtonWithParameter withParameter = go.GetComponent<ButtonWithParameter>();
+            if (click != null && Pressable(click))
+            {
+                foreach (ClickTarget each in go.GetComponents<ClickTarget>())
+                {
+                    buttons.Add("tap " + each.Handler + ButtonText(go));
+                }
+                inButton = true;
+            }
+            else if (withParameter != null && withParameter.Target != null)
+            {
+                MonoBehaviour receiver = Array.Find(withParameter.Target.GetComponents<MonoBehaviour>(), b => b.GetType().GetMethod(withParameter.Method) != null);
+                buttons.Add("tap " + (receiver == null ? withParameter.Target.name : receiver.GetType().Name) + "." + withParameter.Method + " " + go.name + ButtonText(go));
+                inButton = true;
+            }
+            UILabel label = go.GetComponent<UILabel>();
+            if (label != null && !inButton && !string.IsNullOrEmpty(label.text))
+            {
+                labels.Append("  ").Append(Path(go)).Append(": ").AppendLine(label.text);
+            }
+            foreach (Transform child in go.transform)
+            {
+                Walk(child.gameObject, labels, buttons, inButton);
+            }
+        }
+
+        private static string ButtonText(GameObject button)
+        {
+            UILabel label = button.GetComponentInChildren<UILabel>();
+            return label == null || string.IsNullOrEmpty(label.text) ? string.Empty : " \"" + label.text + "\"";
+        }
+
+        /// <summary>The object's path from its root; /GUI, the root of every view, is left out.</summary>
+        private static string Path(GameObject go)
+        {
+            string path = go.name;
+            for (Transform t = go.transform.parent; (object)t != null && ((object)t.parent != null || t.name != "GUI"); t = t.parent)
+            {
+                path = t.name + "/" + path;
+            }
+            return path;
+        }
+
+        /// <summary>A command the player cannot do now, told as it is (no stack).</summary>
+        private sealed class Refusal : Exception
+        {
+            public Refusal(string message) : base(message)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,225 @@
+// Stand-in for the game's servers: what the server stand-in was sent, kept in memory, and the answers made from it.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
+
+namespace Server
+{
+    /// <summary>
+    /// Requests carry url-encoded forms; answers are JSON. Endpoints:
+    /// <list type="bullet">
+    /// <item>POST /pull (user_id, user_key): the web service's pull. Without an id (or id -1),
+    /// or with a key that does not match, a new player is registered (next id, new 8-letter key);
+    /// an id and key the server does not know (it was restarted) are taken in as they are.
+    /// Answers {"user_id", "user_key", "properties", "undelivered"} and hands the undelivered
+    /// currencies over (they are cleared here).</item>
+    /// <item>GET /users: the players, each with its id, key and undelivered currencies.</item>
+    /// <item>POST /give (user_id, then currency=amount fields such as Gold=5): currencies for
+    /// that player's next pull.</item>
+    /// <item>GET, POST /properties: the server settings every pull sends; a posted field sets
+    /// one, an empty value removes it.</item>
+    /// <item>GET, POST /products: the in-app products; a post (identifier, price,
+    /// formatted_price, any other fields) adds one or replaces the one of that identifier.</item>
+    /// <item>GET, POST /analytics: analytics hits, listed in the order they came.</item>
+    /// <item>GET, POST /cig2-loc/error.php: crash reports, listed in the order they came.</item>
+    /// </list>
+    /// </summary>
+    public class ServerState
+    {
+        private const string KeyLetters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+
+        private readonly SortedDictionary<long, User> _users = new SortedDictionary<long, User>();
+        private readonly Dictionary<string, string> _properties = new Dictionary<string, string>();
+        private readonly List<Dictionary<string, string>> _products = new List<Dictionary<string, string>>();
+        private readonly List<Dictionary<string, string>> _analytics = new List<Dictionary<string, string>>();
+        private readonly List<Dictionary<string, string>> _crashReports = new List<Dictionary<string, string>>();
+        private readonly Random _random = new Random();
+
+        /// <summary>Answers one request; returns the HTTP status.</summary>
+        public int Handle(string method, string path, string body, out string reply)
+        {
+            Dictionary<string, string> form = ParseForm(body);
+            object answer;
+            switch (method + " " + path)
+            {
+                case "POST /pull":
+                    answer = Pull(form);
+                    break;
+                case "GET /users":
+                    answer = _users.Values.Select(user => user.Describe()).ToList();
+                    break;
+                case "POST /give":
+                    answer = Give(form);
+                    break;
+                case "POST /properties":
+                    foreach (KeyValuePair<string, string> field in form)
+                    {
+                        if (field.Value.Length == 0)
+                        {
+                            _properties.Remove(field.Key);
+                        }
+                        else
+                        {
+                            _properties[field.Key] = field.Value;
+                        }
+                    }
+                    answer = _properties;
+                    break;
+                case "GET /properties":
+                    answer = _properties;
+                    break;
+                case "POST /products":
+                    answer = AddProduct(form);
+                    break;
+                case "GET /products":
+                    answer = _products;
+                    break;
+                case "POST /analytics":
+                    _analytics.Add(form);
+                    answer = form;
+                    break;
+                case "GET /analytics":
+                    answer = _analytics;
+                    break;
+                case "POST /cig2-loc/error.php":
+                    _crashReports.Add(form);
+                    answer = form;
+                    break;
+                case "GET /cig2-loc/error.php":
+                    answer = _crashReports;
+                    break;
+                default:
+                    answer = null;
+                    break;
+            }
+            if (answer == null)
+            {
+                reply = "{\"error\":\"unknown endpoint or player, or missing field\"}";
+                return 404;
+            }
+            reply = JsonSerializer.Serialize(answer);
+            return 200;
+        }
+
+        private object Pull(Dictionary<string, string> form)
+        {
+            User user = null;
+            long id;
+            string key;
+            if (form.TryGetValue("user_id", out string idText) && long.TryParse(idText, out id) && id > 0
+                && form.TryGetValue("user_key", out key) && key.Length > 0)
+            {
+                if (!_users.TryGetValue(id, out user))
+                {
+                    user = new User(id, key);
+                    _users[id] = user;
+                }
+                else if (user.Key != key)
+                {
+                    user = null;
+                }
+            }
+            if (user == null)
+            {
+                long next = _users.Count == 0 ? 1 : _users.Keys.Last() + 1;
+                user = new User(next, NewKey());
+                _users[next] = user;
+            }
+            Dictionary<string, object> answer = new Dictionary<string, object>
+            {
+                { "user_id", user.Id },
+                { "user_key", user.Key },
+                { "properties", _properties },
+                { "undelivered", new Dictionary<string, decimal>(user.Undelivered) }
+            };
+            user.Undelivered.Clear();
+            return answer;
+        }
+
+        private object Give(Dictionary<string, string> form)
+        {
+            User user;
+            if (!form.TryGetValue("user_id", out string idText) || !long.TryParse(idText, out long id) || !_users.TryGetValue(id, out user))
+            {
+                return null;
+            }
+            foreach (KeyValuePair<string, string> field in form)
+            {
+                if (field.Key != "user_id" && decimal.TryParse(field.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal amount))
+                {
+                    user.Undelivered.TryGetValue(field.Key, out decimal before);
+                    user.Undelivered[field.Key] = before + amount;
+                }
+            }
+            return user.Describe();
+        }
+
+        private object AddProduct(Dictionary<string, string> form)
+        {
+            if (!form.TryGetValue("identifier", out string identifier))
+            {
+                return null;
+            }
+            _products.RemoveAll(product => product["identifier"] == identifier);
+            _products.Add(form);
+            return form;
+        }
+
+        private string NewKey()
+        {
+            string key;
+            do
+            {
+                char[] letters = new char[8];
+                for (int i = 0; i < letters.Length; i++)
+                {
+                    letters[i] = KeyLetters[_random.Next(KeyLetters.Length)];
+                }
+                key = new string(letters);
+            }
+            while (_users.Values.Any(user => user.Key == key));
+            return key;
+        }
+
+        private static Dictionary<string, string> ParseForm(string body)
+        {
+            Dictionary<string, string> form = new Dictionary<string, string>();
+            foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = pair.IndexOf('=');
+                string name = equals < 0 ? pair : pair.Substring(0, equals);
+                string value = equals < 0 ? string.Empty : pair.Substring(equals + 1);
+                form[Unescape(name)] = Unescape(value);
+            }
+            return form;
+        }
+
+        private static string Unescape(string text)
+        {
+            return Uri.UnescapeDataString(text.Replace('+', ' '));
+        }
+
+        /// <summary>A registered player.</summary>
+        private sealed class User
+        {
+            public User(long id, string key)
+            {
+                Id = id;
+                Key = key;
+            }
+
+            public long Id { get; }
+
+            public string Key { get; }
+
+            public Dictionary<string, decimal> Undelivered { get; } = new Dictionary<string, decimal>();
+
+            public Dictionary<string, object> Describe()
+            {
+                return new Dictionary<string, object> { { "user_id", Id }, { "user_key", Key }, { "undelivered", Undelivered } };
+            }
+        }
+    }
+}
