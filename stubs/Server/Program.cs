@@ -29,17 +29,25 @@ namespace Server
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();
-                string body;
-                using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                try
                 {
-                    body = reader.ReadToEnd();
+                    string body;
+                    using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                    {
+                        body = reader.ReadToEnd();
+                    }
+                    string reply;
+                    context.Response.StatusCode = state.Handle(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body, out reply);
+                    context.Response.ContentType = "application/json";
+                    byte[] bytes = Encoding.UTF8.GetBytes(reply);
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
                 }
-                string reply;
-                context.Response.StatusCode = state.Handle(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body, out reply);
-                context.Response.ContentType = "application/json";
-                byte[] bytes = Encoding.UTF8.GetBytes(reply);
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                catch (Exception e) when (e is HttpListenerException || e is IOException)
+                {
+                    // The game went away in the middle of its request (it quit); serve the next one.
+                    Console.Error.WriteLine("Request dropped: " + e.Message);
+                }
             }
         }
     }

@@ -14,6 +14,8 @@ namespace UnityEngine
         /// <summary>Game time one frame moves the clock by (before timeScale).</summary>
         public const float FrameStep = 1f / 30f;
 
+        private static bool paused;
+
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> routines = new List<Coroutine>();
@@ -74,10 +76,16 @@ namespace UnityEngine
 
         /// <summary>
         /// Runs frames until that many seconds of unscaled time have passed; waits over a minute
-        /// use frames of one second. Stops early when the app quits.
+        /// use frames of one second. Stops early when the app quits. While the app is in the
+        /// background no frame runs: only the real-time clock moves.
         /// </summary>
         public static void Run(float seconds)
         {
+            if (paused)
+            {
+                Time.unscaled += seconds;
+                return;
+            }
             float step = seconds > 60f ? 1f : FrameStep;
             double end = Time.unscaled + seconds;
             while (!QuitRequested && Time.unscaled + Time.Epsilon < end)
@@ -89,6 +97,7 @@ namespace UnityEngine
         /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause to every script.</summary>
         public static void Pause(bool paused)
         {
+            Engine.paused = paused;
             foreach (MonoBehaviour behaviour in Woken())
             {
                 behaviour.Send("OnApplicationPause", paused);
@@ -113,6 +122,7 @@ namespace UnityEngine
         /// <summary>Back to a fresh start: every object (prefabs too) destroyed, scenes, timers, log handlers and PlayerPrefs cache dropped, clock at 0.</summary>
         public static void Reset()
         {
+            paused = false;
             DestroyAll(true);
             objects.Clear();
             behaviours.Clear();
