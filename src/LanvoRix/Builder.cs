@@ -167,8 +167,9 @@ namespace LanvoRix
             {
                 return null;
             }
-            // Its Serializing loads (nothing) in its Start and saves under the new key.
-            GridTile tile = Place(prefab, index, mirrored, NewKey());
+            // Placed as a preview first, so a building starts its construction and saves itself
+            // under the new key.
+            GridTile tile = Place(prefab, index, mirrored, NewKey(), true);
             if (tile.GetComponent<Road>() != null)
             {
                 RoadsChanged(grid.GetNeighbourTiles(tile), tile);
@@ -235,7 +236,7 @@ namespace LanvoRix
         /// its footprint's cells, stands at the footprint's centre with the index's depth, has
         /// status Created and, when it has a Serializing, that key.
         /// </summary>
-        private GridTile Place(GameObject prefab, GridIndex index, bool mirrored, string key)
+        private GridTile Place(GameObject prefab, GridIndex index, bool mirrored, string key, bool preview = false)
         {
             IsometricIsland island = IsometricIsland.Current(this);
             IsometricGrid grid = island.grid;
@@ -260,6 +261,10 @@ namespace LanvoRix
             if (serializing != null)
             {
                 serializing.key = key;
+            }
+            if (preview)
+            {
+                tile.status = GridTile.Status.Preview;
             }
             tile.status = GridTile.Status.Created;
             DidBuildTile(tile, index, size, mirrored);

@@ -5,5 +5,17 @@ namespace LanvoRix
     /// </summary>
     public class Scenery : Building
     {
+        /// <summary>
+        /// A tile put down as a preview makes this a preview building, so that placing it starts
+        /// construction (Building.OnGridTileStatusChanged).
+        /// </summary>
+        protected override void OnGridTileStatusChanged(GridTile.Status oldStatus)
+        {
+            if (Tile.status == GridTile.Status.Preview)
+            {
+                state = BuildingState.Preview;
+            }
+            base.OnGridTileStatusChanged(oldStatus);
+        }
     }
 }

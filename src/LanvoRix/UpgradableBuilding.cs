@@ -188,5 +188,18 @@ namespace LanvoRix
                 currentPowerConsumed = (int)values["powerConsumed"];
             }
         }
+
+        /// <summary>
+        /// A tile put down as a preview makes this a preview building, so that placing it starts
+        /// construction (Building.OnGridTileStatusChanged).
+        /// </summary>
+        protected override void OnGridTileStatusChanged(GridTile.Status oldStatus)
+        {
+            if (Tile.status == GridTile.Status.Preview)
+            {
+                state = BuildingState.Preview;
+            }
+            base.OnGridTileStatusChanged(oldStatus);
+        }
     }
 }
