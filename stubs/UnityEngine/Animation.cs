@@ -29,11 +29,5 @@ namespace UnityEngine
             _playing = animation;
             return true;
         }
-
-        /// <summary>True for the clip last played.</summary>
-        public bool IsPlaying(string name)
-        {
-            return _playing == name;
-        }
     }
 }
