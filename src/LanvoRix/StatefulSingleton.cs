@@ -26,6 +26,7 @@ namespace LanvoRix
                 }
             }
             Storage.NewGameStarted += OnNewGameState;
+            Storage.Saving += SavePersistentFields;
         }
 
         /// <summary>Called after a new game has emptied the Game storage.</summary>
@@ -56,8 +57,7 @@ namespace LanvoRix
         }
 
         /// <summary>
-        /// Copies the [Persistent] fields into the stored dictionary. To be run just before the
-        /// lifecycle is written; Storage does not yet announce that, so nothing calls this yet.
+        /// Copies the [Persistent] fields into the stored dictionary before a lifecycle is written.
         /// </summary>
         private void SavePersistentFields()
         {

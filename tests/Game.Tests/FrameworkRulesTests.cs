@@ -84,6 +84,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PersistentFieldsAreWrittenWithTheirLifecycle()
+        {
+            new Shares().lastShareTime = 42L;
+            Storage.SaveAll(false);
+
+            Relaunch();
+            Assert.Equal(42L, new Shares().lastShareTime);
+        }
+
+        class Shares : StatefulSingleton<Shares>
+        {
+            [Persistent]
+            public long lastShareTime;
+
+            protected override void OnNewGameState()
+            {
+            }
+
+            protected override string GetStorageKey()
+            {
+                return "Shares";
+            }
+
+            protected override StorageLifecycle GetLifecycle()
+            {
+                return StorageLifecycle.Player;
+            }
+        }
+
+        [Fact]
         public void ScheduledRoutinesWaitOnGameTimeAndAStoppedInnerOneResumesItsParent()
         {
             var scheduler = new GameObject("Scheduler").AddComponent<Scheduler>();

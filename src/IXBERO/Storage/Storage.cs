@@ -19,6 +19,11 @@ namespace IXBERO.Storage
         /// </summary>
         public static event Action NewGameStarted;
 
+        /// <summary>
+        /// Raised before a lifecycle is written, so that values kept in fields can be put in first.
+        /// </summary>
+        public static event Action Saving;
+
         private readonly string _path;
 
         /// <summary>
@@ -141,6 +146,7 @@ namespace IXBERO.Storage
 
         private void Save()
         {
+            Saving?.Invoke();
             var bytes = StorageFormat.Write(Root);
             var directory = Path.GetDirectoryName(_path);
             if (!string.IsNullOrEmpty(directory))
