@@ -13,12 +13,10 @@ namespace CIG
     /// </summary>
     public class IAPStore<T> where T : StoreProduct
     {
-        private readonly CIGWebService _webService;
         private readonly Func<Dictionary<string, object>, T> _productFactory;
 
         public IAPStore(CIGWebService webService, Func<Dictionary<string, object>, T> productFactory)
         {
-            _webService = webService;
             _productFactory = productFactory;
             Products = new List<T>();
         }
