@@ -11,6 +11,9 @@ namespace Host
         public MonoBehaviour target;
         public string method;
 
+        /// <summary>The button whose state decides whether it can be pressed, when not its own.</summary>
+        public UIButton button;
+
         /// <summary>"View.Method", as the tap command names it.</summary>
         public string Handler
         {
@@ -22,8 +25,8 @@ namespace Host
         {
             get
             {
-                UIButton button = GetComponent<UIButton>();
-                return gameObject.activeInHierarchy && (button == null || button.isEnabled);
+                UIButton pressed = button ?? GetComponent<UIButton>();
+                return gameObject.activeInHierarchy && (pressed == null || pressed.isEnabled);
             }
         }
     }

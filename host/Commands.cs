@@ -15,7 +15,7 @@ namespace Host
     public static class Commands
     {
         public const string Help =
-            "tap View.Method [arg] | touch u v | drag u v | type View.field text | wait seconds | look | back | pause | resume | quit";
+            "tap View.Method [arg | #n] | touch u v | drag u v | type View.field text | wait seconds | look | back | pause | resume | quit";
 
         /// <summary>Runs one command line (after its frame) and returns what it shows.</summary>
         public static string Execute(string line)
@@ -171,6 +171,20 @@ namespace Host
         {
             string methodName;
             MonoBehaviour target = Target(name, out methodName);
+            if (arg != null && arg.StartsWith("#", StringComparison.Ordinal))
+            {
+                // The nth of the list's items that have this handler, as look numbers them.
+                List<ClickTarget> items = new List<ClickTarget>();
+                Shown(new StringBuilder(), new List<string>(), items);
+                items.RemoveAll(click => click == null || click.Handler != name);
+                int n;
+                if (!int.TryParse(arg.Substring(1), out n) || n < 1 || n > items.Count)
+                {
+                    throw new Refusal("there are " + items.Count + " of " + name + " on screen");
+                }
+                target = items[n - 1].target;
+                arg = null;
+            }
             List<ClickTarget> wired = new List<ClickTarget>();
             foreach (GameObject go in Engine.AllObjects)
             {
@@ -252,7 +266,8 @@ namespace Host
         }
 
         /// <summary>
-        /// A tap on cell (u, v) of the island, or a drag there from what is being placed: the
+        /// A tap on cell (u, v) of the island, or a drag there from what is being placed (from the
+        /// last road piece laid, while roads are laid): the
         /// finger goes down and up through the engine's input at the cell's place on screen (by
         /// the island camera), and NGUI, finding no widget there, passes OnPress to its
         /// fall-through object, the game's InputManager.
@@ -269,11 +284,11 @@ namespace Host
             if (drag)
             {
                 GridTile tile = island.builder.currentTile;
-                if (tile == null)
+                if (tile == null && !island.builder.isBuildingRoad)
                 {
                     return "nothing is being placed";
                 }
-                from = ScreenPoint(island, tile.index);
+                from = tile == null ? to : ScreenPoint(island, tile.index);
             }
             Press(from, true);
             Engine.Frame();
@@ -324,21 +339,99 @@ namespace Host
                 screen.AppendLine("state: loading screen");
             }
             List<string> buttons = new List<string>();
-            foreach (GameObject go in Engine.AllObjects)
+            List<ClickTarget> clicks = new List<ClickTarget>();
+            Shown(screen, buttons, clicks);
+            IslandView(screen);
+            Dictionary<string, int> count = new Dictionary<string, int>();
+            foreach (ClickTarget click in clicks)
             {
-                if ((object)go.transform.parent == null)
+                if (click != null)
                 {
-                    Walk(go, screen, buttons, false);
+                    count[click.Handler] = count.GetValueOrDefault(click.Handler) + 1;
                 }
             }
-            foreach (string button in buttons)
+            Dictionary<string, int> seen = new Dictionary<string, int>();
+            for (int i = 0; i < buttons.Count; i++)
             {
+                // Items of a list share their handler: each is numbered for tap.
+                string button = buttons[i];
+                if (clicks[i] != null && count[clicks[i].Handler] > 1)
+                {
+                    seen[clicks[i].Handler] = seen.GetValueOrDefault(clicks[i].Handler) + 1;
+                    int text = button.IndexOf(" \"", StringComparison.Ordinal);
+                    button = button.Insert(text < 0 ? button.Length : text, " #" + seen[clicks[i].Handler]);
+                }
                 screen.Append("  [").Append(button).AppendLine("]");
             }
             return screen.ToString().TrimEnd();
         }
 
-        private static void Walk(GameObject go, StringBuilder labels, List<string> buttons, bool inButton)
+        /// <summary>The shown labels and buttons, in the order of the object tree.</summary>
+        private static void Shown(StringBuilder labels, List<string> buttons, List<ClickTarget> clicks)
+        {
+            foreach (GameObject go in Engine.AllObjects)
+            {
+                if ((object)go.transform.parent == null)
+                {
+                    Walk(go, labels, buttons, clicks, false);
+                }
+            }
+        }
+
+        /// <summary>
+        /// What the island camera sees, one line a tile (a cell to touch): its name, status,
+        /// level badge and the parts shown over it; the tile being placed; the loose chests.
+        /// </summary>
+        private static void IslandView(StringBuilder screen)
+        {
+            IsometricIsland island = FindActive("IsometricIsland") as IsometricIsland;
+            if (island == null)
+            {
+                return;
+            }
+            screen.AppendLine("  island" + (island.builder.tilesHidden ? " (buildings hidden)" : string.Empty)
+                + (island.builder.isBuilding ? ", placing: can build here " + (island.builder.CanBuild() ? "yes" : "no") : string.Empty)
+                + (island.destroyer.isDestroying ? ", demolition mode" : string.Empty) + ":");
+            foreach (Transform child in island.grid.transform)
+            {
+                GridTile tile = child.GetComponent<GridTile>();
+                Vector3 seen = island.islandCamera.WorldToScreenPoint(child.position);
+                if ((tile == null && child.GetComponent<Clickable>() == null) || !child.gameObject.activeInHierarchy || seen.x < 0 || seen.y < 0 || seen.x > UnityEngine.Screen.width || seen.y > UnityEngine.Screen.height)
+                {
+                    continue;
+                }
+                GridIndex cell = tile != null ? tile.index : new GridIndex(island.grid.GetGridPointForPosition(child.localPosition));
+                StringBuilder line = new StringBuilder("    " + cell.u + " " + cell.v + ": " + child.name);
+                Building building = child.GetComponent<Building>();
+                if (tile != null)
+                {
+                    line.Append(", ").Append(tile.element != null && tile.element.Tile == tile ? (building != null ? building.state.ToString() : "placed") : tile.status.ToString());
+                }
+                if (building is UpgradableBuilding && !UpgradableBuilding.LevelIconsHidden)
+                {
+                    line.Append(", level ").Append(((UpgradableBuilding)building).CurrentLevel);
+                }
+                if (tile != null && tile.hidden)
+                {
+                    line.Append(", hidden");
+                }
+                if (building != null && Array.IndexOf(island.destroyer.SelectedBuildings, building) >= 0)
+                {
+                    line.Append(", selected");
+                }
+                foreach (Transform part in child)
+                {
+                    Renderer renderer = part.GetComponent<Renderer>();
+                    if (part.gameObject.activeInHierarchy && (renderer == null || renderer.enabled))
+                    {
+                        line.Append(", shows ").Append(part.name.Replace("(Clone)", string.Empty));
+                    }
+                }
+                screen.AppendLine(line.ToString());
+            }
+        }
+
+        private static void Walk(GameObject go, StringBuilder labels, List<string> buttons, List<ClickTarget> clicks, bool inButton)
         {
             if (!go.activeInHierarchy)
             {
@@ -351,6 +444,7 @@ namespace Host
                 foreach (ClickTarget each in go.GetComponents<ClickTarget>())
                 {
                     buttons.Add("tap " + each.Handler + ButtonText(go));
+                    clicks.Add(each);
                 }
                 inButton = true;
             }
@@ -358,6 +452,7 @@ namespace Host
             {
                 MonoBehaviour receiver = Array.Find(withParameter.Target.GetComponents<MonoBehaviour>(), b => b.GetType().GetMethod(withParameter.Method) != null);
                 buttons.Add("tap " + (receiver == null ? withParameter.Target.name : receiver.GetType().Name) + "." + withParameter.Method + " " + go.name + ButtonText(go));
+                clicks.Add(null);
                 inButton = true;
             }
             UILabel label = go.GetComponent<UILabel>();
@@ -367,7 +462,7 @@ namespace Host
             }
             foreach (Transform child in go.transform)
             {
-                Walk(child.gameObject, labels, buttons, inButton);
+                Walk(child.gameObject, labels, buttons, clicks, inButton);
             }
         }
 

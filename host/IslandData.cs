@@ -21,13 +21,26 @@ namespace Host
         public int[][] Unlocked;
 
         /// <summary>
-        /// One string per row v, one digit per cell u: the cell type (0 water, 1 road land,
-        /// 2 building land); '-' is outside the island.
+        /// A pattern repeated over the grid: one string per row v, one digit per cell u, the cell
+        /// type (0 water, 1 road land, 2 building land).
         /// </summary>
         public string[] Terrain;
 
+        /// <summary>Rectangles of water laid over the pattern, [u0, v0, u1, v1] inclusive.</summary>
+        public int[][] Water;
+
+        /// <summary>The cash price of the first block bought.</summary>
+        public decimal BlockCashPrice;
+
+        /// <summary>The gold in the chest a bought block's buy sign leaves.</summary>
+        public decimal ChestGold;
+
         /// <summary>How many rocks and trees a new island gets.</summary>
         public int SceneryCount;
+
+        /// <summary>The bridge the builder lays over the river when a block is bought, and the buy sign.</summary>
+        public PrefabData Bridge;
+        public PrefabData BuySign;
 
         public PrefabData[] Buildings;
         public PrefabData[] Roads;
@@ -49,8 +62,12 @@ namespace Host
         /// <summary>The type of cell (u, v).</summary>
         public int CellType(int u, int v)
         {
-            char c = Terrain[v][u];
-            return c == '-' ? -1 : c - '0';
+            if (Array.Exists(Water, w => u >= w[0] && v >= w[1] && u <= w[2] && v <= w[3]))
+            {
+                return 0;
+            }
+            string row = Terrain[v % Terrain.Length];
+            return row[u % row.Length] - '0';
         }
 
         public static IslandData Load()
@@ -61,12 +78,7 @@ namespace Host
                 throw new InvalidOperationException("Resources/Island.json is missing");
             }
             JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
-            IslandData data = JsonSerializer.Deserialize<IslandData>(text.text, options);
-            if (data.Terrain.Length != data.SizeV || Array.Exists(data.Terrain, row => row.Length != data.SizeU))
-            {
-                throw new InvalidOperationException("Island.json: the terrain must be " + data.SizeV + " rows of " + data.SizeU + " cells");
-            }
-            return data;
+            return JsonSerializer.Deserialize<IslandData>(text.text, options);
         }
     }
 

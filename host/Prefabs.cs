@@ -27,6 +27,11 @@ namespace Host
         /// <summary>The cross-sell card of the loading screen.</summary>
         public GameObject CrossSell;
 
+        public GameObject Bridge;
+
+        /// <summary>The buy sign, with the chest behind it (shown once its block is bought).</summary>
+        public GameObject BuySign;
+
         public static Prefabs Get(IslandData data)
         {
             if (s_current == null || s_current.CrossSell == null)
@@ -54,6 +59,14 @@ namespace Host
             {
                 Vehicles.Add(Make(vehicle));
             }
+            Bridge = Make(data.Bridge);
+            BuySign = Make(data.BuySign);
+            CIGBuySign sign = BuySign.GetComponent<CIGBuySign>();
+            sign.sign = BuySign.GetComponent<SpriteRenderer>();
+            sign.tile = BuySign.GetComponent<GridTile>();
+            sign.chestGO = SceneKit.Obj("chest", BuySign);
+            sign.chest = sign.chestGO.AddComponent<SpriteRenderer>();
+            sign.chestGO.AddComponent<BoxCollider2D>().enabled = false;
             CrossSell = Engine.CreatePrefab("CrossSell");
             SceneKit.Add<CooId.SingleItemLoadingScreenController>(CrossSell, true);
         }

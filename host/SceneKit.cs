@@ -118,7 +118,7 @@ namespace Host
         /// <summary>
         /// Gives what a saved scene never leaves empty: arrays (empty), strings (""), and
         /// [Serializable] class fields (a new instance). With placeholders, each empty reference to
-        /// a widget or view part (an engine or NGUI component, the game's UI* helpers, a
+        /// a widget or view part (an engine or NGUI component, the game's UI* helpers and list, a
         /// GameObject or Transform) gets a blank child object named after the field.
         /// </summary>
         public static void Fill(Component component, bool placeholders)
@@ -164,7 +164,7 @@ namespace Host
             {
                 return false;
             }
-            return type.Assembly == typeof(UIWidget).Assembly || type.Name.StartsWith("UI", StringComparison.Ordinal);
+            return type.Assembly == typeof(UIWidget).Assembly || type.Name.StartsWith("UI", StringComparison.Ordinal) || type == typeof(IXBERO.Core.UnityRecyclerView);
         }
 
         /// <summary>
@@ -179,7 +179,19 @@ namespace Host
                 prefab = Engine.CreatePrefab(field.Substring(0, field.Length - "Prefab".Length));
                 MonoBehaviour item = (MonoBehaviour)prefab.AddComponent(ItemPrefabs[field]);
                 Fill(item, true);
-                WireButtons(item);
+                if (item is ShopItem shopItem)
+                {
+                    // The item's tap goes through its image button, which a locked building disables.
+                    prefab.AddComponent<UISprite>();
+                    ClickTarget click = prefab.AddComponent<ClickTarget>();
+                    click.target = shopItem;
+                    click.method = "OnClicked";
+                    click.button = shopItem.ImgButton;
+                }
+                else
+                {
+                    WireButtons(item);
+                }
                 s_itemPrefabs[field] = prefab;
             }
             return prefab;

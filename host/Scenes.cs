@@ -139,11 +139,17 @@ namespace Host
             GameObject islandObject = SceneKit.Obj(Island, null, false);
             IsometricIsland island = islandObject.AddComponent<IsometricIsland>();
             island.grid = islandObject.AddComponent<IsometricGrid>();
-            CIGExpansions expansions = islandObject.AddComponent<CIGExpansions>();
             island.gameobjectManager = islandObject.AddComponent<GameObjectManager>();
             island.gameState = SceneKit.Add<CIGGameState>(islandObject);
             CIGGameStats gameStats = SceneKit.Add<CIGGameStats>(islandObject);
-            island.builder = SceneKit.Add<CIGBuilder>(islandObject);
+            CIGBuilder builder = SceneKit.Add<CIGBuilder>(islandObject);
+            builder.bridgePrefab = prefabs.Bridge;
+            island.builder = builder;
+            // After the builder, so its Start has put back the saved buy signs.
+            CIGExpansions expansions = islandObject.AddComponent<CIGExpansions>();
+            expansions.buySignPrefab = prefabs.BuySign;
+            expansions.blockCashPrice = data.BlockCashPrice;
+            expansions.chestGold = data.ChestGold;
             island.destroyer = SceneKit.Add<Destroyer>(islandObject);
             island.input = SceneKit.Add<CIGInput>(islandObject);
             CIGVehicleManager vehicles = SceneKit.Add<CIGVehicleManager>(islandObject);

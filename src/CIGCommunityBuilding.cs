@@ -9,6 +9,11 @@ public class CIGCommunityBuilding : CIGBuilding
 {
     protected override decimal MaxFacilitiesConstructionGold
     {
-        get { throw new NotImplementedException(); }
+        get
+        {
+            // Four gold plus the happiness it gives in gold, at least one, as for decorations.
+            CIGVariables vars = CIGVariables.Instance;
+            return 4 + Math.Max(1, vars.TranslateCashToGold(vars.HappinessCostCash * baseHappinessValue));
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CIGEnums;
 using IXBERO.Storage;
 using LanvoRix;
 using UnityEngine;
@@ -98,9 +99,25 @@ public class CIGExpansions : MonoBehaviour
             return Size.u * Size.v > 0 ? (float)count / (Size.u * Size.v) : 0f;
         }
 
+        /// <summary>
+        /// blockCashPrice, times FactorForExpansionCostsCash for each block bought before, in
+        /// cash or its worth in gold.
+        /// </summary>
         public Currencies CalculatePrice()
         {
-            throw new NotImplementedException();
+            CIGVariables variables = CIGVariables.Instance;
+            decimal cash = _expansions.blockCashPrice;
+            int bought = -(_expansions.unlockedBlocks ?? new int[0]).Length;
+            foreach (ExpansionBlock block in _expansions.Blocks)
+            {
+                bought += block.Unlocked ? 1 : 0;
+            }
+            for (int i = 0; i < bought; ++i)
+            {
+                cash *= variables.FactorForExpansionCostsCash;
+            }
+            cash = Math.Round(cash);
+            return new Currencies("Cash", cash, "Gold", variables.TranslateCashToGold(cash));
         }
     }
 
@@ -114,7 +131,24 @@ public class CIGExpansions : MonoBehaviour
     /// </summary>
     public int[] unlockedBlocks;
 
+    /// <summary>
+    /// The cash price of the first block bought (ExpansionBlock.CalculatePrice).
+    /// </summary>
+    public decimal blockCashPrice;
+
+    /// <summary>
+    /// Stands in the middle of each block that can be bought; a tap on it offers the block.
+    /// </summary>
+    public GameObject buySignPrefab;
+
+    /// <summary>
+    /// The gold in the chest that a bought block's sign leaves behind.
+    /// </summary>
+    public decimal chestGold;
+
     private const string StorageKey = "Expansions";
+
+    private readonly Dictionary<ExpansionBlock, CIGBuySign> _signs = new Dictionary<ExpansionBlock, CIGBuySign>();
 
     private ExpansionBlock[,] _blocks;
 
@@ -237,6 +271,52 @@ public class CIGExpansions : MonoBehaviour
         }
         Storage.Get(StorageLifecycle.Game).GetDictionary(StorageKey)["unlocked"] = unlocked;
         ((CIGBuilder)IsometricIsland.Current(this).builder).ExpansionBlockDidUnlock(this, block);
+        CIGBuySign sign;
+        if (_signs.TryGetValue(block, out sign))
+        {
+            _signs.Remove(block);
+            sign.Buy(PlingType.Gold, "Gold", chestGold);
+            IsometricIsland.Current(this).builder.DestroyTile(sign.tile);
+        }
+        PlaceBuySigns();
+    }
+
+    /// <summary>
+    /// After the builder has put back the saved tiles, signs included.
+    /// </summary>
+    private void Start()
+    {
+        PlaceBuySigns();
+    }
+
+    /// <summary>
+    /// Gives each block that can be unlocked now a buy sign in its middle (the saved one, or a
+    /// new one), whose tap opens BuyExpansionPopupState for the block.
+    /// </summary>
+    private void PlaceBuySigns()
+    {
+        IsometricIsland island = IsometricIsland.Current(this);
+        foreach (ExpansionBlock block in Blocks)
+        {
+            if (buySignPrefab == null || !block.CanUnlock || _signs.ContainsKey(block))
+            {
+                continue;
+            }
+            GridIndex middle = new GridIndex(block.Origin.u + block.Size.u / 2, block.Origin.v + block.Size.v / 2);
+            GridTile tile = island.grid[middle].Tile;
+            if (tile == null || tile.GetComponent<CIGBuySign>() == null)
+            {
+                tile = island.builder.BuildAt(buySignPrefab, middle, false, true);
+            }
+            ExpansionBlock offered = block;
+            _signs[block] = tile.GetComponent<CIGBuySign>();
+            Clickable.Instance(tile).OnClickEvent += target => PopupManager.Instance.RequestFirstPopup<BuyExpansionPopupState>(state => ((BuyExpansionPopupState)state).Block = offered);
+        }
+    }
+
+    private void PrefabRegistrationRequest(GameObjectManager manager)
+    {
+        manager.Register(buySignPrefab);
     }
 
     /// <summary>

@@ -311,8 +311,19 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
         Currencies missing = Balance.MissingCurrencies(cost);
         if (!missing.IsEmpty())
         {
-            // The popup answers the callback once the player has bought more or given up.
-            PopupManager.Instance.OpenYouNeedMore(missing, enableGoldAsAlternativeForCash, callback);
+            // The popup answers once the player has chosen what stands in for the missing
+            // currencies (gold for cash), which is then spent in their place, or has given up.
+            PopupManager.Instance.OpenYouNeedMore(missing, enableGoldAsAlternativeForCash, (bool paid, Currencies instead) =>
+            {
+                if (paid)
+                {
+                    SpendCurrencies(cost - missing + instead, false, callback);
+                }
+                else if (callback != null)
+                {
+                    callback(false, instead);
+                }
+            });
             return false;
         }
         SetValue("Balance", Balance - cost);

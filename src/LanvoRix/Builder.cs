@@ -37,13 +37,29 @@ namespace LanvoRix
         /// </summary>
         public bool isBuildingRoad { get; private set; }
 
+        private GridIndex _moveFrom;
+        private bool _moveMirrored;
+        private GameObject _roadPrefab;
+
+        /// <summary>
+        /// The road pieces laid since BeginRoad, not yet on the grid.
+        /// </summary>
+        private readonly List<GridTile> _roads = new List<GridTile>();
+
         /// <summary>
         /// Whether all tiles but roads are hidden, so the overlay shows the cells under them.
         /// </summary>
         public virtual bool tilesHidden
         {
             get { return _tilesHidden; }
-            set { throw new NotImplementedException(); }
+            set
+            {
+                _tilesHidden = value;
+                foreach (GridTile tile in IsometricIsland.Current(this).grid.Tiles)
+                {
+                    tile.hidden = value && tile.GetComponent<Road>() == null;
+                }
+            }
         }
 
         /// <summary>
@@ -79,11 +95,51 @@ namespace LanvoRix
         }
 
         /// <summary>
-        /// Starts placing a new tile made from the prefab.
+        /// Starts placing a new tile made from the prefab: a preview at the buildable index
+        /// nearest the middle of the view, or there when no index is buildable.
         /// </summary>
         public void BeginBuild(GameObject prefab)
         {
-            throw new NotImplementedException();
+            IsometricIsland island = IsometricIsland.Current(this);
+            IsometricGrid grid = island.grid;
+            GridTile prefabTile = prefab.GetComponent<GridTile>();
+            if (prefabTile == null)
+            {
+                Debug.LogError(string.Format("Builder: {0} has no GridTile", prefab.name));
+                return;
+            }
+            GridIndex middle = new GridIndex(grid.Size.u / 2, grid.Size.v / 2);
+            if (island.islandCamera != null)
+            {
+                Vector3 seenAt = island.islandCamera.transform.position;
+                Vector3 origin = grid.transform.position;
+                GridIndex seen = new GridIndex(grid.GetGridPointForPosition(new Vector2(seenAt.x - origin.x, seenAt.y - origin.y)));
+                if (grid[seen] != null)
+                {
+                    middle = seen;
+                }
+            }
+            GridIndex best = middle;
+            int bestDistance = int.MaxValue;
+            for (int v = 0; v < grid.Size.v; ++v)
+            {
+                for (int u = 0; u < grid.Size.u; ++u)
+                {
+                    int distance = Math.Abs(u - middle.u) + Math.Abs(v - middle.v);
+                    if (distance < bestDistance && CanBuildTile(prefabTile, grid, new GridIndex(u, v), false, false, true))
+                    {
+                        best = new GridIndex(u, v);
+                        bestDistance = distance;
+                    }
+                }
+            }
+            GameObject instance = Instantiate(prefab);
+            instance.name = prefab.name;
+            instance.transform.SetParent(grid.transform);
+            currentTile = instance.GetComponent<GridTile>();
+            Show(currentTile, best, false);
+            currentTile.status = GridTile.Status.Preview;
+            isBuilding = true;
         }
 
         /// <summary>
@@ -91,7 +147,12 @@ namespace LanvoRix
         /// </summary>
         public void BeginMove(GameObject building)
         {
-            throw new NotImplementedException();
+            currentTile = building.GetComponent<GridTile>();
+            _moveFrom = currentTile.index;
+            _moveMirrored = currentTile.mirrored;
+            Vacate(currentTile);
+            currentTile.status = GridTile.Status.Moving;
+            isBuilding = true;
         }
 
         /// <summary>
@@ -99,7 +160,18 @@ namespace LanvoRix
         /// </summary>
         public void UpdateBuild(bool mirrored)
         {
-            throw new NotImplementedException();
+            Show(currentTile, currentTile.index, mirrored);
+        }
+
+        /// <summary>
+        /// Moves the tile being placed so that its far corner is at the index.
+        /// </summary>
+        public void UpdateBuild(GridIndex index)
+        {
+            if (IsometricIsland.Current(this).grid[index] != null)
+            {
+                Show(currentTile, index, currentTile.mirrored);
+            }
         }
 
         /// <summary>
@@ -107,7 +179,7 @@ namespace LanvoRix
         /// </summary>
         public bool CanBuild()
         {
-            throw new NotImplementedException();
+            return isBuilding && CanBuildTile(currentTile, IsometricIsland.Current(this).grid, currentTile.index, currentTile.mirrored, false, false);
         }
 
         /// <summary>
@@ -115,12 +187,42 @@ namespace LanvoRix
         /// </summary>
         public GridTile FinishBuild()
         {
-            throw new NotImplementedException();
+            if (!CanBuild())
+            {
+                return null;
+            }
+            GridTile tile = currentTile;
+            Occupy(tile);
+            Serializing serializing = tile.GetComponent<Serializing>();
+            if (serializing != null && string.IsNullOrEmpty(serializing.key))
+            {
+                serializing.key = NewKey();
+            }
+            isBuilding = false;
+            currentTile = null;
+            tile.status = GridTile.Status.Created;
+            IsometricIsland.Current(this).grid.SaveTiles();
+            return tile;
         }
 
+        /// <summary>
+        /// Drops a new tile; a moved one goes back where it was.
+        /// </summary>
         public void CancelBuild()
         {
-            throw new NotImplementedException();
+            GridTile tile = currentTile;
+            isBuilding = false;
+            currentTile = null;
+            if (tile.status == GridTile.Status.Moving)
+            {
+                Show(tile, _moveFrom, _moveMirrored);
+                Occupy(tile);
+                tile.status = GridTile.Status.Created;
+            }
+            else
+            {
+                Destroy(tile.gameObject);
+            }
         }
 
         /// <summary>
@@ -128,26 +230,81 @@ namespace LanvoRix
         /// </summary>
         public void BeginRoad(GameObject road)
         {
-            throw new NotImplementedException();
+            _roadPrefab = road;
+            isBuildingRoad = true;
+            VehicleManager vehicles = IsometricIsland.Current(this).vehicleManager;
+            if (vehicles != null)
+            {
+                vehicles.WillBeginBuildingRoads((int)road.GetComponent<Road>().type);
+            }
         }
 
         /// <summary>
         /// Adds a road piece at the index; the caller skips indices outside the grid and cells
-        /// that already hold a tile.
+        /// that already hold a tile. The piece is a preview until FinishRoad.
         /// </summary>
         public void UpdateRoad(GridIndex index)
         {
-            throw new NotImplementedException();
+            if (_roads.Exists(road => road.index == index))
+            {
+                return;
+            }
+            GameObject instance = Instantiate(_roadPrefab);
+            instance.name = _roadPrefab.name;
+            instance.transform.SetParent(IsometricIsland.Current(this).grid.transform);
+            currentTile = instance.GetComponent<GridTile>();
+            Show(currentTile, index, false);
+            currentTile.status = GridTile.Status.Preview;
+            _roads.Add(currentTile);
         }
 
+        /// <summary>
+        /// Places each laid piece that the rules allow on its cell (CanBuildTileOnElement, so
+        /// a road may bridge water) and drops the others.
+        /// </summary>
         public void FinishRoad()
         {
-            throw new NotImplementedException();
+            IsometricIsland island = IsometricIsland.Current(this);
+            IsometricGrid grid = island.grid;
+            grid.StartImport();
+            foreach (GridTile road in _roads)
+            {
+                GridElement element = road.element;
+                if (element.Tile == null && CanBuildTileOnElement(road, grid, element, false))
+                {
+                    Occupy(road);
+                    road.status = GridTile.Status.Created;
+                    RoadsChanged(grid.GetNeighbourTiles(road), road);
+                    grid.SaveTiles();
+                }
+                else
+                {
+                    Destroy(road.gameObject);
+                }
+            }
+            grid.FinishImport();
+            EndRoad();
         }
 
         public void CancelRoad()
         {
-            throw new NotImplementedException();
+            foreach (GridTile road in _roads)
+            {
+                Destroy(road.gameObject);
+            }
+            EndRoad();
+        }
+
+        private void EndRoad()
+        {
+            _roads.Clear();
+            currentTile = null;
+            isBuildingRoad = false;
+            VehicleManager vehicles = IsometricIsland.Current(this).vehicleManager;
+            if (vehicles != null)
+            {
+                vehicles.DidFinishBuildingRoads((int)_roadPrefab.GetComponent<Road>().type);
+            }
         }
 
         /// <summary>
@@ -201,24 +358,11 @@ namespace LanvoRix
                 island.vehicleManager.WillDestroyTileAt(index, tile);
             }
             List<GridTile> neighbours = new List<GridTile>();
-            if (!index.isInvalid)
+            if (!index.isInvalid && road != null)
             {
-                if (road != null)
-                {
-                    neighbours = grid.GetNeighbourTiles(tile);
-                }
-                for (int v = index.v; v > index.v - size.v; --v)
-                {
-                    for (int u = index.u; u > index.u - size.u; --u)
-                    {
-                        GridElement element = grid[u, v];
-                        if (element != null && element.Tile == tile)
-                        {
-                            element.Tile = null;
-                        }
-                    }
-                }
+                neighbours = grid.GetNeighbourTiles(tile);
             }
+            Vacate(tile);
             tile.element = null;
             Serializing serializing = tile.GetComponent<Serializing>();
             if (serializing != null && !string.IsNullOrEmpty(serializing.key))
@@ -239,24 +383,13 @@ namespace LanvoRix
         private GridTile Place(GameObject prefab, GridIndex index, bool mirrored, string key, bool preview = false)
         {
             IsometricIsland island = IsometricIsland.Current(this);
-            IsometricGrid grid = island.grid;
             GameObject instance = Instantiate(prefab);
             // Named as its prefab: the name finds the prefab again on load and counts the building.
             instance.name = prefab.name;
-            instance.transform.SetParent(grid.transform);
+            instance.transform.SetParent(island.grid.transform);
             GridTile tile = instance.GetComponent<GridTile>();
-            GridSize size = Footprint(tile.size, mirrored);
-            tile.mirrored = mirrored;
-            tile.element = grid[index];
-            for (int v = index.v; v > index.v - size.v; --v)
-            {
-                for (int u = index.u; u > index.u - size.u; --u)
-                {
-                    grid[u, v].Tile = tile;
-                }
-            }
-            Vector2 position = grid.GetPositionForGridPoint(new GridPoint(index.u + 1 - size.u / 2f, index.v + 1 - size.v / 2f));
-            instance.transform.localPosition = new Vector3(position.x, position.y, grid.GetZForGridIndex(index));
+            Show(tile, index, mirrored);
+            Occupy(tile);
             Serializing serializing = instance.GetComponent<Serializing>();
             if (serializing != null)
             {
@@ -267,7 +400,40 @@ namespace LanvoRix
                 tile.status = GridTile.Status.Preview;
             }
             tile.status = GridTile.Status.Created;
-            DidBuildTile(tile, index, size, mirrored);
+            return tile;
+        }
+
+        /// <summary>
+        /// Puts the tile with its far corner at the index, at the footprint's centre with the
+        /// index's depth, without taking the cells.
+        /// </summary>
+        private void Show(GridTile tile, GridIndex index, bool mirrored)
+        {
+            IsometricGrid grid = IsometricIsland.Current(this).grid;
+            GridSize size = Footprint(tile.size, mirrored);
+            tile.mirrored = mirrored;
+            tile.element = grid[index];
+            Vector2 position = grid.GetPositionForGridPoint(new GridPoint(index.u + 1 - size.u / 2f, index.v + 1 - size.v / 2f));
+            tile.transform.localPosition = new Vector3(position.x, position.y, grid.GetZForGridIndex(index));
+        }
+
+        /// <summary>
+        /// The tile takes the cells of its footprint, and the builder and vehicles are told.
+        /// </summary>
+        private void Occupy(GridTile tile)
+        {
+            IsometricIsland island = IsometricIsland.Current(this);
+            GridIndex index = tile.index;
+            GridSize size = Footprint(tile.size, tile.mirrored);
+            for (int v = index.v; v > index.v - size.v; --v)
+            {
+                for (int u = index.u; u > index.u - size.u; --u)
+                {
+                    island.grid[u, v].Tile = tile;
+                }
+            }
+            tile.hidden = tilesHidden && tile.GetComponent<Road>() == null;
+            DidBuildTile(tile, index, size, tile.mirrored);
             if (island.vehicleManager != null)
             {
                 Road road = tile.GetComponent<Road>();
@@ -277,7 +443,27 @@ namespace LanvoRix
                 }
                 island.vehicleManager.DidBuildTileAt(index, tile);
             }
-            return tile;
+        }
+
+        /// <summary>
+        /// Frees the cells the tile covers.
+        /// </summary>
+        private void Vacate(GridTile tile)
+        {
+            IsometricGrid grid = IsometricIsland.Current(this).grid;
+            GridIndex index = tile.index;
+            GridSize size = Footprint(tile.size, tile.mirrored);
+            for (int v = index.v; v > index.v - size.v && !index.isInvalid; --v)
+            {
+                for (int u = index.u; u > index.u - size.u; --u)
+                {
+                    GridElement element = grid[u, v];
+                    if (element != null && element.Tile == tile)
+                    {
+                        element.Tile = null;
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -338,7 +524,27 @@ namespace LanvoRix
         /// </summary>
         protected virtual bool CanBuildTile(GridTile tile, IsometricGrid grid, GridIndex index, bool mirrored, bool forced, bool suggestion)
         {
-            throw new NotImplementedException();
+            GridSize size = Footprint(tile.size, mirrored);
+            if (index.isInvalid || grid[index] == null || size.u > index.u + 1 || size.v > index.v + 1 || (mirrored && !tile.canMirror))
+            {
+                return false;
+            }
+            for (int v = index.v; v > index.v - size.v; --v)
+            {
+                for (int u = index.u; u > index.u - size.u; --u)
+                {
+                    GridElement element = grid[u, v];
+                    if (element.Tile != null && forced)
+                    {
+                        DestroyTile(element.Tile);
+                    }
+                    else if (element.Tile != null || (!forced && !CanBuildTileOnElement(tile, grid, element, suggestion)))
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
         }
     }
 }

@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace LanvoRix
@@ -10,26 +10,53 @@ namespace LanvoRix
     /// </summary>
     public class Destroyer : MonoBehaviour
     {
+        private readonly List<Building> _selected = new List<Building>();
+
         public bool isDestroying { get; private set; }
 
         /// <summary>
         /// The buildings selected for demolition.
         /// </summary>
-        public Building[] SelectedBuildings { get; private set; } = new Building[0];
+        public Building[] SelectedBuildings
+        {
+            get { return _selected.ToArray(); }
+        }
 
         public void StartDestroying()
         {
-            throw new NotImplementedException();
+            _selected.Clear();
+            isDestroying = true;
+        }
+
+        /// <summary>
+        /// Selects the destructible building on the tile, or deselects it when it was selected.
+        /// </summary>
+        public void Select(GridTile tile)
+        {
+            Building building = tile.GetComponent<Building>();
+            if (building == null || !building.destructible || _selected.Remove(building))
+            {
+                return;
+            }
+            _selected.Add(building);
         }
 
         public void FinishDestroying()
         {
-            throw new NotImplementedException();
+            foreach (Building building in _selected)
+            {
+                if (building != null)
+                {
+                    building.StartDemolishing();
+                }
+            }
+            CancelDestroying();
         }
 
         public void CancelDestroying()
         {
-            throw new NotImplementedException();
+            _selected.Clear();
+            isDestroying = false;
         }
     }
 }

@@ -41,7 +41,8 @@ namespace LanvoRix
         private bool _hidden;
 
         /// <summary>
-        /// Raised with the new value when hidden changes.
+        /// Raised with the new value when hidden changes, after the tile's own renderer was
+        /// switched off or on.
         /// </summary>
         public event Action<bool> HiddenEvent;
 
@@ -93,6 +94,10 @@ namespace LanvoRix
                     return;
                 }
                 _hidden = value;
+                if (TileRenderer != null)
+                {
+                    TileRenderer.enabled = !value;
+                }
                 if (HiddenEvent != null)
                 {
                     HiddenEvent(value);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using UnityEngine;
 
@@ -7,7 +8,8 @@ namespace LanvoRix
     /// Camera pan and zoom over the island, and taps on it (island.input). A press that moves
     /// less than DragDistance pixels before its release is a tap: the tile on the cell under it
     /// gets a click through its Clickable. A press that moves further drags the camera. Presses
-    /// start only while ShouldProcessInput holds, and a tap needs it again at the release.
+    /// start only while ShouldProcessInput holds, and a tap needs it again at the release. While
+    /// the builder places a building or lays roads, a press works on that instead (Place).
     /// </summary>
     public class IslandInput : MonoBehaviour
     {
@@ -65,6 +67,13 @@ namespace LanvoRix
             {
                 return;
             }
+            Builder builder = IsometricIsland.Current(this).builder;
+            if (builder.isBuilding || builder.isBuildingRoad)
+            {
+                Place(builder, CellAt(camera.ScreenToWorldPoint(pointer)));
+                _pressed = !Input.GetMouseButtonUp(0);
+                return;
+            }
             float dx = pointer.x - _pressPosition.x;
             float dy = pointer.y - _pressPosition.y;
             if (!_dragging && dx * dx + dy * dy > DragDistance * DragDistance)
@@ -91,19 +100,78 @@ namespace LanvoRix
         }
 
         /// <summary>
-        /// Clicks the tile on the cell at the world point: the last shown Clickable on the tile's
-        /// object or its children (e.g. a construction overlay over the hidden building).
+        /// The cell at the world point, or invalid off the grid.
         /// </summary>
-        private void Tap(Vector3 world)
+        private GridIndex CellAt(Vector3 world)
         {
             IsometricGrid grid = IsometricIsland.Current(this).grid;
             Vector3 origin = grid.transform.position;
-            GridElement element = grid[new GridIndex(grid.GetGridPointForPosition(new Vector2(world.x - origin.x, world.y - origin.y)))];
-            if (element == null || element.Tile == null)
+            GridIndex index = new GridIndex(grid.GetGridPointForPosition(new Vector2(world.x - origin.x, world.y - origin.y)));
+            return grid[index] != null ? index : GridIndex.invalid;
+        }
+
+        /// <summary>
+        /// While a building is placed it follows the finger; while roads are laid, each cell the
+        /// finger reaches gets a piece, and so does each cell on the way from the last one, first
+        /// along u and then along v.
+        /// </summary>
+        private void Place(Builder builder, GridIndex cell)
+        {
+            if (cell.isInvalid)
             {
                 return;
             }
-            Clickable[] clickables = element.Tile.GetComponentsInChildren<Clickable>();
+            if (builder.isBuilding)
+            {
+                builder.UpdateBuild(cell);
+                return;
+            }
+            IsometricGrid grid = IsometricIsland.Current(this).grid;
+            GridIndex step = builder.currentTile != null ? builder.currentTile.index : cell;
+            while (true)
+            {
+                if (grid[step].Tile == null)
+                {
+                    builder.UpdateRoad(step);
+                }
+                if (step == cell)
+                {
+                    return;
+                }
+                if (step.u != cell.u)
+                {
+                    step.u += Math.Sign(cell.u - step.u);
+                }
+                else
+                {
+                    step.v += Math.Sign(cell.v - step.v);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Clicks the tile on the cell at the world point: the last shown Clickable on the tile's
+        /// object or its children (e.g. a construction overlay over the hidden building); in
+        /// demolition mode the tile is selected instead. A cell without a tile clicks what lies
+        /// loose on it (e.g. a chest left by a buy sign).
+        /// </summary>
+        private void Tap(Vector3 world)
+        {
+            IsometricIsland island = IsometricIsland.Current(this);
+            IsometricGrid grid = island.grid;
+            GridIndex cell = CellAt(world);
+            if (cell.isInvalid)
+            {
+                return;
+            }
+            GridTile tile = grid[cell].Tile;
+            if (tile != null && island.destroyer.isDestroying)
+            {
+                island.destroyer.Select(tile);
+                return;
+            }
+            Clickable[] clickables = tile != null ? tile.GetComponentsInChildren<Clickable>() : Array.FindAll(grid.GetComponentsInChildren<Clickable>(),
+                loose => loose.GetComponentInParent<GridTile>() == null && new GridIndex(grid.GetGridPointForPosition(loose.transform.localPosition)) == cell);
             for (int i = clickables.Length - 1; i >= 0; --i)
             {
                 Renderer renderer = clickables[i].GetComponent<Renderer>();

@@ -35,12 +35,13 @@ namespace LanvoRix
 
         /// <summary>
         /// Whether the level badges on the island's buildings are hidden (toggled from the HUD).
+        /// The badge is drawn from CurrentLevel while this is false.
         /// </summary>
         public static bool LevelIconsHidden { get; private set; }
 
         public static void SetLevelIconsHidden(bool hidden, IsometricGrid grid)
         {
-            throw new NotImplementedException();
+            LevelIconsHidden = hidden;
         }
 
         public int CurrentLevel { get; protected set; }
@@ -78,9 +79,12 @@ namespace LanvoRix
             get { throw new NotImplementedException(); }
         }
 
+        /// <summary>
+        /// A standing building that is not upgrading and is below its maximum level.
+        /// </summary>
         public virtual bool CanUpgrade
         {
-            get { throw new NotImplementedException(); }
+            get { return state == BuildingState.Normal && !IsUpgrading && CurrentLevel < maximumLevel; }
         }
 
         /// <summary>
