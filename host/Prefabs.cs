@@ -60,6 +60,7 @@ namespace Host
                 Vehicles.Add(Make(vehicle));
             }
             Bridge = Make(data.Bridge);
+            Bridge.GetComponent<Road>().type = ROADTYPE.ROAD;
             BuySign = Make(data.BuySign);
             CIGBuySign sign = BuySign.GetComponent<CIGBuySign>();
             sign.sign = BuySign.GetComponent<SpriteRenderer>();

@@ -76,16 +76,54 @@ namespace LanvoRix
         /// </summary>
         public void Spawn(int roadType)
         {
-            throw new NotImplementedException();
+            this.roadType = roadType;
+            if (location.u == 0f && location.v == 0f)
+            {
+                List<GridTile> roads = new List<GridTile>(Array.FindAll(IsometricIsland.Current(this).grid.Tiles, tile => IsRoad(tile.element)));
+                if (roads.Count == 0)
+                {
+                    Stuck = true;
+                    return;
+                }
+                GridIndex start = roads[UnityEngine.Random.Range(0, roads.Count)].index;
+                location = targetLocation = new GridPoint(start.u + 0.5f, start.v + 0.5f);
+                Stuck = !FindDirection(false);
+            }
+            SetDirection(direction);
+            Place();
         }
 
         /// <summary>
         /// Moves dt seconds of travel toward targetLocation; on arrival picks the next direction
-        /// with FindDirection(true).
+        /// with FindDirection(true). A stuck vehicle waits for a way, turning back if need be.
         /// </summary>
         protected virtual void UpdatePosition(float dt)
         {
-            throw new NotImplementedException();
+            if (Stuck)
+            {
+                Stuck = !FindDirection(false);
+                return;
+            }
+            float travel = minSpeed * dt;
+            while (travel > 0f)
+            {
+                float du = targetLocation.u - location.u;
+                float dv = targetLocation.v - location.v;
+                float distance = Math.Abs(du) + Math.Abs(dv);
+                if (distance > travel)
+                {
+                    location = new GridPoint(location.u + du / distance * travel, location.v + dv / distance * travel);
+                    break;
+                }
+                location = targetLocation;
+                travel -= distance;
+                if (!FindDirection(true))
+                {
+                    Stuck = true;
+                    break;
+                }
+            }
+            Place();
         }
 
         /// <summary>
@@ -94,7 +132,15 @@ namespace LanvoRix
         /// </summary>
         protected virtual bool FindDirection(bool dontTurnBack)
         {
-            throw new NotImplementedException();
+            List<Direction> possible = FindPossibleDirections(dontTurnBack);
+            if (possible.Count == 0)
+            {
+                return false;
+            }
+            SetDirection(possible[UnityEngine.Random.Range(0, possible.Count)]);
+            GridIndex next = Next(CurrentLocationIndex, direction);
+            targetLocation = new GridPoint(next.u + 0.5f, next.v + 0.5f);
+            return true;
         }
 
         /// <summary>
@@ -103,7 +149,51 @@ namespace LanvoRix
         /// </summary>
         protected virtual List<Direction> FindPossibleDirections(bool dontTurnBack)
         {
-            throw new NotImplementedException();
+            List<Direction> possible = new List<Direction>();
+            IsometricGrid grid = IsometricIsland.Current(this).grid;
+            foreach (Direction d in Enum.GetValues(typeof(Direction)))
+            {
+                if (!(dontTurnBack && DirectionsAreOpposite(d, direction)) && IsRoad(grid[Next(CurrentLocationIndex, d)]))
+                {
+                    possible.Add(d);
+                }
+            }
+            return possible;
+        }
+
+        /// <summary>
+        /// Whether the cell holds a placed road of this vehicle's road type.
+        /// </summary>
+        private bool IsRoad(GridElement element)
+        {
+            Road road = element != null && element.Tile != null ? element.Tile.GetComponent<Road>() : null;
+            return road != null && ((int)road.type & roadType) != 0;
+        }
+
+        private static GridIndex Next(GridIndex index, Direction d)
+        {
+            switch (d)
+            {
+                case Direction.North:
+                    return new GridIndex(index.u, index.v - 1);
+                case Direction.East:
+                    return new GridIndex(index.u + 1, index.v);
+                case Direction.South:
+                    return new GridIndex(index.u, index.v + 1);
+                default:
+                    return new GridIndex(index.u - 1, index.v);
+            }
+        }
+
+        /// <summary>
+        /// Stands the vehicle at its location, sorted with the cell it is in.
+        /// </summary>
+        private void Place()
+        {
+            IsometricGrid grid = IsometricIsland.Current(this).grid;
+            Vector2 position = grid.GetPositionForGridPoint(location);
+            Vector3 origin = grid.transform.position;
+            transform.position = new Vector3(origin.x + position.x, origin.y + position.y, origin.z + grid.GetZForGridIndex(CurrentLocationIndex));
         }
 
         protected static bool DirectionsAreOpposite(Direction a, Direction b)

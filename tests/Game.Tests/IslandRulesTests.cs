@@ -1,0 +1,140 @@
+using System;
+using System.Linq;
+using LanvoRix;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The rules building rests on, on the host's island scene run in this process: where tiles
+    /// may stand, the building prices, paying with gold for missing cash, scenery growth and the
+    /// build script.
+    /// </summary>
+    public class IslandRulesTests
+    {
+        readonly IsometricIsland island;
+        readonly CIGGameState gameState;
+
+        public IslandRulesTests()
+        {
+            Engine.Reset();
+            Engine.DataPath = HostSession.NewFolder();
+            CIGGameConstants.ServerUrl = HostSession.ServerUrl;
+            Host.Scenes.Register();
+            SceneManager.LoadScene(Host.Scenes.LoadingScreen);
+            Host.Commands.Execute("wait 3");
+            Host.Commands.Execute("tap CIGLoadingScreen.OnPlayClick");
+            Host.Commands.Execute("wait 6");
+            island = GameObject.Find("/Island").GetComponent<IsometricIsland>();
+            gameState = island.gameState;
+        }
+
+        GameObject Prefab(string name)
+        {
+            return island.gameobjectManager.GetPrefabWithName(name);
+        }
+
+        /// <summary>Removes what the new island has put on these cells (scenery, buy signs).</summary>
+        void Clear(int u0, int v0, int u1, int v1)
+        {
+            for (int v = v0; v <= v1; v++)
+            {
+                for (int u = u0; u <= u1; u++)
+                {
+                    island.builder.DestroyTile(island.grid[u, v].Tile);
+                }
+            }
+        }
+
+        int SceneryCount()
+        {
+            return island.grid.Tiles.Count(tile => tile.GetComponent<CIGScenery>() != null);
+        }
+
+        [Fact]
+        public void TilesStandOnlyOnFreeOpenLandOfTheirType()
+        {
+            Clear(8, 32, 16, 46);
+            GameObject house = Prefab("house_small");
+            Assert.NotNull(island.builder.BuildAt(house, new GridIndex(11, 43), false, false));
+            Assert.Null(island.builder.BuildAt(house, new GridIndex(11, 43), false, false));   // taken
+            Assert.Null(island.builder.BuildAt(house, new GridIndex(13, 42), false, false));   // partly on road land
+            Assert.Null(island.builder.BuildAt(house, new GridIndex(11, 35), false, false));   // a locked block
+
+            // A road tile needs at least two road cells and no building land.
+            GameObject bridge = ((CIGBuilder)island.builder).bridgePrefab;
+            Assert.NotNull(island.builder.BuildAt(bridge, new GridIndex(15, 44), false, false));
+            Assert.Null(island.builder.BuildAt(bridge, new GridIndex(13, 45), false, false));
+        }
+
+        [Fact]
+        public void PastMaxFacilitiesTheFixedGoldPriceHoldsAndEachGoldBuildingOwnedAddsAPenalty()
+        {
+            Clear(8, 40, 16, 46);
+            CIGBuilding house = Prefab("house_small").GetComponent<CIGBuilding>();
+            house.maxFacilities = 1;
+            Assert.Equal(new Currencies("Cash", 100m), house.PurchasePrice);
+            island.builder.BuildAt(house.gameObject, new GridIndex(11, 43), false, false);
+            Assert.Equal(new Currencies("Gold", 5m), house.PurchasePrice);
+
+            CIGBuilding statue = Prefab("statue").GetComponent<CIGBuilding>();
+            Assert.Equal(new Currencies("Gold", 3m), statue.PurchasePrice);
+            island.builder.BuildAt(statue.gameObject, new GridIndex(15, 43), false, false);
+            Assert.Equal(new Currencies("Gold", 5m), statue.PurchasePrice);
+        }
+
+        [Fact]
+        public void GoldStandsInForMissingCashOnlyWhereAllowed()
+        {
+            bool? paid = null;
+            Currencies spent = null;
+            gameState.SpendCurrencies(new Currencies("Cash", 30000m), false, (ok, what) => { paid = ok; spent = what; });
+            MoreCashGoldPopupView view = MoreCashGoldPopupView.Instance;
+            Assert.True(view.gameObject.activeSelf);
+            Assert.Empty(view.Grid.GetComponentsInChildren<BuyMoreCurrencyButton>());
+            view.OnCloseClicked();
+            Assert.False(paid);
+            Assert.Equal(20000m, gameState.Balance.GetValue("Cash"));
+
+            gameState.SpendCurrencies(new Currencies("Cash", 60000m), true, (ok, what) => { paid = ok; spent = what; });
+            Host.Commands.Execute("wait 0");
+            BuyMoreCurrencyButton option = view.Grid.GetComponentsInChildren<BuyMoreCurrencyButton>().Single();
+            Assert.Equal(new Currencies("Gold", 2m), option.Data.Currency);
+            option.OnButtonClicked();
+            Assert.True(paid);
+            Assert.Equal(new Currencies("Cash", 20000m, "Gold", 2m), spent);
+            Assert.Equal(0m, gameState.Balance.GetValue("Cash"));
+            Assert.Equal(8m, gameState.Balance.GetValue("Gold"));
+        }
+
+        [Fact]
+        public void SceneryGrowsAPiecePerFourHoursAwayAndAtMostFive()
+        {
+            int before = SceneryCount();
+            gameState.SetValue(CIGSceneryManager.SceneryTimestampKey, DateTime.UtcNow.AddHours(-9).ToString("yyyyMMddHHmmss"));
+            Host.Commands.Execute("wait 25");
+            Assert.Equal(before + 2, SceneryCount());
+
+            gameState.SetValue(CIGSceneryManager.SceneryTimestampKey, DateTime.UtcNow.AddHours(-40).ToString("yyyyMMddHHmmss"));
+            Host.Commands.Execute("wait 300");
+            Assert.Equal(before + 7, SceneryCount());
+        }
+
+        [Fact]
+        public void TheBuildScriptPlacesEveryBuildingForFree()
+        {
+            Clear(0, 0, island.grid.Size.u - 1, island.grid.Size.v - 1);
+            CityIsland city = island.GetComponent<CityIsland>();
+            int prefabs = city.residential.Length + city.commercial.Length + city.decoration.Length + city.community.Length + city.power.Length;
+            city.StartBuildScript();
+            Host.Commands.Execute("wait 120");
+            city.StopBuildScript();
+            Assert.Equal(prefabs, island.grid.Tiles.Count(tile => tile.GetComponent<CIGBuilding>() != null));
+            Assert.Contains(island.grid.Tiles, tile => tile.GetComponent<Road>() != null);
+            // Nothing was paid (the XP may have brought level and achievement rewards).
+            Assert.True(gameState.Balance.GetValue("Cash") >= 20000m && gameState.Balance.GetValue("Gold") >= 10m);
+        }
+    }
+}
