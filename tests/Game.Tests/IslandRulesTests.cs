@@ -110,6 +110,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AShopOfGivenBuildingsListsThemInTheirOrderUnderItsTitle()
+        {
+            Host.Commands.Execute("wait 1");
+            PopupManager.Instance.CloseRecursive();
+            PopupManager.Instance.OpenShopWithBuildings("shop_power", new System.Collections.Generic.List<string> { "statue", "house_small" });
+            Host.Commands.Execute("wait 1");
+            ShopItemsPopupView view = (ShopItemsPopupView)PopupManager.Instance.fsm.CurrentState.View;
+            Assert.Equal("Power", view.TitleLabel.text);
+            Assert.Equal(new[] { "statue", "house_small" }, view.GetComponentsInChildren<ShopItem>().Select(item => ((CIGBuilding)item.Item).name));
+        }
+
+        [Fact]
         public void SceneryGrowsAPiecePerFourHoursAwayAndAtMostFive()
         {
             int before = SceneryCount();
