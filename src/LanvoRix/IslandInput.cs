@@ -30,6 +30,11 @@ namespace LanvoRix
         private Coroutine _centering;
 
         /// <summary>
+        /// The cell the press laid its last road piece on, invalid at the start of a press.
+        /// </summary>
+        private GridIndex _lastRoadCell = GridIndex.invalid;
+
+        /// <summary>
         /// Sets the island camera's zoom and position from GetInitialCameraPPI and
         /// GetInitialCameraPosition.
         /// </summary>
@@ -62,6 +67,7 @@ namespace LanvoRix
                 _pressed = ShouldProcessInput();
                 _dragging = false;
                 _pressPosition = _lastPosition = pointer;
+                _lastRoadCell = GridIndex.invalid;
             }
             if (!_pressed)
             {
@@ -112,8 +118,8 @@ namespace LanvoRix
 
         /// <summary>
         /// While a building is placed it follows the finger; while roads are laid, each cell the
-        /// finger reaches gets a piece, and so does each cell on the way from the last one, first
-        /// along u and then along v.
+        /// finger reaches gets a piece, and so does each cell on the way from the press's last
+        /// one, first along u and then along v.
         /// </summary>
         private void Place(Builder builder, GridIndex cell)
         {
@@ -127,7 +133,8 @@ namespace LanvoRix
                 return;
             }
             IsometricGrid grid = IsometricIsland.Current(this).grid;
-            GridIndex step = builder.currentTile != null ? builder.currentTile.index : cell;
+            GridIndex step = _lastRoadCell.isInvalid ? cell : _lastRoadCell;
+            _lastRoadCell = cell;
             while (true)
             {
                 if (grid[step].Tile == null)
