@@ -424,7 +424,9 @@ namespace Host
                     Renderer renderer = part.GetComponent<Renderer>();
                     if (part.gameObject.activeInHierarchy && (renderer == null || renderer.enabled))
                     {
-                        line.Append(", shows ").Append(part.name.Replace("(Clone)", string.Empty));
+                        string shown = part.name.Replace("(Clone)", string.Empty);
+                        Sprite sprite = renderer is SpriteRenderer ? ((SpriteRenderer)renderer).sprite : null;
+                        line.Append(", shows ").Append(shown).Append(sprite != null && sprite.name != shown ? " (" + sprite.name + ")" : string.Empty);
                     }
                 }
                 screen.AppendLine(line.ToString());

@@ -168,6 +168,15 @@ namespace Host
                     {
                         part = Engine.CreatePrefab(name);
                         part.AddComponent<SpriteRenderer>().sprite = Sprite.Create(name, new Rect(0f, 0f, 100f, 100f));
+                        if (name == "cashProfitIcon")
+                        {
+                            // Red while the building earns less than it could, green when maxed.
+                            CashProfitIcon icon = part.AddComponent<CashProfitIcon>();
+                            SceneKit.Set(icon, "_sRenderer", part.GetComponent<SpriteRenderer>());
+                            SceneKit.Set(icon, "_boxCollider", part.GetComponent<BoxCollider2D>());
+                            SceneKit.Set(icon, "_greenCashSprites", new[] { Sprite.Create("cash_green", new Rect(0f, 0f, 100f, 100f)) });
+                            SceneKit.Set(icon, "_redCashSprites", new[] { Sprite.Create("cash_red", new Rect(0f, 0f, 100f, 100f)) });
+                        }
                         _parts[name] = part;
                     }
                     field.SetValue(component, part);

@@ -228,7 +228,9 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     }
 
     /// <summary>
-    /// Recomputes the city totals from the buildings on the island (at start).
+    /// Recomputes the city totals from the buildings on the island: at start, and whenever a house
+    /// or a commercial building changes what it gives. The employees come last, since each
+    /// commercial building's share follows the population and the jobs.
     /// </summary>
     public void LoadValuesFromBuildings()
     {
@@ -236,9 +238,11 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
         int power = 0;
         int powerConsumption = 0;
         int powerNeeded = 0;
-        int employees = 0;
+        int housing = 0;
+        int population = 0;
         int jobs = 0;
-        foreach (CIGBuilding building in PlacedBuildings())
+        List<CIGBuilding> buildings = PlacedBuildings();
+        foreach (CIGBuilding building in buildings)
         {
             happiness += building.Happiness;
             powerConsumption += building.PowerConsumed;
@@ -247,9 +251,13 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
             {
                 power += ((CIGPowerBuilding)building).PowerProduction;
             }
+            if (building is CIGResidentialBuilding)
+            {
+                housing += ((CIGResidentialBuilding)building).Housing;
+                population += ((CIGResidentialBuilding)building).Population;
+            }
             if (building is CIGCommercialBuilding)
             {
-                employees += ((CIGCommercialBuilding)building).Employees;
                 jobs += ((CIGCommercialBuilding)building).MaxEmployees;
             }
         }
@@ -257,8 +265,18 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
         SetValue("Power", power);
         SetValue("PowerConsumption", powerConsumption);
         SetValue("PowerNeeded", powerNeeded);
-        SetValue("Employees", employees);
+        SetValue("Housing", housing);
+        SetValue("Population", population);
         SetValue("Jobs", jobs);
+        int employees = 0;
+        foreach (CIGBuilding building in buildings)
+        {
+            if (building is CIGCommercialBuilding)
+            {
+                employees += ((CIGCommercialBuilding)building).Employees;
+            }
+        }
+        SetValue("Employees", employees);
     }
 
     /// <summary>

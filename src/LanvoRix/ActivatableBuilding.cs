@@ -1,4 +1,4 @@
-using System;
+using CIGEnums;
 using UnityEngine;
 
 namespace LanvoRix
@@ -20,6 +20,8 @@ namespace LanvoRix
 
         public GameObject activateHintIconPrefab;
 
+        private const string ActivateHintIconKey = "ActivateHint";
+
         /// <summary>
         /// A building that needs no activation counts as activated; the others are once they are
         /// past level 0.
@@ -40,7 +42,43 @@ namespace LanvoRix
         /// </summary>
         protected void UpdateActivateHintIcon()
         {
-            throw new NotImplementedException();
+            if (CanActivate && state == BuildingState.Normal)
+            {
+                GridTileIcon.Instance(this).SetIcon(ActivateHintIconKey, BuildingIcon.Idle, activateHintIconPrefab);
+            }
+            else
+            {
+                GridTileIcon.Instance(this).RemoveIcon(ActivateHintIconKey);
+            }
+        }
+
+        /// <summary>
+        /// The activation takes activationTime; later upgrades take their own time.
+        /// </summary>
+        public override int UpgradeTime
+        {
+            get { return CanActivate ? activationTime : base.UpgradeTime; }
+        }
+
+        protected override void OnConstructionCompleted()
+        {
+            base.OnConstructionCompleted();
+            UpdateActivateHintIcon();
+        }
+
+        protected override void OnDeserialized()
+        {
+            base.OnDeserialized();
+            if (this != null)
+            {
+                UpdateActivateHintIcon();
+            }
+        }
+
+        protected override void OnUpgradeCompleted(double upgradedTime)
+        {
+            base.OnUpgradeCompleted(upgradedTime);
+            UpdateActivateHintIcon();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace LanvoRix
@@ -22,11 +21,36 @@ namespace LanvoRix
         }
 
         /// <summary>
-        /// The happiness added on top of Happiness once the building reaches toLevel.
+        /// The happiness added on top of Happiness once the building reaches toLevel; none here,
+        /// the game's buildings set their own.
         /// </summary>
         protected virtual int UpgradeHappiness(int toLevel)
         {
-            throw new NotImplementedException();
+            return 0;
+        }
+
+        /// <summary>
+        /// A finished building gives its base happiness.
+        /// </summary>
+        protected override void OnConstructionCompleted()
+        {
+            base.OnConstructionCompleted();
+            Happiness = baseHappinessValue;
+        }
+
+        protected override void OnUpgradeCompleted(double upgradedTime)
+        {
+            base.OnUpgradeCompleted(upgradedTime);
+            Happiness += UpgradeHappiness(CurrentLevel);
+        }
+
+        /// <summary>
+        /// A building being demolished takes its happiness away.
+        /// </summary>
+        protected override void OnDemolishStarted()
+        {
+            base.OnDemolishStarted();
+            Happiness = 0;
         }
 
         protected override void OnSerialize(Dictionary<string, object> values)

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using CIGEnums;
+using IXBERO.Core;
 using IXBERO.Scheduling;
 
 namespace LanvoRix
@@ -32,6 +33,11 @@ namespace LanvoRix
         /// The running upgrade wait; its Current is the absolute finish time.
         /// </summary>
         IEnumerator upgradeEnumerator;
+
+        /// <summary>
+        /// The finish time of an upgrade restored from a save; -1 when none was loaded.
+        /// </summary>
+        double upgradedTime = -1;
 
         /// <summary>
         /// Whether the level badges on the island's buildings are hidden (toggled from the HUD).
@@ -66,9 +72,12 @@ namespace LanvoRix
             }
         }
 
+        /// <summary>
+        /// Free here; the game's buildings price their upgrades.
+        /// </summary>
         public virtual Currencies UpgradeCost
         {
-            get { throw new NotImplementedException(); }
+            get { return Currencies.Zero; }
         }
 
         /// <summary>
@@ -76,7 +85,7 @@ namespace LanvoRix
         /// </summary>
         public virtual int UpgradeTime
         {
-            get { throw new NotImplementedException(); }
+            get { return constructionTime * (CurrentLevel + 1); }
         }
 
         /// <summary>
@@ -92,7 +101,8 @@ namespace LanvoRix
         /// </summary>
         public virtual string ReasonWhyCantUpgrade(out string title)
         {
-            throw new NotImplementedException();
+            title = LocalName;
+            return CurrentLevel >= maximumLevel ? Localization.Get("maxed_out", true) : string.Empty;
         }
 
         /// <summary>
@@ -100,7 +110,12 @@ namespace LanvoRix
         /// </summary>
         public virtual bool StartUpgrade()
         {
-            throw new NotImplementedException();
+            if (!CanUpgrade)
+            {
+                return false;
+            }
+            Scheduler.Instance.StartRoutine(UpgradeBehaviour(false), gameObject);
+            return true;
         }
 
         /// <summary>
@@ -137,7 +152,7 @@ namespace LanvoRix
         /// </summary>
         public virtual int GetGlobalPowerShortage()
         {
-            throw new NotImplementedException();
+            return 0;
         }
 
         /// <summary>
@@ -145,7 +160,7 @@ namespace LanvoRix
         /// </summary>
         protected virtual int UpgradePowerNeeded(int toLevel)
         {
-            throw new NotImplementedException();
+            return basePowerNeeded + toLevel * basePowerNeeded / 10 - PowerNeeded;
         }
 
         protected virtual void OnUpgradeStarted()
@@ -157,7 +172,68 @@ namespace LanvoRix
         /// </summary>
         protected virtual void OnUpgradeCompleted(double upgradedTime)
         {
-            throw new NotImplementedException();
+            PowerNeeded += UpgradePowerNeeded(CurrentLevel);
+            PowerConsumed = PowerNeeded;
+        }
+
+        /// <summary>
+        /// A finished building starts to use its power.
+        /// </summary>
+        protected override void OnConstructionCompleted()
+        {
+            base.OnConstructionCompleted();
+            PowerNeeded = basePowerNeeded;
+            PowerConsumed = PowerNeeded;
+        }
+
+        /// <summary>
+        /// A building being demolished gives its share of the city's power use back.
+        /// </summary>
+        protected override void OnDemolishStarted()
+        {
+            base.OnDemolishStarted();
+            PowerNeeded = 0;
+            PowerConsumed = 0;
+        }
+
+        IEnumerator WaitForUpgrade()
+        {
+            if (upgradedTime < 0)
+            {
+                yield return Timing.time + UpgradeTime;
+            }
+            else
+            {
+                yield return upgradedTime;
+            }
+        }
+
+        /// <summary>
+        /// Waits out the upgrade (saved, so a reload resumes it), then raises the level.
+        /// </summary>
+        IEnumerator UpgradeBehaviour(bool resumed)
+        {
+            if (!resumed)
+            {
+                OnUpgradeStarted();
+            }
+            IEnumerator wait = upgradeEnumerator = WaitForUpgrade();
+            serializing.Serialize();
+            yield return wait;
+            upgradeEnumerator = null;
+            upgradedTime = -1;
+            CurrentLevel++;
+            OnUpgradeCompleted(Math.Min(Timing.time, (double)wait.Current));
+            serializing.Serialize();
+        }
+
+        protected override void OnDeserialized()
+        {
+            base.OnDeserialized();
+            if (this != null && upgradedTime >= 0 && state == BuildingState.Normal)
+            {
+                Scheduler.Instance.StartRoutine(UpgradeBehaviour(true), gameObject);
+            }
         }
 
         protected virtual void OnUpgradeIconClicked(GameObject go)
@@ -170,6 +246,10 @@ namespace LanvoRix
             values["level"] = CurrentLevel;
             values["powerNeeded"] = currentPowerNeeded;
             values["powerConsumed"] = currentPowerConsumed;
+            if (upgradeEnumerator != null)
+            {
+                values["upgraded"] = (double)upgradeEnumerator.Current;
+            }
         }
 
         /// <summary>
@@ -191,6 +271,7 @@ namespace LanvoRix
             {
                 currentPowerConsumed = (int)values["powerConsumed"];
             }
+            upgradedTime = values.ContainsKey("upgraded") ? (double)values["upgraded"] : -1;
         }
 
         /// <summary>
