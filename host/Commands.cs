@@ -411,6 +411,10 @@ namespace Host
                 {
                     line.Append(", level ").Append(((UpgradableBuilding)building).CurrentLevel);
                 }
+                if (building is UpgradableBuilding && ((UpgradableBuilding)building).IsUpgrading)
+                {
+                    line.Append(", upgrading");
+                }
                 if (tile != null && tile.hidden)
                 {
                     line.Append(", hidden");

@@ -42,6 +42,12 @@ namespace Host
         public PrefabData Bridge;
         public PrefabData BuySign;
 
+        /// <summary>
+        /// The buildings CIGSpecialBuildingsManager places at their fixed cells, in its order: the
+        /// hydro station, the dam, the trading center, the exchange office.
+        /// </summary>
+        public PrefabData[] Specials;
+
         public PrefabData[] Buildings;
         public PrefabData[] Roads;
         public PrefabData[] Scenery;

@@ -14,6 +14,7 @@ namespace Host
         private static Prefabs s_current;
 
         public readonly List<GameObject> Buildings = new List<GameObject>();
+        public readonly List<GameObject> Specials = new List<GameObject>();
         public readonly List<GameObject> Roads = new List<GameObject>();
         public readonly List<GameObject> Scenery = new List<GameObject>();
         public readonly List<GameObject> Vehicles = new List<GameObject>();
@@ -46,6 +47,10 @@ namespace Host
             foreach (PrefabData building in data.Buildings)
             {
                 Buildings.Add(Make(building));
+            }
+            foreach (PrefabData special in data.Specials)
+            {
+                Specials.Add(Make(special));
             }
             foreach (PrefabData road in data.Roads)
             {

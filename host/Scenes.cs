@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using IXBERO.Core;
 using LanvoRix;
 using UnityEngine;
@@ -150,6 +151,13 @@ namespace Host
             expansions.buySignPrefab = prefabs.BuySign;
             expansions.blockCashPrice = data.BlockCashPrice;
             expansions.chestGold = data.ChestGold;
+            CIGSpecialBuildingsManager specials = islandObject.AddComponent<CIGSpecialBuildingsManager>();
+            specials.HydroStationPrefab = prefabs.Specials[0];
+            specials.HooverDamPrefab = prefabs.Specials[1];
+            specials.TradingCenterPrefab = prefabs.Specials[2];
+            specials.CurrencyExchangeOfficePrefab = prefabs.Specials[3];
+            specials.expansions = expansions;
+            island.gameobjectManager.prefabs = prefabs.Specials.Append(prefabs.Bridge).ToArray();
             island.destroyer = SceneKit.Add<Destroyer>(islandObject);
             island.input = SceneKit.Add<CIGInput>(islandObject);
             CIGVehicleManager vehicles = SceneKit.Add<CIGVehicleManager>(islandObject);

@@ -10,6 +10,12 @@ namespace LanvoRix
     /// </summary>
     public class GameObjectManager : MonoBehaviour
     {
+        /// <summary>
+        /// Prefabs the scene registers directly (ones no component registers, such as the
+        /// special buildings and the bridge).
+        /// </summary>
+        public GameObject[] prefabs = new GameObject[0];
+
         private readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         private bool _requested;
 
@@ -45,6 +51,10 @@ namespace LanvoRix
             if (!_requested)
             {
                 _requested = true;
+                foreach (GameObject prefab in prefabs)
+                {
+                    Register(prefab);
+                }
                 gameObject.SendMessage("PrefabRegistrationRequest", this, SendMessageOptions.DontRequireReceiver);
             }
         }

@@ -35,7 +35,7 @@ namespace LanvoRix
         IEnumerator upgradeEnumerator;
 
         /// <summary>
-        /// The finish time of an upgrade restored from a save; -1 when none was loaded.
+        /// The finish time of the running upgrade (or of one restored from a save); -1 when none.
         /// </summary>
         double upgradedTime = -1;
 
@@ -198,32 +198,28 @@ namespace LanvoRix
 
         IEnumerator WaitForUpgrade()
         {
-            if (upgradedTime < 0)
-            {
-                yield return Timing.time + UpgradeTime;
-            }
-            else
-            {
-                yield return upgradedTime;
-            }
+            yield return upgradedTime;
         }
 
         /// <summary>
-        /// Waits out the upgrade (saved, so a reload resumes it), then raises the level.
+        /// Waits out the upgrade (its finish time is saved, so a reload resumes it), then raises
+        /// the level.
         /// </summary>
         IEnumerator UpgradeBehaviour(bool resumed)
         {
+            IEnumerator wait = upgradeEnumerator = WaitForUpgrade();
             if (!resumed)
             {
+                upgradedTime = Timing.time + UpgradeTime;
                 OnUpgradeStarted();
             }
-            IEnumerator wait = upgradeEnumerator = WaitForUpgrade();
             serializing.Serialize();
             yield return wait;
             upgradeEnumerator = null;
+            double finished = Math.Min(Timing.time, upgradedTime);
             upgradedTime = -1;
             CurrentLevel++;
-            OnUpgradeCompleted(Math.Min(Timing.time, (double)wait.Current));
+            OnUpgradeCompleted(finished);
             serializing.Serialize();
         }
 
@@ -248,7 +244,7 @@ namespace LanvoRix
             values["powerConsumed"] = currentPowerConsumed;
             if (upgradeEnumerator != null)
             {
-                values["upgraded"] = (double)upgradeEnumerator.Current;
+                values["upgraded"] = upgradedTime;
             }
         }
 

@@ -20,6 +20,8 @@ namespace Game.Tests
         public IslandRulesTests()
         {
             Engine.Reset();
+            // As in a new process: CIGFirst makes the persistent managers again.
+            ((System.Collections.IDictionary)typeof(CIGFirst).GetField("_persistentManagerPrefabsLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             Engine.DataPath = HostSession.NewFolder();
             CIGGameConstants.ServerUrl = HostSession.ServerUrl;
             Host.Scenes.Register();
@@ -36,14 +38,18 @@ namespace Game.Tests
             return island.gameobjectManager.GetPrefabWithName(name);
         }
 
-        /// <summary>Removes what the new island has put on these cells (scenery, buy signs).</summary>
+        /// <summary>Removes the scenery the new island has scattered over these cells.</summary>
         void Clear(int u0, int v0, int u1, int v1)
         {
             for (int v = v0; v <= v1; v++)
             {
                 for (int u = u0; u <= u1; u++)
                 {
-                    island.builder.DestroyTile(island.grid[u, v].Tile);
+                    GridTile tile = island.grid[u, v].Tile;
+                    if (tile != null && tile.GetComponent<Scenery>() != null)
+                    {
+                        island.builder.DestroyTile(tile);
+                    }
                 }
             }
         }
@@ -140,10 +146,11 @@ namespace Game.Tests
             Clear(0, 0, island.grid.Size.u - 1, island.grid.Size.v - 1);
             CityIsland city = island.GetComponent<CityIsland>();
             int prefabs = city.residential.Length + city.commercial.Length + city.decoration.Length + city.community.Length + city.power.Length;
+            int placed = island.grid.Tiles.Count(tile => tile.GetComponent<CIGBuilding>() != null);   // the special buildings
             city.StartBuildScript();
             Host.Commands.Execute("wait 120");
             city.StopBuildScript();
-            Assert.Equal(prefabs, island.grid.Tiles.Count(tile => tile.GetComponent<CIGBuilding>() != null));
+            Assert.Equal(placed + prefabs, island.grid.Tiles.Count(tile => tile.GetComponent<CIGBuilding>() != null));
             Assert.Contains(island.grid.Tiles, tile => tile.GetComponent<Road>() != null);
             // Nothing was paid (the XP may have brought level and achievement rewards).
             Assert.True(gameState.Balance.GetValue("Cash") >= 20000m && gameState.Balance.GetValue("Gold") >= 10m);
