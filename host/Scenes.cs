@@ -363,6 +363,16 @@ namespace Host
             {
                 SceneKit.Obj("Icon", settings.ChristmasButton.gameObject).AddComponent<UISprite>();
             }
+            else if (view is BuildingPopupView building)
+            {
+                // The activate button activates as an upgrade from level 0.
+                foreach (UIButton button in new[] { building.UpgradeButton, building.ActivateButton })
+                {
+                    ClickTarget upgrade = button.gameObject.AddComponent<ClickTarget>();
+                    upgrade.target = building;
+                    upgrade.method = "OnUpgradeClicked";
+                }
+            }
             else if (view is LanguagePopupView)
             {
                 GameObject grid = SceneKit.Obj("Grid", view.gameObject);
