@@ -78,7 +78,10 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
-        /// <summary>Every component (or game object) of that type on active game objects, in creation order.</summary>
+        /// <summary>
+        /// Every component (or game object) of that type on active game objects, in creation order;
+        /// as in Unity, the array is of that type (so `as T[]` works).
+        /// </summary>
         public static Object[] FindObjectsOfType(Type type)
         {
             List<Object> found = new List<Object>();
@@ -100,7 +103,9 @@ namespace UnityEngine
                     }
                 }
             }
-            return found.ToArray();
+            Object[] typed = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(typed);
+            return typed;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

@@ -13,30 +13,30 @@ namespace Game.Tests
     /// </summary>
     public class BuildingJobsTests
     {
-        /// <summary>Buys the cheapest house and drags it so its far corner is at the cell.</summary>
-        static string[] BuyHouseAt((int u, int v) cell)
+        /// <summary>Buys the first building of the shop and drags it so its far corner is at the cell.</summary>
+        internal static string[] BuyAt((int u, int v) cell, string shop = "Residential")
         {
             return new[]
             {
-                "tap HUDView.OnShopClicked", "tap ShopPopupView.OnResidentialClicked", "tap ShopItem.OnClicked #1",
+                "tap HUDView.OnShopClicked", "tap ShopPopupView.On" + shop + "Clicked", "tap ShopItem.OnClicked #1",
                 "tap BuyBuildingPopupView.OnBuildClicked", "drag " + cell.u + " " + cell.v, "tap HUDConfirmView.OnOKButtonClicked",
             };
         }
 
         /// <summary>
-        /// Far corners on the open blocks where a 2x2 building fits (building land, a road row
-        /// below) and that no rock, tree or sign shown by look covers.
+        /// Far corners on the open blocks where a building of that size fits (building land, a road
+        /// row below) and that no rock, tree or sign shown by look covers.
         /// </summary>
-        static List<(int u, int v)> FreeCorners(HostSession game)
+        internal static List<(int u, int v)> FreeCorners(HostSession game, int size = 2)
         {
             var taken = Cells(game.Do("look"), @"\w+");
             return (from v in new[] { 43, 47 } from u in new[] { 11, 15, 19, 23, 27 }
-                    where !taken.Any(c => (c.u == u || c.u == u - 1) && (c.v == v || c.v == v - 1))
+                    where !taken.Any(c => c.u <= u && c.u > u - size && c.v <= v && c.v > v - size)
                     select (u, v)).ToList();
         }
 
         /// <summary>Plays into the island and skips the tutorial, whose popups would cover it.</summary>
-        static HostSession Island(string data = null)
+        internal static HostSession Island(string data = null)
         {
             var game = new HostSession(data);
             game.Play();
@@ -45,7 +45,7 @@ namespace Game.Tests
         }
 
         /// <summary>The cells of the island lines of a look whose tile name matches.</summary>
-        static List<(int u, int v)> Cells(string look, string name)
+        internal static List<(int u, int v)> Cells(string look, string name)
         {
             return Regex.Matches(look, @"^    (\d+) (\d+): (" + name + ")", RegexOptions.Multiline)
                 .Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value))).ToList();
@@ -92,7 +92,7 @@ namespace Game.Tests
             using (var game = Island())
             {
                 var free = FreeCorners(game);
-                game.Do(BuyHouseAt(free[0]));
+                game.Do(BuyAt(free[0]));
                 game.Do("wait 11");
                 string moved = game.Do("touch " + free[0].u + " " + free[0].v, "wait 1", "tap BuildingPopupView.OnRelocateClicked",
                     "drag " + free[1].u + " " + free[1].v, "tap HUDConfirmView.OnOKButtonClicked", "look");
@@ -121,7 +121,7 @@ namespace Game.Tests
             {
                 game.Play();
                 var free = FreeCorners(game);
-                string more = game.Do(BuyHouseAt(free[0]).Append("look").ToArray());
+                string more = game.Do(BuyAt(free[0]).Append("look").ToArray());
                 Assert.Contains("MoreCashGoldPopup/TitleLabel: You need 50 Cash more.", more);
                 Assert.Contains("PaymentButton(Clone)/Amount1Label: 1", more);
 
@@ -131,7 +131,7 @@ namespace Game.Tests
                 Assert.Contains(free[0].u + " " + free[0].v + ": house_small, Constructing", paid);
 
                 // Closing it cancels the next purchase: nothing is placed or spent.
-                string closed = game.Do(BuyHouseAt(free[1]).Append("tap MoreCashGoldPopupView.OnCloseClicked").Append("look").ToArray());
+                string closed = game.Do(BuyAt(free[1]).Append("tap MoreCashGoldPopupView.OnCloseClicked").Append("look").ToArray());
                 Assert.Single(Cells(closed, "house_small"));
                 Assert.Contains("HUDView/GoldLabel: 9", closed);
                 game.Do("quit");
@@ -197,7 +197,7 @@ namespace Game.Tests
             using (var game = Island())
             {
                 var free = FreeCorners(game);
-                game.Do(BuyHouseAt(free[0]));
+                game.Do(BuyAt(free[0]));
                 string at = free[0].u + " " + free[0].v + ": house_small, Normal, ";
                 string hidden = game.Do("wait 11", "tap HUDView.OnEyeClicked", "look");
                 Assert.Contains("island (buildings hidden)", hidden);

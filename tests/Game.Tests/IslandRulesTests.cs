@@ -59,6 +59,106 @@ namespace Game.Tests
             return island.grid.Tiles.Count(tile => tile.GetComponent<CIGScenery>() != null);
         }
 
+        /// <summary>Places the prefab and finishes its construction at once.</summary>
+        T Built<T>(string prefab, int u, int v) where T : Building
+        {
+            T building = island.builder.BuildAt(Prefab(prefab), new GridIndex(u, v), false, true).GetComponent<T>();
+            building.FinishConstruction();
+            Host.Commands.Execute("wait 0.1");
+            return building;
+        }
+
+        void LayRoad(params (int u, int v)[] cells)
+        {
+            island.builder.BeginRoad(Prefab("Road"));
+            foreach (var cell in cells)
+            {
+                island.builder.UpdateRoad(new GridIndex(cell.u, cell.v));
+            }
+            island.builder.FinishRoad();
+        }
+
+        [Fact]
+        public void TheCitysPeopleShareTheJobsAndProfitFollowsTheJobsFilledAndThePower()
+        {
+            Clear(8, 40, 24, 47);
+            Built<CIGResidentialBuilding>("house_small", 11, 43);
+            CIGCommercialBuilding farm = Built<CIGCommercialBuilding>("farm", 15, 43);
+            CIGCommercialBuilding bakery = Built<CIGCommercialBuilding>("bakery", 19, 43);
+            LayRoad(Enumerable.Range(10, 10).Select(u => (u, 44)).ToArray());
+            Assert.Equal((10, 10, 30, 9), (gameState.Population, gameState.Housing, gameState.Jobs, gameState.Employees));
+            Assert.Equal(new Currencies("Cash", 30m), farm.Profit);   // 3 of 10 jobs filled
+            Assert.False(farm.IsProfitPotentialMaxed);
+            Assert.Equal(100, bakery.PowerShortagePercentage);         // it needs 5 power and there is none
+            Assert.True(bakery.Profit.IsEmpty());
+
+            Built<CIGPowerBuilding>("windmill", 22, 42);
+            Assert.Equal(0, bakery.PowerShortagePercentage);
+            Assert.Equal(new Currencies("Cash", 75m), bakery.Profit);  // 6 of 20 jobs filled
+        }
+
+        [Fact]
+        public void AnUpgradeCostsMoreEachLevelAndTakesItsTime()
+        {
+            Clear(8, 40, 16, 46);
+            CIGResidentialBuilding house = Built<CIGResidentialBuilding>("house_small", 11, 43);
+            Assert.Equal(new Currencies("Cash", 20m), house.UpgradeCost);   // 100 × 1 / 5 levels
+            Assert.True(house.StartUpgrade());
+            Assert.True(house.IsUpgrading);
+            Host.Commands.Execute("wait 9");
+            Assert.Equal(0, house.CurrentLevel);
+            Host.Commands.Execute("wait 2");
+            Assert.Equal((1, 11), (house.CurrentLevel, house.Housing));
+            Assert.Equal(new Currencies("Cash", 40m), house.UpgradeCost);
+        }
+
+        [Fact]
+        public void TheTradingCenterActivatesOnlyAfterItsLandRoadAndAPoweredWorldBank()
+        {
+            CIGTradingCenter center = UnityEngine.Object.FindObjectOfType<CIGTradingCenter>();
+            string title;
+            Assert.Equal("Buy the land around it first.", center.ReasonWhyCantUpgrade(out title));
+            CIGExpansions expansions = island.GetComponent<CIGExpansions>();
+            expansions.UnlockBlock(expansions.GetBlock(4, 4), new Currencies());
+            Assert.Equal("This building needs a road.", center.ReasonWhyCantUpgrade(out title));
+            LayRoad((43, 48), (44, 48));
+            Assert.Equal("Build a world bank first.", center.ReasonWhyCantUpgrade(out title));
+            Clear(24, 44, 28, 48);
+            Built<CIGWorldBank>("world_bank", 27, 47);
+            Assert.Equal("The world bank needs power.", center.ReasonWhyCantUpgrade(out title));
+            Assert.False(center.CanUpgrade);
+            Built<CIGPowerBuilding>("windmill", 22, 42);
+            Assert.True(center.CanUpgrade);
+        }
+
+        [Fact]
+        public void XPRaisesTheLevelAndEachLevelPaysItsReward()
+        {
+            gameState.EarnCurrencies(new Currencies("XP", 299m));
+            Assert.Equal(2, gameState.Level);   // 100 XP to level 2, 300 to level 3
+            gameState.EarnCurrencies(new Currencies("XP", 1m));
+            Assert.Equal((3, 0f), (gameState.Level, gameState.LevelProgress));
+            Assert.Equal(12m, gameState.Balance.GetValue("Gold"));
+        }
+
+        [Fact]
+        public void DoubledSpecialsAreMergedAndTheOfficesPowerFollowsItsLevel()
+        {
+            island.builder.BuildAt(Prefab("trading_center"), new GridIndex(42, 29), false, true);
+            island.builder.BuildAt(Prefab("exchange_office"), new GridIndex(52, 59), false, true);
+            Host.Commands.Execute("wait 0.1");
+            CIGSpecialBuildingsManager.Instance.CheckAndRemoveDoubleSpecials();
+            Host.Commands.Execute("wait 0.1");
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<CIGTradingCenter>());
+            CIGCurrencyExchangeOffice office = UnityEngine.Object.FindObjectsOfType<CIGCurrencyExchangeOffice>().Single();
+
+            // As an office activated before its power was counted.
+            typeof(UpgradableBuilding).GetProperty("CurrentLevel").SetValue(office, 1);
+            office.FixPowerStats();
+            Assert.Equal(75, office.PowerNeeded);
+            Assert.True(office.PowerConsumed <= office.PowerNeeded);
+        }
+
         [Fact]
         public void TilesStandOnlyOnFreeOpenLandOfTheirType()
         {
@@ -105,7 +205,7 @@ namespace Game.Tests
             Assert.Equal(20000m, gameState.Balance.GetValue("Cash"));
 
             gameState.SpendCurrencies(new Currencies("Cash", 60000m), true, (ok, what) => { paid = ok; spent = what; });
-            Host.Commands.Execute("wait 0");
+            Host.Commands.Execute("wait 0.1");
             BuyMoreCurrencyButton option = view.Grid.GetComponentsInChildren<BuyMoreCurrencyButton>().Single();
             Assert.Equal(new Currencies("Gold", 2m), option.Data.Currency);
             option.OnButtonClicked();

@@ -1,0 +1,175 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+using static Game.Tests.BuildingJobsTests;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// What the placed buildings do, played through the host: people and jobs, profits, upgrades
+    /// and speed-ups, the special buildings, exchange deals, the timewarp and level-ups.
+    /// </summary>
+    public class BuildingsAtWorkTests
+    {
+        /// <summary>A house and a farm side by side on the road row v 44, and the road.</summary>
+        static ((int u, int v) house, (int u, int v) farm) HouseFarmAndRoad(HostSession game)
+        {
+            var corners = FreeCorners(game, 3).Where(c => c.v == 43).ToList();
+            var house = corners[0];
+            var farm = corners[1];
+            game.Do(BuyAt(house));
+            game.Do(BuyAt(farm, "Commercial"));
+            game.Do("wait 21", "tap HUDView.OnRoadsClicked", "tap RoadSelectionPopupView.OnRoadClicked",
+                "touch " + (house.u - 1) + " 44", "drag " + farm.u + " 44", "tap HUDConfirmView.OnOKButtonClicked");
+            return (house, farm);
+        }
+
+        /// <summary>Changes the saved game of a session that has quit.</summary>
+        static void EditSave(string data, System.Action<JsonNode> edit)
+        {
+            string file = Path.Combine(data, "StorageGame.json");
+            JsonNode root = JsonNode.Parse(File.ReadAllText(file));
+            edit(root["v"]);
+            File.WriteAllText(file, root.ToJsonString());
+        }
+
+        static void SetBalance(JsonNode game, string currency, int amount)
+        {
+            game["GameState"]["v"]["Balance"]["v"][currency] = new JsonObject { ["t"] = "decimal", ["v"] = amount.ToString() };
+        }
+
+        [Fact]
+        public void PeopleMoveInTheFarmEmploysThemAndItsProfitIsCollectedByATap()
+        {
+            using (var game = Island())
+            {
+                var (house, farm) = HouseFarmAndRoad(game);
+                string working = game.Do("look");
+                Assert.Contains("HUDView/PopulationLabel: 10/10", working);
+                Assert.Contains("HUDView/JobsLabel: 10/10", working);
+                Assert.Contains("HUDView/MoneyLabel: 19,750", working);
+
+                string ready = game.Do("wait 61", "look");
+                Assert.Contains(farm.u + " " + farm.v + ": farm, Normal, level 0, shows cashProfitIcon (cash_green)", ready);
+                Assert.Contains("HUDView/MoneyLabel: 19,850", game.Do("touch " + farm.u + " " + farm.v, "look"));
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
+        public void AnUpgradeRunsItsTimerAndSpeedUpsWithGoldEndUpgradesAndConstructions()
+        {
+            using (var game = Island())
+            {
+                var free = FreeCorners(game, 3);
+                game.Do(BuyAt(free[0]));
+                string at = "touch " + free[0].u + " " + free[0].v;
+                string upgrading = game.Do("wait 11", at, "wait 1", "tap BuildingPopupView.OnUpgradeClicked", "wait 1", "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1", "look");
+                Assert.Contains("HUDView/MoneyLabel: 20,880", upgrading);   // 20 for the upgrade, 1,000 for the Upgrades achievement
+                Assert.Contains("house_small, Normal, level 0, upgrading", upgrading);
+
+                string upgraded = game.Do(at, "wait 1", "tap BuildingPopupView.OnSpeedupGoldClicked", "wait 1", "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1", "look");
+                Assert.Contains("house_small, Normal, level 1", upgraded);
+                Assert.Contains("HUDView/GoldLabel: 9", upgraded);
+                Assert.Contains("HUDView/PopulationLabel: 0/11", upgraded);
+
+                game.Do(BuyAt(free[1], "Commercial"));
+                string finished = game.Do("touch " + free[1].u + " " + free[1].v, "wait 1", "tap BuildingPopupView.OnSpeedupGoldClicked", "wait 1", "look");
+                Assert.Contains("farm, Normal", finished);
+                Assert.Contains("HUDView/GoldLabel: 8", finished);
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
+        public void TheSpecialBuildingsStandAtTheirCellsAndAHydroStationWaitsForItsLand()
+        {
+            using (var game = Island())
+            {
+                string refused = game.Do("touch 21 62", "wait 1", "tap BuildingPopupView.OnUpgradeClicked", "wait 1", "look");
+                Assert.Contains("GenericPopupView/bodyLabel: Buy the land under this building first.", refused);
+                game.Do("quit");
+                var tiles = HostSession.Saved(game.Data, "Game").GetProperty("IsometricGrid").GetProperty("v").GetProperty("tiles").GetProperty("v").EnumerateArray()
+                    .Select(t => t.GetProperty("v")).Select(t => t.GetProperty("prefab").GetProperty("v").GetString() + " " + t.GetProperty("u").GetProperty("v") + " " + t.GetProperty("v").GetProperty("v")).ToList();
+                Assert.Contains("hydro_station 21 62", tiles);
+                Assert.Contains("hydro_station 21 71", tiles);
+                Assert.Contains("hoover_dam 19 35", tiles);
+                Assert.Contains("trading_center 42 49", tiles);
+                Assert.Contains("exchange_office 52 69", tiles);
+            }
+        }
+
+        [Fact]
+        public void AnExchangeDealTurnsCashIntoGoldAfterItsDuration()
+        {
+            string data;
+            using (var game = Island())
+            {
+                data = game.Data;
+                game.Do("quit");
+            }
+            // As if the player had activated the exchange office and saved up.
+            EditSave(data, save =>
+            {
+                var office = save["IsometricGrid"]["v"]["tiles"]["v"].AsArray().Single(t => (string)t["v"]["prefab"]["v"] == "exchange_office");
+                save["Serializing"]["v"][(string)office["v"]["key"]["v"]]["v"]["level"] = new JsonObject { ["t"] = "int", ["v"] = 1 };
+                SetBalance(save, "Cash", 2000000);
+            });
+            using (var game = new HostSession(data))
+            {
+                game.Play();
+                string deals = game.Do("touch 52 69", "wait 1", "look");
+                Assert.Contains("0ExchangeCurrencyButton(Clone)/CashLabel: 1,875,000", deals);
+
+                string paid = game.Do("tap ExchangeButton.OnExchangeClicked #1", "wait 1", "look");
+                Assert.Contains("HUDView/MoneyLabel: 125,000", paid);
+                Assert.Contains("HUDView/GoldLabel: 10", paid);
+
+                // A day later (the achievements for the time played reward it meanwhile).
+                game.Do("wait 86400");
+                game.Do(Enumerable.Repeat("tap ReceiveRewardPopupView.OnCloseClicked", 5).ToArray());
+                Assert.Contains("HUDView/GoldLabel: 15", game.Do("wait 1", "touch 52 69", "look"));
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
+        public void ATimewarpForGoldBringsTheNextProfitSooner()
+        {
+            using (var game = Island())
+            {
+                var (house, farm) = HouseFarmAndRoad(game);
+                Assert.DoesNotContain("farm, Normal, level 0, shows cashProfitIcon", game.Do("look"));
+                Assert.Contains("[tap SpeedupPopupView.OnConfirmClicked]", game.Do("tap HUDView.OnSpeedUpTimeClicked", "wait 1", "look"));
+                string warped = game.Do("tap SpeedupPopupView.OnConfirmClicked", "wait 15", "look");
+                Assert.Contains("HUDView/GoldLabel: 8", warped);
+                Assert.Contains("farm, Normal, level 0, shows cashProfitIcon", warped);
+                Assert.Contains("GenericPopupView/bodyLabel: Time warp done (15:00)", game.Do("wait 10", "look"));
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
+        public void ReachingALevelOpensItsPopupWithTheBuildingsItUnlocksAndItsGold()
+        {
+            string data;
+            using (var game = Island())
+            {
+                data = game.Data;
+                game.Do("quit");
+            }
+            EditSave(data, save => SetBalance(save, "XP", 98));
+            using (var game = new HostSession(data))
+            {
+                game.Play();
+                var free = FreeCorners(game);
+                string level = game.Do(BuyAt(free[0]).Append("wait 1").Append("look").ToArray());
+                Assert.Contains("LevelUpPopupView/TitleLabel: You have reached level 2!", level);
+                Assert.Contains("LevelUpPopupView/BuildingLabel1: fountain", level);
+                Assert.Contains("HUDView/GoldLabel: 11", level);
+                game.Do("quit");
+            }
+        }
+    }
+}
