@@ -125,6 +125,7 @@ namespace Game.Tests
             Assert.Equal("Build a world bank first.", center.ReasonWhyCantUpgrade(out title));
             Clear(24, 44, 28, 48);
             Built<CIGWorldBank>("world_bank", 27, 47);
+            Assert.False(Prefab("world_bank").GetComponent<CIGWorldBank>().IsBuildable());   // one per city
             Assert.Equal("The world bank needs power.", center.ReasonWhyCantUpgrade(out title));
             Assert.False(center.CanUpgrade);
             Built<CIGPowerBuilding>("windmill", 22, 42);
