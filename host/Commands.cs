@@ -380,7 +380,8 @@ namespace Host
 
         /// <summary>
         /// What the island camera sees, one line a tile (a cell to touch): its name, status,
-        /// level badge and the parts shown over it; the tile being placed; the loose chests.
+        /// level badge and the parts shown over it; the tile being placed; the loose chests; the
+        /// vehicles with any balloon over them.
         /// </summary>
         private static void IslandView(StringBuilder screen)
         {
@@ -396,12 +397,12 @@ namespace Host
             {
                 GridTile tile = child.GetComponent<GridTile>();
                 Vector3 seen = island.islandCamera.WorldToScreenPoint(child.position);
-                if ((tile == null && child.GetComponent<Clickable>() == null) || !child.gameObject.activeInHierarchy || seen.x < 0 || seen.y < 0 || seen.x > UnityEngine.Screen.width || seen.y > UnityEngine.Screen.height)
+                if ((tile == null && child.GetComponent<Clickable>() == null && child.GetComponent<Vehicle>() == null) || !child.gameObject.activeInHierarchy || seen.x < 0 || seen.y < 0 || seen.x > UnityEngine.Screen.width || seen.y > UnityEngine.Screen.height)
                 {
                     continue;
                 }
                 GridIndex cell = tile != null ? tile.index : new GridIndex(island.grid.GetGridPointForPosition(child.localPosition));
-                StringBuilder line = new StringBuilder("    " + cell.u + " " + cell.v + ": " + child.name);
+                StringBuilder line = new StringBuilder("    " + cell.u + " " + cell.v + ": " + child.name.Replace("(Clone)", string.Empty));
                 Building building = child.GetComponent<Building>();
                 if (tile != null)
                 {

@@ -48,6 +48,9 @@ namespace Host
         /// </summary>
         public PrefabData[] Specials;
 
+        /// <summary>The speech balloons' settings (sprite, cooldowns and where they are kept), by CIGFeedbackManager field.</summary>
+        public Dictionary<string, JsonElement> Balloons;
+
         public PrefabData[] Buildings;
         public PrefabData[] Roads;
         public PrefabData[] Scenery;

@@ -146,7 +146,7 @@ namespace Host
                 tile.requiredGridType = data.GridType;
                 tile.canMirror = data.CanMirror;
             }
-            if (typeof(Building).IsAssignableFrom(type))
+            if (typeof(Building).IsAssignableFrom(type) || type.Name == "CIGSantaCraft")
             {
                 prefab.AddComponent<Clickable>();
             }
@@ -154,6 +154,19 @@ namespace Host
             SceneKit.Fill(component, false);
             SceneKit.Apply(component, data.Fields);
             FillParts(component);
+            // A train's locomotive, wagon and Christmas sprites, one per direction.
+            foreach (System.Reflection.FieldInfo field in SceneKit.SerializedFields(component.GetType()))
+            {
+                Type wagon = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+                if (wagon.Name == "Wagon")
+                {
+                    object sprites = Activator.CreateInstance(wagon);
+                    wagon.GetField("WagonSprites").SetValue(sprites, Array.ConvertAll(new[] { "n", "e", "s", "w" }, d => Sprite.Create(field.Name + "_" + d, new Rect(0f, 0f, 100f, 100f))));
+                    Array one = Array.CreateInstance(wagon, 1);
+                    one.SetValue(sprites, 0);
+                    field.SetValue(component, field.FieldType.IsArray ? one : sprites);
+                }
+            }
             return prefab;
         }
 

@@ -192,6 +192,13 @@ namespace Host
                 {
                     WireButtons(item);
                 }
+                if (item is Icon icon)
+                {
+                    // A balloon over a vehicle: its sprite, what a tap reaches, its pop-in.
+                    icon.SpriteRenderer = prefab.AddComponent<SpriteRenderer>();
+                    icon.ClickHandler = prefab.AddComponent<LanvoRix.Clickable>();
+                    prefab.AddComponent<Animation>();
+                }
                 s_itemPrefabs[field] = prefab;
             }
             return prefab;

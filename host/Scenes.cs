@@ -187,7 +187,7 @@ namespace Host
             achievements.definitions = AchievementDefinitions();
             islandObject.SetActive(true);
 
-            BuildManagers();
+            BuildManagers(data);
             BuildGui(prefabs);
 
             CIGTutorialManager tutorial = islandObject.AddComponent<CIGTutorialManager>();
@@ -248,7 +248,7 @@ namespace Host
         /// "you need more" popup, which runs outside the state machine: its state always active,
         /// its view woken (registered) and then closed.
         /// </summary>
-        private static void BuildManagers()
+        private static void BuildManagers(IslandData data)
         {
             List<Type> persistent = PersistentManagers();
             GameObject managers = SceneKit.Obj("Managers", null, false);
@@ -264,7 +264,14 @@ namespace Host
                     SceneKit.Fill(managers.AddComponent(type), false);
                 }
             }
+            CIGAudioManager audio = managers.GetComponent<CIGAudioManager>();
+            audio.clips = Array.ConvertAll((CIGEnums.AudioClipType[])Enum.GetValues(typeof(CIGEnums.AudioClipType)), clip => AudioClip.Create(clip.ToString(), 0, 1, 44100, false));
+            SceneKit.Set(managers.AddComponent<RandomSfxPlayer>(), "_clip", CIGEnums.AudioClipType.Applause);
+            SceneKit.Apply(managers.GetComponent<CIGFeedbackManager>(), data.Balloons);
             IconManager icons = SceneKit.Add<IconManager>(managers, true);
+            // A sprite per balloon, named after its mission, so look can tell them apart.
+            icons.Speeches = Array.ConvertAll((CIGEnums.SpeechBaloonType[])Enum.GetValues(typeof(CIGEnums.SpeechBaloonType)),
+                type => new IconManager.SpeechSpriteIcon { Type = type, SpriteName = Sprite.Create(type.ToString(), new Rect(0f, 0f, 100f, 100f)) });
             managers.SetActive(true);
 
             GameObject more = SceneKit.Obj("MoreCashGoldPopup", null, false);

@@ -1,13 +1,20 @@
 using CIGEnums;
 using IXBERO.Core;
+using UnityEngine;
 
 /// <summary>
-/// Plays the game's music and sound effects, as the settings allow. Sound is a blank placeholder
-/// here: it keeps what the settings and the ads switch on and off, and a played clip makes no
-/// sound.
+/// Plays the game's music and sound effects, as the settings allow: each AudioClipType plays its
+/// clip (clips, indexed by the type) through the manager's AudioSource.
 /// </summary>
 public class CIGAudioManager : SingletonMonobehaviour<CIGAudioManager>
 {
+    /// <summary>
+    /// One clip per AudioClipType, in the order of its values.
+    /// </summary>
+    public AudioClip[] clips = new AudioClip[0];
+
+    private AudioSource _source;
+
     public bool MusicEnabled { get; private set; }
 
     public bool SFXEnabled { get; private set; }
@@ -22,6 +29,15 @@ public class CIGAudioManager : SingletonMonobehaviour<CIGAudioManager>
     /// </summary>
     public void PlayAudioClip(AudioClipType clip)
     {
+        if (!SFXEnabled || Muted || (int)clip >= clips.Length)
+        {
+            return;
+        }
+        if (_source == null)
+        {
+            _source = gameObject.AddComponent<AudioSource>();
+        }
+        _source.PlayOneShot(clips[(int)clip]);
     }
 
     public void EnableMusic(bool enable)

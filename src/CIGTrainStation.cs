@@ -53,7 +53,7 @@ public class CIGTrainStation : CIGCommercialBuilding {
 		// Rails must cover the whole east side, or the north side when mirrored. A short neighbour
 		// list counts as missing rails.
 		List<GridTile> tiles = Tile.element.Grid.GetNeighbourTilesInDirection(Tile, Tile.mirrored ? Direction.North : Direction.East);
-		if (tiles.Count != Tile.size.u) {
+		if (tiles.Count != Tile.size.v) {
 			show = true;
 		} else {
 			foreach (var tile in tiles) {

@@ -159,8 +159,8 @@ namespace LanvoRix
         /// <summary>
         /// Clicks the tile on the cell at the world point: the last shown Clickable on the tile's
         /// object or its children (e.g. a construction overlay over the hidden building); in
-        /// demolition mode the tile is selected instead. A cell without a tile clicks what lies
-        /// loose on it (e.g. a chest left by a buy sign).
+        /// demolition mode the tile is selected instead. What lies loose on the cell comes first:
+        /// a chest left by a buy sign, a balloon over a vehicle.
         /// </summary>
         private void Tap(Vector3 world)
         {
@@ -177,8 +177,11 @@ namespace LanvoRix
                 island.destroyer.Select(tile);
                 return;
             }
-            Clickable[] clickables = tile != null ? tile.GetComponentsInChildren<Clickable>() : Array.FindAll(grid.GetComponentsInChildren<Clickable>(),
-                loose => loose.GetComponentInParent<GridTile>() == null && new GridIndex(grid.GetGridPointForPosition(loose.transform.localPosition)) == cell);
+            Clickable[] clickables = Array.FindAll(grid.GetComponentsInChildren<Clickable>(), loose => loose.GetComponentInParent<GridTile>() == null && CellAt(loose.transform.position) == cell);
+            if (clickables.Length == 0 && tile != null)
+            {
+                clickables = tile.GetComponentsInChildren<Clickable>();
+            }
             for (int i = clickables.Length - 1; i >= 0; --i)
             {
                 Renderer renderer = clickables[i].GetComponent<Renderer>();
