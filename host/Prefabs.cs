@@ -171,16 +171,18 @@ namespace Host
         }
 
         /// <summary>
-        /// Gives each "…Prefab" field the data left empty (the construction site, the demolish,
-        /// missing-road and moving icons, the upgrade sign...) a shared blank sprite prefab.
+        /// Gives each "…Prefab" or "…Balloon" field the data left empty (the construction site, the
+        /// demolish, missing-road and moving icons, the upgrade sign, the missing-rails balloon...)
+        /// a shared blank sprite prefab.
         /// </summary>
         private void FillParts(Component component)
         {
             foreach (System.Reflection.FieldInfo field in SceneKit.SerializedFields(component.GetType()))
             {
-                if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Prefab", StringComparison.Ordinal) && (GameObject)field.GetValue(component) == null)
+                bool balloon = field.Name.EndsWith("Balloon", StringComparison.Ordinal);
+                if (field.FieldType == typeof(GameObject) && (field.Name.EndsWith("Prefab", StringComparison.Ordinal) || balloon) && (GameObject)field.GetValue(component) == null)
                 {
-                    string name = field.Name.Substring(0, field.Name.Length - "Prefab".Length);
+                    string name = balloon ? field.Name : field.Name.Substring(0, field.Name.Length - "Prefab".Length);
                     GameObject part;
                     if (!_parts.TryGetValue(name, out part))
                     {

@@ -70,7 +70,12 @@ namespace Game.Tests
 
         void LayRoad(params (int u, int v)[] cells)
         {
-            island.builder.BeginRoad(Prefab("Road"));
+            Lay("Road", cells);
+        }
+
+        void Lay(string road, params (int u, int v)[] cells)
+        {
+            island.builder.BeginRoad(Prefab(road));
             foreach (var cell in cells)
             {
                 island.builder.UpdateRoad(new GridIndex(cell.u, cell.v));
@@ -158,6 +163,30 @@ namespace Game.Tests
             office.FixPowerStats();
             Assert.Equal(75, office.PowerNeeded);
             Assert.True(office.PowerConsumed <= office.PowerNeeded);
+        }
+
+        [Fact]
+        public void TrafficFollowsTheRoadAreaOfEachType()
+        {
+            LayRoad(Enumerable.Range(10, 20).Select(u => (u, 44)).ToArray());
+            Lay("Walkway", Enumerable.Range(10, 16).Select(u => (u, 40)).ToArray());
+            Host.Commands.Execute("wait 1");
+            CIGVehicleManager traffic = island.GetComponent<CIGVehicleManager>();
+            int cars = 20 / 7 / (CIGSettings.Instance.IsChristmas ? 2 : 1);   // one a 7 cells, half in the season
+            Assert.Equal(cars, traffic.GetStatsForRoadType(1).Registrations.Sum(r => r.Instances.Count));
+            Assert.Equal(2, traffic.GetStatsForRoadType(2).Registrations.Sum(r => r.Instances.Count));   // one a 8 cells
+            Assert.All(UnityEngine.Object.FindObjectsOfType<Vehicle>(), vehicle => Assert.NotNull(island.grid[vehicle.CurrentLocationIndex].Tile.GetComponent<Road>()));
+        }
+
+        [Fact]
+        public void AStationStopsTrainsOnlyWithRailsAlongItsWholeSide()
+        {
+            Clear(24, 40, 28, 44);
+            CIGTrainStation station = Built<CIGTrainStation>("train_station", 27, 43);   // 2 × 3: its east side is 3 cells long
+            Lay("Rail", (28, 43), (28, 42));
+            Assert.Empty(station.TrainStops);
+            Lay("Rail", (28, 41));
+            Assert.Equal(new[] { new GridIndex(28, 41), new GridIndex(28, 43) }, station.TrainStops.Keys.OrderBy(k => k.v));
         }
 
         [Fact]
@@ -249,7 +278,10 @@ namespace Game.Tests
             int prefabs = city.residential.Length + city.commercial.Length + city.decoration.Length + city.community.Length + city.power.Length;
             int placed = island.grid.Tiles.Count(tile => tile.GetComponent<CIGBuilding>() != null);   // the special buildings
             city.StartBuildScript();
-            Host.Commands.Execute("wait 120");
+            for (int i = 0; i < 4; i++)
+            {
+                Host.Commands.Execute("wait 30");   // at frame steps: it places a building every few frames
+            }
             city.StopBuildScript();
             Assert.Equal(placed + prefabs, island.grid.Tiles.Count(tile => tile.GetComponent<CIGBuilding>() != null));
             Assert.Contains(island.grid.Tiles, tile => tile.GetComponent<Road>() != null);
