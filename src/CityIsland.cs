@@ -155,6 +155,7 @@ public class CityIsland : MonoBehaviour, IHasNotification
 			Debug.LogError("Cannot find Game State");
 		}
 		StartCoroutine (InitVideoProviders());
+		new CIG.CIGRatingPopupManager(this, LanvoRix.Singleton<MultiplatformManager>.Instance.NativeBindings, new Messenger());
 		// HideSpinner yields one frame first, so the spinner is hidden only after the first frame
 		// has run.
 		StartCoroutine(HideSpinner());

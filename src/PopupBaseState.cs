@@ -49,10 +49,14 @@ public class PopupBaseState : State
         }
     }
 
+    /// <summary>
+    /// A popup opened over this one leaves its view open underneath (popups stack, each a depth
+    /// above the last); closing, or leaving for a state that is no popup, closes it.
+    /// </summary>
     public override void Leave(State newState, bool closeView)
     {
         PopupBaseView.PopupCount = Math.Max(0, PopupBaseView.PopupCount - 1);
-        base.Leave(newState, closeView);
+        base.Leave(newState, closeView && (Closed || !(newState is PopupBaseState)));
     }
 
     /// <summary>

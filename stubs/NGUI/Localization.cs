@@ -17,7 +17,10 @@ public static class Localization
     private static string _language;
     private static int _column;
 
-    /// <summary>The selected language; the file's first language until one is set.</summary>
+    /// <summary>
+    /// The selected language, kept in PlayerPrefs ("Language") as NGUI does; the file's first
+    /// language until one is set.
+    /// </summary>
     public static string language
     {
         get
@@ -34,6 +37,8 @@ public static class Localization
             {
                 Load();
                 _language = value;
+                // As NGUI does, the choice is kept for the next start.
+                PlayerPrefs.SetString("Language", value);
                 // A name the file does not have reads the first language's column.
                 _column = Math.Max(0, Array.IndexOf(_languages, value));
             }
@@ -102,7 +107,7 @@ public static class Localization
         }
         if (_language == null)
         {
-            _language = _languages.Length > 0 ? _languages[0] : "English";
+            _language = PlayerPrefs.GetString("Language", _languages.Length > 0 ? _languages[0] : "English");
         }
         _column = Math.Max(0, Array.IndexOf(_languages, _language));
     }

@@ -7,21 +7,31 @@ namespace UnityEngine
     /// <summary>Written to the file at each change; kept in memory only while no DataPath is set.</summary>
     public static class PlayerPrefs
     {
-        private static Dictionary<string, int> s_values;
+        private static Dictionary<string, string> s_values;
 
         public static int GetInt(string key, int defaultValue)
         {
-            return Values.TryGetValue(key, out int value) ? value : defaultValue;
+            return Values.TryGetValue(key, out string text) && int.TryParse(text, out int value) ? value : defaultValue;
         }
 
         public static void SetInt(string key, int value)
+        {
+            SetString(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        public static string GetString(string key, string defaultValue)
+        {
+            return Values.TryGetValue(key, out string value) ? value : defaultValue;
+        }
+
+        public static void SetString(string key, string value)
         {
             Values[key] = value;
             string file = FilePath;
             if (file != null)
             {
                 List<string> lines = new List<string>();
-                foreach (KeyValuePair<string, int> pair in s_values)
+                foreach (KeyValuePair<string, string> pair in s_values)
                 {
                     lines.Add(pair.Key + "\t" + pair.Value);
                 }
@@ -41,22 +51,22 @@ namespace UnityEngine
             get { return string.IsNullOrEmpty(Engine.DataPath) ? null : Path.Combine(Engine.DataPath, "PlayerPrefs.txt"); }
         }
 
-        private static Dictionary<string, int> Values
+        private static Dictionary<string, string> Values
         {
             get
             {
                 if (s_values == null)
                 {
-                    s_values = new Dictionary<string, int>();
+                    s_values = new Dictionary<string, string>();
                     string file = FilePath;
                     if (file != null && File.Exists(file))
                     {
                         foreach (string line in File.ReadAllLines(file))
                         {
                             int tab = line.LastIndexOf('\t');
-                            if (tab > 0 && int.TryParse(line.Substring(tab + 1), out int value))
+                            if (tab > 0)
                             {
-                                s_values[line.Substring(0, tab)] = value;
+                                s_values[line.Substring(0, tab)] = line.Substring(tab + 1);
                             }
                         }
                     }

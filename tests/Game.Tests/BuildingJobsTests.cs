@@ -35,6 +35,13 @@ namespace Game.Tests
                     select (u, v)).ToList();
         }
 
+        /// <summary>Closes the popups that come with time: achievement rewards and the rating request (no).</summary>
+        internal static readonly string[] Dismiss =
+        {
+            "tap ReceiveRewardPopupView.OnCloseClicked", "tap GenericPopupView.OnRedButtonClicked", "wait 1",
+            "tap ReceiveRewardPopupView.OnCloseClicked", "tap GenericPopupView.OnRedButtonClicked", "wait 1",
+        };
+
         /// <summary>Plays into the island and skips the tutorial, whose popups would cover it.</summary>
         internal static HostSession Island(string data = null)
         {

@@ -126,9 +126,11 @@ namespace Game.Tests
                 Assert.Contains("HUDView/MoneyLabel: 125,000", paid);
                 Assert.Contains("HUDView/GoldLabel: 10", paid);
 
-                // A day later (the achievements for the time played reward it meanwhile).
+                // A day later (the achievements for the time played reward it meanwhile, and the
+                // rating request comes).
                 game.Do("wait 86400");
-                game.Do(Enumerable.Repeat("tap ReceiveRewardPopupView.OnCloseClicked", 5).ToArray());
+                game.Do(Dismiss);
+                game.Do(Dismiss);
                 Assert.Contains("HUDView/GoldLabel: 15", game.Do("wait 1", "touch 52 69", "look"));
                 game.Do("quit");
             }

@@ -190,6 +190,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void QueuedPopupsOpenInOrderOnceTheyMayAndAFirstRequestGoesAhead()
+        {
+            Host.Commands.Execute("wait 6");
+            PopupManager popups = PopupManager.Instance;
+            popups.CloseRecursive(false);
+            popups.PopupsMayOpen = false;
+            popups.RequestPopup<SettingsPopupState>(null);
+            popups.RequestPopup<RoadSelectionPopupState>(null);
+            popups.RequestFirstPopup<ShopPopupState>(null);
+            Assert.IsType<HUDState>(popups.fsm.CurrentState);
+            popups.PopupsMayOpen = true;
+            var opened = new System.Collections.Generic.List<State>();
+            for (int i = 0; i < 3; i++)
+            {
+                opened.Add(popups.fsm.CurrentState);
+                ((PopupBaseState)popups.fsm.CurrentState).ClosePopup();
+                Host.Commands.Execute("wait 1");
+            }
+            Assert.Equal(new[] { typeof(ShopPopupState), typeof(SettingsPopupState), typeof(RoadSelectionPopupState) }, opened.Select(state => state.GetType()));
+            Assert.IsType<HUDState>(popups.fsm.CurrentState);
+        }
+
+        [Fact]
         public void TilesStandOnlyOnFreeOpenLandOfTheirType()
         {
             Clear(8, 32, 16, 46);

@@ -28,7 +28,8 @@ namespace Game.Tests
         {
             var game = Island();
             // The balloons' cooldowns count from the first minutes played.
-            game.Do("wait 300", "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
+            game.Do("wait 300");
+            game.Do(Dismiss);
             if (Christmas)
             {
                 game.Do("tap HUDView.OnSettingsClicked", "wait 1", "tap SettingsPopupView.OnChristmasClicked", "tap SettingsPopupView.OnCloseClicked", "wait 1");
@@ -105,6 +106,7 @@ namespace Game.Tests
                 var (u, v) = free.First(c => c.v == 43 && c.u >= 15);   // its rail loop reaches u - 3
                 var house = free.First(c => c.v == 47);
                 game.Do(BuyAt((u, v), "Commercial").Select(c => c.Replace("#1", "#4")).Append("wait 121").ToArray());
+                game.Do(Dismiss);
                 game.Do(BuyAt(house).Append("wait 11").ToArray());
                 game.Do(Lay("Road", house.u + " 48", (house.u - 1) + " 48").Split('\n'));
                 // One rail beside it is a way in, but the rails must run along its whole side.
@@ -146,7 +148,8 @@ namespace Game.Tests
                 bool seen = false, gift = false;
                 for (int i = 0; i < 60 && !gift; i++)
                 {
-                    Match craft = Regex.Match(game.Do("wait 1", "look"), @"^    (\d+) (\d+): santa_craft", RegexOptions.Multiline);
+                    game.Do(Dismiss);
+                    Match craft = Regex.Match(game.Do("look"), @"^    (\d+) (\d+): santa_craft", RegexOptions.Multiline);
                     seen |= craft.Success;
                     gift = craft.Success && game.Do("touch " + craft.Groups[1].Value + " " + craft.Groups[2].Value, "look").Contains("Managers/UI3D/Pling(Clone)/Value: 1");
                 }
