@@ -64,7 +64,7 @@ namespace Game.Tests
             using (var game = Island())
             {
                 string shop = game.Do("tap HUDView.OnShopClicked", "tap ShopPopupView.OnResidentialClicked", "look");
-                Assert.Contains("[tap ShopItem.OnClicked \"house_small\"]", shop);
+                Assert.Contains("[tap ShopItem.OnClicked \"Small House\"]", shop);
                 Assert.Contains("item(Clone)/Price: Level 2", shop);
 
                 string placing = game.Do("tap ShopItem.OnClicked #1", "tap BuyBuildingPopupView.OnBuildClicked", "drag 12 42", "look");
@@ -82,7 +82,7 @@ namespace Game.Tests
                 Assert.Contains("HUDView/LevelProgressLabel: 5%", standing);
 
                 string popup = game.Do("touch " + u + " " + v, "wait 1", "look", "tap BuildingPopupView.OnCloseClicked", "wait 1");
-                Assert.Contains("BuildingPopupView/TitleLabel: house_small", popup);
+                Assert.Contains("BuildingPopupView/TitleLabel: Small House", popup);
                 Assert.Contains("[tap BuildingPopupView.OnRelocateClicked]", popup);
 
                 // Cell 9 is on a locked block, so only the cells from 10 on are laid.

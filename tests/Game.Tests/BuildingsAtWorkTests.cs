@@ -168,7 +168,7 @@ namespace Game.Tests
                 var free = FreeCorners(game);
                 string level = game.Do(BuyAt(free[0]).Append("wait 1").Append("look").ToArray());
                 Assert.Contains("LevelUpPopupView/TitleLabel: You have reached level 2!", level);
-                Assert.Contains("LevelUpPopupView/BuildingLabel1: fountain", level);
+                Assert.Contains("LevelUpPopupView/BuildingLabel1: Fountain", level);
                 Assert.Contains("HUDView/GoldLabel: 11", level);
                 game.Do("quit");
             }

@@ -213,6 +213,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachLevelOfAnAchievementPaysOnceWhenItsTargetIsReached()
+        {
+            AchievementDefinition buildings = island.GetComponent<CIGAchievementManager>().Buildings;
+            decimal cash = gameState.Balance.GetValue("Cash");
+            buildings.Add(4);
+            Assert.Equal(cash, gameState.Balance.GetValue("Cash"));
+            buildings.Add(1);   // 5 buildings: the first level, 1,000 cash
+            Assert.Equal(cash + 1000m, gameState.Balance.GetValue("Cash"));
+            buildings.Add(4);
+            Assert.Equal(cash + 1000m, gameState.Balance.GetValue("Cash"));
+            Assert.Equal(1, buildings.Level);
+        }
+
+        [Fact]
         public void TilesStandOnlyOnFreeOpenLandOfTheirType()
         {
             Clear(8, 32, 16, 46);
