@@ -24,14 +24,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Far corners on the open blocks where a building of that size fits (building land, a road
-        /// row below) and that no rock, tree or sign shown by look covers.
+        /// Far corners on the open blocks (u 10 to 29) where a building of that size fits (building
+        /// land, a road row below) and that no rock, tree or sign shown by look covers.
         /// </summary>
         internal static List<(int u, int v)> FreeCorners(HostSession game, int size = 2)
         {
             var taken = Cells(game.Do("look"), @"\w+");
             return (from v in new[] { 43, 47 } from u in new[] { 11, 15, 19, 23, 27 }
-                    where !taken.Any(c => c.u <= u && c.u > u - size && c.v <= v && c.v > v - size)
+                    where u - size >= 9 && !taken.Any(c => c.u <= u && c.u > u - size && c.v <= v && c.v > v - size)
                     select (u, v)).ToList();
         }
 

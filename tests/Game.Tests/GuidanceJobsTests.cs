@@ -16,7 +16,7 @@ namespace Game.Tests
     {
         /// <summary>
         /// Lets the popups that come after an action come, reads each tutorial text and goes on
-        /// with Continue; rewards and level-ups are closed.
+        /// with Continue; any other popup (a reward, a level-up, the rating request) is closed.
         /// </summary>
         static void Settle(HostSession game, List<string> texts)
         {
@@ -29,9 +29,9 @@ namespace Game.Tests
                     texts.Add(text.Groups[1].Value.Trim());
                     game.Do("tap GenericPopupView.OnGreenButtonClicked");
                 }
-                else if (look.Contains("[tap ReceiveRewardPopupView.OnCloseClicked]") || look.Contains("[tap LevelUpPopupView.OnCloseClicked]"))
+                else if (look.Contains("(popup open)"))
                 {
-                    game.Do("tap ReceiveRewardPopupView.OnCloseClicked", "tap LevelUpPopupView.OnCloseClicked");
+                    game.Do("back");
                 }
                 else if (i > 2)
                 {
