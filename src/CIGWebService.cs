@@ -72,6 +72,11 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
     public WebMultipliers Multipliers { get; private set; } = new WebMultipliers();
 
     /// <summary>
+    /// Set by ReceivedEGLError until a pull has reported it.
+    /// </summary>
+    private bool _eglError;
+
+    /// <summary>
     /// The sale the server runs ("" for none) and when it ends.
     /// </summary>
     public string Sale { get; private set; } = string.Empty;
@@ -119,7 +124,11 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
     /// </summary>
     public WWW RedeemCode(string code)
     {
-        throw new NotImplementedException();
+        WWWForm form = new WWWForm();
+        form.AddField("user_id", UserId.ToString(CultureInfo.InvariantCulture));
+        form.AddField("user_key", UserKey);
+        form.AddField("code", code);
+        return new WWW(CIGGameConstants.ServerUrl + "/redeem", form);
     }
 
     /// <summary>
@@ -127,7 +136,9 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
     /// </summary>
     public void ReceivedEGLError()
     {
-        throw new NotImplementedException();
+        // The next pull tells the server, which can answer with other settings.
+        _eglError = true;
+        ForcePullRequest();
     }
 
     /// <summary>
@@ -176,11 +187,17 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
             WWWForm form = new WWWForm();
             form.AddField("user_id", UserId.ToString(CultureInfo.InvariantCulture));
             form.AddField("user_key", UserKey);
+            bool eglError = _eglError;
+            if (eglError)
+            {
+                form.AddField("egl_error", "true");
+            }
             WWW request = new WWW(CIGGameConstants.ServerUrl + "/pull", form);
             yield return request;
             _pullNow = false;
 
             bool succeeded = request.error == null && ReadPull(request.text);
+            _eglError &= !(succeeded && eglError);
             if (succeeded)
             {
                 if (PullRequestCompleted != null)

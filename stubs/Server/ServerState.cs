@@ -10,7 +10,8 @@ namespace Server
     /// <summary>
     /// Requests carry url-encoded forms; answers are JSON. Endpoints:
     /// <list type="bullet">
-    /// <item>POST /pull (user_id, user_key): the web service's pull. Without an id (or id -1),
+    /// <item>POST /pull (user_id, user_key, egl_error when the game met a graphics error, which
+    /// is counted on the player): the web service's pull. Without an id (or id -1),
     /// or with a key that does not match, a new player is registered (next id, new 8-letter key);
     /// an id and key the server does not know (it was restarted) are taken in as they are.
     /// Answers {"user_id", "user_key", "properties", "undelivered"} and hands the undelivered
@@ -24,6 +25,12 @@ namespace Server
     /// formatted_price, any other fields) adds one or replaces the one of that identifier.</item>
     /// <item>GET, POST /analytics: analytics hits, listed in the order they came.</item>
     /// <item>GET, POST /cig2-loc/error.php: crash reports, listed in the order they came.</item>
+    /// <item>GET, POST /codes (code, currency=amount fields, expired=true): the gift codes a
+    /// player may redeem once each; the code FRIENDCODE holds what a friend code gives.</item>
+    /// <item>POST /redeem (user_id, user_key, code): a gift code, or another player's key as a
+    /// friend code (each once, at most 50 friend codes). Answers the reward as a JSON dictionary
+    /// of currencies, or a word: GIFTCODE_ALREADY_USED, GIFTCODE_EXPIRED, FRIENDCODE_ALREADY_USED,
+    /// FRIENDCODE_LIMIT_REACHED, UNKNOWN_CODE.</item>
     /// </list>
     /// </summary>
     public class ServerState
@@ -35,6 +42,8 @@ namespace Server
         private readonly List<Dictionary<string, string>> _products = new List<Dictionary<string, string>>();
         private readonly List<Dictionary<string, string>> _analytics = new List<Dictionary<string, string>>();
         private readonly List<Dictionary<string, string>> _crashReports = new List<Dictionary<string, string>>();
+        private readonly Dictionary<string, Dictionary<string, string>> _codes = new Dictionary<string, Dictionary<string, string>>();
+        private const int FriendCodeLimit = 50;
         private readonly Random _random = new Random();
 
         /// <summary>Answers one request; returns the HTTP status.</summary>
@@ -90,6 +99,19 @@ namespace Server
                 case "GET /cig2-loc/error.php":
                     answer = _crashReports;
                     break;
+                case "POST /codes":
+                    if (form.TryGetValue("code", out string code))
+                    {
+                        _codes[code] = form;
+                    }
+                    answer = _codes.Values;
+                    break;
+                case "GET /codes":
+                    answer = _codes.Values;
+                    break;
+                case "POST /redeem":
+                    answer = Redeem(form);
+                    break;
                 default:
                     answer = null;
                     break;
@@ -99,7 +121,7 @@ namespace Server
                 reply = "{\"error\":\"unknown endpoint or player, or missing field\"}";
                 return 404;
             }
-            reply = JsonSerializer.Serialize(answer);
+            reply = answer as string ?? JsonSerializer.Serialize(answer);
             return 200;
         }
 
@@ -126,6 +148,10 @@ namespace Server
                 long next = _users.Count == 0 ? 1 : _users.Keys.Last() + 1;
                 user = new User(next, NewKey());
                 _users[next] = user;
+            }
+            if (form.ContainsKey("egl_error"))
+            {
+                user.EglErrors++;
             }
             Dictionary<string, object> answer = new Dictionary<string, object>
             {
@@ -154,6 +180,51 @@ namespace Server
                 }
             }
             return user.Describe();
+        }
+
+        private object Redeem(Dictionary<string, string> form)
+        {
+            if (!form.TryGetValue("user_id", out string idText) || !long.TryParse(idText, out long id) || !_users.TryGetValue(id, out User user)
+                || !form.TryGetValue("code", out string code))
+            {
+                return null;
+            }
+            Dictionary<string, string> reward;
+            User friend = _users.Values.FirstOrDefault(other => other.Key == code && other != user);
+            if (friend != null)
+            {
+                if (user.Redeemed.Contains(code))
+                {
+                    return "FRIENDCODE_ALREADY_USED";
+                }
+                if (user.Redeemed.Count(redeemed => _users.Values.Any(other => other.Key == redeemed)) >= FriendCodeLimit)
+                {
+                    return "FRIENDCODE_LIMIT_REACHED";
+                }
+                _codes.TryGetValue("FRIENDCODE", out reward);
+            }
+            else if (code == "FRIENDCODE" || !_codes.TryGetValue(code, out reward))
+            {
+                return "UNKNOWN_CODE";
+            }
+            else if (reward.TryGetValue("expired", out string expired) && expired == "true")
+            {
+                return "GIFTCODE_EXPIRED";
+            }
+            else if (user.Redeemed.Contains(code))
+            {
+                return "GIFTCODE_ALREADY_USED";
+            }
+            user.Redeemed.Add(code);
+            Dictionary<string, decimal> currencies = new Dictionary<string, decimal>();
+            foreach (KeyValuePair<string, string> field in reward ?? new Dictionary<string, string>())
+            {
+                if (decimal.TryParse(field.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal amount))
+                {
+                    currencies[field.Key] = amount;
+                }
+            }
+            return JsonSerializer.Serialize(currencies);
         }
 
         private object AddProduct(Dictionary<string, string> form)
@@ -216,9 +287,15 @@ namespace Server
 
             public Dictionary<string, decimal> Undelivered { get; } = new Dictionary<string, decimal>();
 
+            /// <summary>The gift and friend codes this player has redeemed.</summary>
+            public HashSet<string> Redeemed { get; } = new HashSet<string>();
+
+            /// <summary>The graphics (EGL) errors the game reported with its pulls.</summary>
+            public int EglErrors { get; set; }
+
             public Dictionary<string, object> Describe()
             {
-                return new Dictionary<string, object> { { "user_id", Id }, { "user_key", Key }, { "undelivered", Undelivered } };
+                return new Dictionary<string, object> { { "user_id", Id }, { "user_key", Key }, { "undelivered", Undelivered }, { "egl_errors", EglErrors } };
             }
         }
     }

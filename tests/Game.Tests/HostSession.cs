@@ -100,6 +100,16 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Sets something on the server stand-in, as its operator would (a url-encoded form).</summary>
+        public static string Post(string path, string form)
+        {
+            using (var client = new HttpClient())
+            {
+                var content = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded");
+                return client.PostAsync(ServerUrl + path, content).Result.Content.ReadAsStringAsync().Result;
+            }
+        }
+
         static string StartServer()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -227,6 +227,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGraphicsErrorIsReportedToTheServerWithTheNextPull()
+        {
+            Debug.LogError("[EGL] eglSwapBuffers failed");
+            Host.Commands.Execute("wait 2");
+            long id = CIGWebService.Instance.UserId;
+            var user = System.Text.Json.JsonDocument.Parse(HostSession.Get("/users")).RootElement.EnumerateArray().Single(u => u.GetProperty("user_id").GetInt64() == id);
+            Assert.Equal(1, user.GetProperty("egl_errors").GetInt32());
+        }
+
+        [Fact]
         public void TilesStandOnlyOnFreeOpenLandOfTheirType()
         {
             Clear(8, 32, 16, 46);

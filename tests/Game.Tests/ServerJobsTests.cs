@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Xunit;
+using static Game.Tests.BuildingJobsTests;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// What the game's servers give, played through the host against the server stand-in, with
+    /// the stand-in set up as its operator would: pushed currencies and codes.
+    /// </summary>
+    public class ServerJobsTests
+    {
+        /// <summary>The player's id on the server, found by the friend code the HUD's social menu shows.</summary>
+        static long UserId(HostSession game)
+        {
+            string key = Regex.Match(game.Do("tap HUDView.OnSocialClicked", "wait 1", "look"), "friendcodeLabel: Your friend code: (\\w+)").Groups[1].Value;
+            game.Do("tap QuanoTroMenuPopupView.OnCloseClicked", "wait 1");
+            return JsonDocument.Parse(HostSession.Get("/users")).RootElement.EnumerateArray()
+                .Single(user => user.GetProperty("user_key").GetString() == key).GetProperty("user_id").GetInt64();
+        }
+
+        static string Redeem(HostSession game, string code)
+        {
+            return game.Do("tap HUDView.OnSocialClicked", "wait 1", "tap QuanoTroMenuPopupView.OnGiftsClicked", "wait 1",
+                "type SocialPopupView.RedeemInputbox " + code, "tap SocialPopupView.OnRedeemClicked", "wait 2", "look");
+        }
+
+        [Fact]
+        public void CurrenciesPushedByTheServerArriveWithTheNextPull()
+        {
+            using (var game = Island())
+            {
+                HostSession.Post("/give", "user_id=" + UserId(game) + "&Gold=7");
+                // The next pull comes 5 minutes on, after the rating request and the rewards for
+                // the time played, which are closed in turn.
+                string delivered = game.Do("wait 301");
+                for (int i = 0; i < 6; i++)
+                {
+                    string look = game.Do("look");
+                    delivered += look;
+                    game.Do(look.Contains("[tap GenericPopupView.OnRedButtonClicked") ? "tap GenericPopupView.OnRedButtonClicked" : "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
+                }
+                Assert.Contains("ReceiveRewardPopupView/TitleLabel: You received", delivered);
+                Assert.Contains("HUDView/GoldLabel: 17", game.Do("look"));
+                Assert.Contains("HUDView/GoldLabel: 17", game.Do("wait 301", "look"));   // delivered once
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
+        public void AGiftCodeAndAFriendsCodeAreRedeemedOnceEach()
+        {
+            string gift = "GIFT" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            HostSession.Post("/codes", "code=" + gift + "&Cash=500");
+            HostSession.Post("/codes", "code=FRIENDCODE&Gold=2");
+            string friend = JsonDocument.Parse(HostSession.Post("/pull", "user_id=-1")).RootElement.GetProperty("user_key").GetString();
+            using (var game = Island())
+            {
+                string granted = Redeem(game, gift);
+                Assert.Contains("HUDView/MoneyLabel: 20,500", granted);
+                Assert.Contains("ReceiveRewardPopupView/TitleLabel: You received", granted);
+                game.Do("tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
+                Assert.Contains("GenericPopupView/bodyLabel: You have already used this gift code.", Redeem(game, gift));
+                game.Do("tap GenericPopupView.OnCloseClicked", "wait 1");
+                Assert.Contains("GenericPopupView/bodyLabel: This code does not exist.", Redeem(game, "NOSUCHCODE"));
+                game.Do("tap GenericPopupView.OnCloseClicked", "wait 1");
+
+                Assert.Contains("HUDView/GoldLabel: 12", Redeem(game, friend));
+                game.Do("tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
+                Assert.Contains("GenericPopupView/bodyLabel: You have already used this friend code.", Redeem(game, friend));
+                game.Do("quit");
+            }
+        }
+    }
+}
