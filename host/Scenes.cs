@@ -256,7 +256,7 @@ namespace Host
             {
                 typeof(CIGAudioManager), typeof(IXBERO.Scheduling.Scheduler), typeof(CIGLocalNotificationManager),
                 typeof(CIGVariables), typeof(InputManager), typeof(CIGFeedbackManager), typeof(CIGSessionRestarter),
-                typeof(CIGCityAdvisor),
+                typeof(CIGCityAdvisor), typeof(CIGStoreManager),
             })
             {
                 if (!persistent.Contains(type))
@@ -264,6 +264,7 @@ namespace Host
                     SceneKit.Fill(managers.AddComponent(type), false);
                 }
             }
+            SceneKit.Set(managers.GetComponent<CIGStoreManager>(), "_purchaseHandler", managers.AddComponent<CIG.PurchaseHandler>());
             CIGAudioManager audio = managers.GetComponent<CIGAudioManager>();
             audio.clips = Array.ConvertAll((CIGEnums.AudioClipType[])Enum.GetValues(typeof(CIGEnums.AudioClipType)), clip => AudioClip.Create(clip.ToString(), 0, 1, 44100, false));
             SceneKit.Set(managers.AddComponent<RandomSfxPlayer>(), "_clip", CIGEnums.AudioClipType.Applause);

@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The item list of one shop category, opened from ShopPopupState or PopupManager: the
 /// buildings of that category that may be built, in build menu order, or the store's currency
-/// products. A tap on a building offers it in BuyBuildingPopupState.
+/// products. A tap on a building offers it in BuyBuildingPopupState; a tap on a product buys it.
 /// </summary>
 public class ShopItemsPopupState : PopupBaseState
 {
@@ -94,6 +94,10 @@ public class ShopItemsPopupState : PopupBaseState
         else if (item.Item is ShopItem.ShopItemInfo)
         {
             ((ShopItem.ShopItemInfo)item.Item).Action();
+        }
+        else if (item.Item is CIG.TROTOStoreProduct)
+        {
+            SingletonMonobehaviour<CIGStoreManager>.Instance.PurchaseHandler.Purchase((CIG.TROTOStoreProduct)item.Item, null);
         }
     }
 }

@@ -237,6 +237,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnlyAPaidPackOfTheShopIsGiven()
+        {
+            CIG.TROTOStoreProduct Pack(string category)
+            {
+                return new CIG.TROTOStoreProduct(new System.Collections.Generic.Dictionary<string, object> { { "identifier", "pack_" + category }, { "price", "1" }, { "gold_value", "20" }, { "category", category } });
+            }
+            CIG.PurchaseHandler purchases = CIGStoreManager.Instance.PurchaseHandler;
+            var given = new System.Collections.Generic.List<bool>();
+            purchases.Purchase(Pack("shop"), given.Add);                 // not paid
+            UnityEngine.Purchasing.StoreBilling.PayNextPurchase();
+            purchases.Purchase(Pack("shopSale"), given.Add);
+            UnityEngine.Purchasing.StoreBilling.PayNextPurchase();
+            purchases.Purchase(Pack("offerwall"), given.Add);            // paid, but no shop pack
+            Host.Commands.Execute("wait 0.1");
+            Assert.Equal(new[] { false, true, false }, given);
+            Assert.Equal(30m, gameState.Balance.GetValue("Gold"));
+        }
+
+        [Fact]
         public void TilesStandOnlyOnFreeOpenLandOfTheirType()
         {
             Clear(8, 32, 16, 46);

@@ -51,6 +51,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCurrencyShopListsTheStorePacksAndAPurchaseIsRefusedAsUnpaid()
+        {
+            HostSession.Post("/products", "identifier=gold_pack_1&price=0.99&formatted_price=0.99 EUR&gold_value=20&category=shop");
+            using (var game = Island())
+            {
+                string shop = game.Do("tap HUDView.OnShopClicked", "tap ShopPopupView.OnCurrenciesClicked", "wait 1", "look");
+                Assert.Contains("[tap ShopItem.OnClicked \"20\"]", shop);
+                // The answer waits for the shop's popups to close (back, twice), as queued popups do.
+                string refused = game.Do("tap ShopItem.OnClicked #1", "wait 1", "back", "wait 1", "back", "wait 1", "look");
+                Assert.Contains("Store: gold_pack_1 not paid", refused);
+                Assert.Contains("GenericPopupView/bodyLabel: The purchase was not completed. Nothing was charged.", refused);
+                Assert.Contains("HUDView/GoldLabel: 10", refused);
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
         public void AGiftCodeAndAFriendsCodeAreRedeemedOnceEach()
         {
             string gift = "GIFT" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
