@@ -51,6 +51,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AServerSaleShowsOnTheHudAndANewerVersionOffersItsUpdate()
+        {
+            long expiry = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7200;
+            HostSession.Post("/properties", "sale=cash&sale_expiry=" + expiry + "&latest_version=9.9");
+            try
+            {
+                using (var game = Island())
+                {
+                    // Both come with the next pull, five minutes on.
+                    string seen = game.Do("wait 301");
+                    for (int i = 0; i < 6 && !seen.Contains("OpenURL: market://"); i++)
+                    {
+                        string look = game.Do("look");
+                        seen += look;
+                        seen += game.Do(look.Contains("older version") ? "tap GenericPopupView.OnGreenButtonClicked" : look.Contains("[tap GenericPopupView.OnRedButtonClicked") ? "tap GenericPopupView.OnRedButtonClicked" : "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
+                    }
+                    Assert.Contains("You are playing an older version.", seen);
+                    string hud = game.Do("look");
+                    Assert.Contains("HUDView/SaleLabel: 1h 5", hud);   // the countdown of the 2 hours
+                    game.Do("quit");
+                }
+            }
+            finally
+            {
+                HostSession.Post("/properties", "sale=&sale_expiry=&latest_version=");
+            }
+        }
+
+        [Fact]
         public void TheCurrencyShopListsTheStorePacksAndAPurchaseIsRefusedAsUnpaid()
         {
             HostSession.Post("/products", "identifier=gold_pack_1&price=0.99&formatted_price=0.99 EUR&gold_value=20&category=shop");
