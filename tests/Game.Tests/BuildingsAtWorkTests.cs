@@ -125,6 +125,10 @@ namespace Game.Tests
                 string paid = game.Do("tap ExchangeButton.OnExchangeClicked #1", "wait 1", "look");
                 Assert.Contains("HUDView/MoneyLabel: 125,000", paid);
                 Assert.Contains("HUDView/GoldLabel: 10", paid);
+                // Going to the background schedules its reminder, unless notifications are off.
+                Assert.Contains("Notification in 864", game.Do("pause", "resume", "wait 1"));
+                game.Do("tap HUDView.OnSettingsClicked", "wait 1", "tap SettingsPopupView.OnNotificationsClicked", "tap SettingsPopupView.OnCloseClicked", "wait 1");
+                Assert.DoesNotContain("Notification in", game.Do("pause", "resume", "wait 1"));
 
                 // A day later (the achievements for the time played reward it meanwhile, and the
                 // rating request comes).

@@ -227,6 +227,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnErrorTheGameLogsIsPostedToTheCrashReports()
+        {
+            string error = "Test error " + System.Guid.NewGuid().ToString("N");
+            Debug.LogError(error);
+            Host.Commands.Execute("wait 1");
+            Assert.Contains(error, HostSession.Get("/cig2-loc/error.php"));
+        }
+
+        [Fact]
         public void AGraphicsErrorIsReportedToTheServerWithTheNextPull()
         {
             Debug.LogError("[EGL] eglSwapBuffers failed");
