@@ -227,6 +227,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASaleJoinsAnotherWithTheEarlierExpiry()
+        {
+            DateTime soon = DateTime.UtcNow.AddHours(2);
+            var goldSale = new CIGSaleManager.Sale(soon, CIGSaleManager.Sale.GoldSaleType);
+            var combined = goldSale.Combine(new CIGSaleManager.Sale(soon.AddHours(1), "cash,expansions"));
+            Assert.True(combined.Gold && combined.Cash && combined.Expansions && !combined.Private);
+            Assert.Equal(soon, combined.Expiration);
+            Assert.Same(goldSale, goldSale.Combine(new CIGSaleManager.Sale()));
+            Assert.True(new CIGSaleManager.Sale(CIGSaleManager.Sale.PrivateSaleType).Gold);   // a private sale is a cash and gold sale
+        }
+
+        [Fact]
         public void AnErrorTheGameLogsIsPostedToTheCrashReports()
         {
             string error = "Test error " + System.Guid.NewGuid().ToString("N");
