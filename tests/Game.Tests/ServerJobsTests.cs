@@ -80,6 +80,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WhatThePlayerDoesReachesTheAnalytics()
+        {
+            int before = JsonDocument.Parse(HostSession.Get("/analytics")).RootElement.GetArrayLength();
+            using (var game = Island())
+            {
+                var (u, v) = FreeCorners(game)[0];
+                game.Do(BuyAt((u, v)));
+                game.Do("touch " + u + " " + v, "wait 1", "tap BuildingPopupView.OnSpeedupGoldClicked", "wait 1", "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
+                game.Do("touch " + u + " " + v, "wait 1", "tap BuildingPopupView.OnDestroyClicked", "tap GenericPopupView.OnGreenButtonClicked", "wait 6");
+                game.Do("tap HUDView.OnSpeedUpTimeClicked", "wait 1", "tap SpeedupPopupView.OnConfirmClicked", "wait 30", "quit");
+            }
+            var hits = JsonDocument.Parse(HostSession.Get("/analytics")).RootElement.EnumerateArray().Skip(before)
+                .Select(hit => hit.GetProperty("category").GetString() + "/" + hit.GetProperty("action").GetString()).ToList();
+            foreach (string hit in new[] { "Game/First run", "Screen/Loadingscreen", "Screen/Tutorial", "Tutorial/Completed", "Building/Construction",
+                "Gold spent/Speedup construction", "Building/Destroy", "Screen/Timewarp", "Gold spent/Timewarp" })
+            {
+                Assert.Contains(hit, hits);
+            }
+        }
+
+        [Fact]
         public void TheCurrencyShopListsTheStorePacksAndAPurchaseIsRefusedAsUnpaid()
         {
             HostSession.Post("/products", "identifier=gold_pack_1&price=0.99&formatted_price=0.99 EUR&gold_value=20&category=shop");
@@ -112,6 +133,9 @@ namespace Game.Tests
                 Assert.Contains("GenericPopupView/bodyLabel: You have already used this gift code.", Redeem(game, gift));
                 game.Do("tap GenericPopupView.OnCloseClicked", "wait 1");
                 Assert.Contains("GenericPopupView/bodyLabel: This code does not exist.", Redeem(game, "NOSUCHCODE"));
+                game.Do("tap GenericPopupView.OnCloseClicked", "wait 1");
+                HostSession.Post("/codes", "code=" + gift + "OLD&Gold=1&expired=true");
+                Assert.Contains("GenericPopupView/bodyLabel: This code has expired.", Redeem(game, gift + "OLD"));
                 game.Do("tap GenericPopupView.OnCloseClicked", "wait 1");
 
                 Assert.Contains("HUDView/GoldLabel: 12", Redeem(game, friend));
