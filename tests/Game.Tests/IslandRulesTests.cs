@@ -239,6 +239,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFirstPrivateSaleComesAtLevel12AfterTheTutorialAndLasts36Hours()
+        {
+            gameState.SetValue("Level", 12);
+            Assert.False(CIGSaleManager.Instance.CurrentSale.Private);   // the tutorial is not done
+            island.GetComponent<CIGTutorialManager>().QuitTutorial();
+            gameState.SetValue("Level", 13);
+            CIGSaleManager.Sale sale = CIGSaleManager.Instance.CurrentSale;
+            Assert.True(sale.Private);
+            Assert.InRange((sale.Expiration - DateTime.UtcNow).TotalHours, 35.9, 36);
+        }
+
+        [Fact]
         public void AnErrorTheGameLogsIsPostedToTheCrashReports()
         {
             string error = "Test error " + System.Guid.NewGuid().ToString("N");
