@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -41,6 +43,30 @@ namespace Game.Tests
             "tap ReceiveRewardPopupView.OnCloseClicked", "tap GenericPopupView.OnRedButtonClicked", "wait 1",
             "tap ReceiveRewardPopupView.OnCloseClicked", "tap GenericPopupView.OnRedButtonClicked", "wait 1",
         };
+
+        /// <summary>
+        /// A new island played (the tutorial skipped) and quit, its saved game then changed as if the
+        /// player had played on; returns its data folder.
+        /// </summary>
+        internal static string SavedIsland(Action<JsonNode> edit)
+        {
+            string data;
+            using (var game = Island())
+            {
+                data = game.Data;
+                game.Do("quit");
+            }
+            string file = Path.Combine(data, "StorageGame.json");
+            JsonNode root = JsonNode.Parse(File.ReadAllText(file));
+            edit(root["v"]);
+            File.WriteAllText(file, root.ToJsonString());
+            return data;
+        }
+
+        internal static void SetBalance(JsonNode game, string currency, int amount)
+        {
+            game["GameState"]["v"]["Balance"]["v"][currency] = new JsonObject { ["t"] = "decimal", ["v"] = amount.ToString() };
+        }
 
         /// <summary>Plays into the island and skips the tutorial, whose popups would cover it.</summary>
         internal static HostSession Island(string data = null)
@@ -116,14 +142,7 @@ namespace Game.Tests
         [Fact]
         public void WithoutEnoughCashTheMissingCashIsPaidWithGold()
         {
-            string data;
-            using (var game = Island())
-            {
-                data = game.Data;
-                game.Do("quit");
-            }
-            string file = Path.Combine(data, "StorageGame.json");
-            File.WriteAllText(file, File.ReadAllText(file).Replace("\"Cash\":{\"t\":\"decimal\",\"v\":\"20000\"}", "\"Cash\":{\"t\":\"decimal\",\"v\":\"50\"}"));
+            string data = SavedIsland(save => SetBalance(save, "Cash", 50));
             using (var game = new HostSession(data))
             {
                 game.Play();

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -23,20 +22,6 @@ namespace Game.Tests
             game.Do("wait 21", "tap HUDView.OnRoadsClicked", "tap RoadSelectionPopupView.OnRoadClicked",
                 "touch " + (house.u - 1) + " 44", "drag " + farm.u + " 44", "tap HUDConfirmView.OnOKButtonClicked");
             return (house, farm);
-        }
-
-        /// <summary>Changes the saved game of a session that has quit.</summary>
-        static void EditSave(string data, System.Action<JsonNode> edit)
-        {
-            string file = Path.Combine(data, "StorageGame.json");
-            JsonNode root = JsonNode.Parse(File.ReadAllText(file));
-            edit(root["v"]);
-            File.WriteAllText(file, root.ToJsonString());
-        }
-
-        static void SetBalance(JsonNode game, string currency, int amount)
-        {
-            game["GameState"]["v"]["Balance"]["v"][currency] = new JsonObject { ["t"] = "decimal", ["v"] = amount.ToString() };
         }
 
         [Fact]
@@ -103,14 +88,8 @@ namespace Game.Tests
         [Fact]
         public void AnExchangeDealTurnsCashIntoGoldAfterItsDuration()
         {
-            string data;
-            using (var game = Island())
-            {
-                data = game.Data;
-                game.Do("quit");
-            }
             // As if the player had activated the exchange office and saved up.
-            EditSave(data, save =>
+            string data = SavedIsland(save =>
             {
                 var office = save["IsometricGrid"]["v"]["tiles"]["v"].AsArray().Single(t => (string)t["v"]["prefab"]["v"] == "exchange_office");
                 save["Serializing"]["v"][(string)office["v"]["key"]["v"]]["v"]["level"] = new JsonObject { ["t"] = "int", ["v"] = 1 };
@@ -159,13 +138,7 @@ namespace Game.Tests
         [Fact]
         public void ReachingALevelOpensItsPopupWithTheBuildingsItUnlocksAndItsGold()
         {
-            string data;
-            using (var game = Island())
-            {
-                data = game.Data;
-                game.Do("quit");
-            }
-            EditSave(data, save => SetBalance(save, "XP", 98));
+            string data = SavedIsland(save => SetBalance(save, "XP", 98));
             using (var game = new HostSession(data))
             {
                 game.Play();

@@ -88,17 +88,8 @@ namespace Game.Tests
         [Fact]
         public void AStationWithRailsAlongItsSideEarnsWhenItsTrainStops()
         {
-            string data;
-            using (var game = Island())
-            {
-                data = game.Data;
-                game.Do("quit");
-            }
             // As if the player had reached level 4, where the station unlocks.
-            string file = System.IO.Path.Combine(data, "StorageGame.json");
-            JsonNode save = JsonNode.Parse(System.IO.File.ReadAllText(file));
-            save["v"]["GameState"]["v"]["Level"] = new JsonObject { ["t"] = "int", ["v"] = 4 };
-            System.IO.File.WriteAllText(file, save.ToJsonString());
+            string data = SavedIsland(save => save["GameState"]["v"]["Level"] = new JsonObject { ["t"] = "int", ["v"] = 4 });
             using (var game = new HostSession(data))
             {
                 game.Play();
