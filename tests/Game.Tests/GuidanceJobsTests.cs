@@ -142,6 +142,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStudiosLinksOpenTheirAddresses()
+        {
+            using (var game = new HostSession())
+            {
+                string loading = game.Do("wait 3", "tap CIGLoadingScreen.OnFacebookClick", "tap CIGLoadingScreen.OnTwitterClick", "tap CIGLoadingScreen.OnSSClick",
+                    "tap CIGLoadingScreen.OnWallOfFameClick", "tap CIGLoadingScreen.OnPrivacyPolicyClicked");
+                foreach (string address in new[] { "https://www.facebook.com/ExampleStudioGames", "https://twitter.com/ExampleStudio", "http://www.studio.example/",
+                    "http://www.studio.example/vips-wall-of-fame", "http://www.studio.example/privacy-policy/" })
+                {
+                    Assert.Contains("OpenURL: " + address + "\n", loading.Replace("\r", ""));
+                }
+                game.Do("tap CIGLoadingScreen.OnPlayClick", "wait 6", "tap GenericPopupView.OnCloseClicked", "wait 1",
+                    "tap HUDView.OnQuitTutorialClicked", "wait 1", "tap GenericPopupView.OnGreenButtonClicked", "wait 1");
+                Assert.Contains("OpenURL: http://social.example/studio-page", game.Do("tap HUDView.OnFacebookClicked"));
+                string social = game.Do("wait 1", "tap HUDView.OnSocialClicked", "wait 1", "tap QuanoTroMenuPopupView.OnGiftsClicked", "wait 1",
+                    "tap SocialPopupView.OnFacebookClicked", "tap SocialPopupView.OnTwitterClicked");
+                Assert.Contains("OpenURL: https://www.facebook.com/ExampleCityStudio", social);
+                Assert.Contains("OpenURL: https://twitter.com/ExampleCityStudio", social);
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
         public void TheRatingRequestComesAtAQuietMomentAndYesOpensTheStorePage()
         {
             using (var game = Island())
