@@ -381,6 +381,10 @@ namespace Host
                     upgrade.method = "OnUpgradeClicked";
                 }
             }
+            else if (view is AchievementPopupView achievement)
+            {
+                SceneKit.Obj("Label", achievement.VideoButton).AddComponent<UILabel>();
+            }
             else if (view is LanguagePopupView)
             {
                 GameObject grid = SceneKit.Obj("Grid", view.gameObject);

@@ -188,6 +188,8 @@ public class CityIsland : MonoBehaviour, IHasNotification
 	private IEnumerator InitVideoProviders()
 	{
 		yield return new WaitForSeconds(2);
+		// Up to 10 rewarded videos a day, 5 minutes apart.
+		LanvoRix.Singleton<LanvoRix.Ads.VideoRewards2Manager>.Instance.Initialise(TimeSpan.FromDays(1), 10, TimeSpan.FromMinutes(5));
 		LanvoRix.Singleton<CrashWatchingVideoManager>.Instance.InitProviders();
 	}
 	

@@ -142,6 +142,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWatchedVideoCountsAndTheNextWaitsItsGap()
+        {
+            using (var game = Island())
+            {
+                Assert.Contains("[tap HUDView.OnProgressVideosClicked]", game.Do("wait 3", "look"));
+                string watched = game.Do("tap HUDView.OnProgressVideosClicked", "wait 1", "tap AchievementPopupView.OnVideoClicked", "wait 2", "look");
+                Assert.Contains("ReceiveRewardPopupView/TitleLabel: Watch 1 video", watched);
+                // The next reward waits its 5 minutes (of the device's clock).
+                Assert.DoesNotContain("[tap HUDView.OnProgressVideosClicked]", game.Do("tap ReceiveRewardPopupView.OnCloseClicked", "wait 1", "look"));
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
         public void TheStudiosLinksOpenTheirAddresses()
         {
             using (var game = new HostSession())
