@@ -22,6 +22,7 @@ namespace Host
             { "itemPrefab", typeof(ShopItem) },
             { "PlingPrefab", typeof(Pling) },
             { "MissionPrefab", typeof(Icon) },
+            { "OtherGameItemPrefab", typeof(OtherGameItem) },
         };
 
         private static readonly Dictionary<string, GameObject> s_itemPrefabs = new Dictionary<string, GameObject>();

@@ -41,6 +41,8 @@ namespace Host
             new[] { typeof(SSPCreatePopupState), typeof(SSPCreatePopupView) },
             new[] { typeof(SSPLoginPopupState), typeof(SSPLoginPopupView) },
             new[] { typeof(LeaderboardsPopupState), typeof(LeaderboardsPopupView) },
+            new[] { typeof(PromoPopupState), typeof(PromoPopupView) },
+            new[] { typeof(OtherGamesPopupState), typeof(OtherGamesPopupView) },
         };
 
         /// <summary>Made once (prefabs outlive scenes), again after Engine.Reset destroyed them.</summary>
@@ -256,7 +258,7 @@ namespace Host
             {
                 typeof(CIGAudioManager), typeof(IXBERO.Scheduling.Scheduler), typeof(CIGLocalNotificationManager),
                 typeof(CIGVariables), typeof(InputManager), typeof(CIGFeedbackManager), typeof(CIGSessionRestarter),
-                typeof(CIGCityAdvisor), typeof(CIGStoreManager),
+                typeof(CIGCityAdvisor), typeof(CIGStoreManager), typeof(IXBERO.Promo.QuanoTroGamesPopupScheduler),
             })
             {
                 if (!persistent.Contains(type))
@@ -304,6 +306,12 @@ namespace Host
             roads.walkwayPrefab = prefabs.Road(ROADTYPE.WALKWAY);
             roads.riverPrefab = prefabs.Road(ROADTYPE.RIVER);
             roads.railPrefab = prefabs.Road(ROADTYPE.RAILROAD);
+            // The promotion's states each fetch the studio's games; the other-games list has its grid.
+            foreach (State promo in new State[] { fsmObject.GetComponentInChildren<PromoPopupState>(), fsmObject.GetComponentInChildren<OtherGamesPopupState>() })
+            {
+                SceneKit.Set(promo, "ssGames", promo.gameObject.AddComponent<IXBERO.Promo.QuanoTroGames>());
+                SceneKit.Fill(promo, true);
+            }
 
             PopupManager popups = SceneKit.Add<PopupManager>(gui, true);
             popups.overlay.SetActive(false);

@@ -23,6 +23,8 @@ namespace Server
     /// one, an empty value removes it.</item>
     /// <item>GET, POST /products: the in-app products; a post (identifier, price,
     /// formatted_price, any other fields) adds one or replaces the one of that identifier.</item>
+    /// <item>GET, POST /games: the studio's games the promotion lists; a post (package, name)
+    /// adds one or replaces the one of that package.</item>
     /// <item>GET, POST /analytics: analytics hits, listed in the order they came.</item>
     /// <item>GET, POST /cig2-loc/error.php: crash reports, listed in the order they came.</item>
     /// <item>GET, POST /codes (code, currency=amount fields, expired=true): the gift codes a
@@ -40,6 +42,7 @@ namespace Server
         private readonly SortedDictionary<long, User> _users = new SortedDictionary<long, User>();
         private readonly Dictionary<string, string> _properties = new Dictionary<string, string>();
         private readonly List<Dictionary<string, string>> _products = new List<Dictionary<string, string>>();
+        private readonly List<Dictionary<string, string>> _games = new List<Dictionary<string, string>>();
         private readonly List<Dictionary<string, string>> _analytics = new List<Dictionary<string, string>>();
         private readonly List<Dictionary<string, string>> _crashReports = new List<Dictionary<string, string>>();
         private readonly Dictionary<string, Dictionary<string, string>> _codes = new Dictionary<string, Dictionary<string, string>>();
@@ -80,10 +83,16 @@ namespace Server
                     answer = _properties;
                     break;
                 case "POST /products":
-                    answer = AddProduct(form);
+                    answer = AddOrReplace(_products, form, "identifier");
                     break;
                 case "GET /products":
                     answer = _products;
+                    break;
+                case "POST /games":
+                    answer = AddOrReplace(_games, form, "package");
+                    break;
+                case "GET /games":
+                    answer = _games;
                     break;
                 case "POST /analytics":
                     _analytics.Add(form);
@@ -227,14 +236,14 @@ namespace Server
             return JsonSerializer.Serialize(currencies);
         }
 
-        private object AddProduct(Dictionary<string, string> form)
+        private static object AddOrReplace(List<Dictionary<string, string>> list, Dictionary<string, string> form, string key)
         {
-            if (!form.TryGetValue("identifier", out string identifier))
+            if (!form.TryGetValue(key, out string value))
             {
                 return null;
             }
-            _products.RemoveAll(product => product["identifier"] == identifier);
-            _products.Add(form);
+            list.RemoveAll(item => item[key] == value);
+            list.Add(form);
             return form;
         }
 

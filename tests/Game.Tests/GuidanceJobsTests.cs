@@ -179,6 +179,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStudiosOtherGamesAreListedAndPromotedOnALevel10Island()
+        {
+            HostSession.Post("/games", "package=" + CIGGameConstants.PackageName + "&name=This game");
+            HostSession.Post("/games", "package=com.example.skytown&name=Sky Town");
+            string data = SavedIsland(save => save["GameState"]["v"]["Level"] = new System.Text.Json.Nodes.JsonObject { ["t"] = "int", ["v"] = 10 });
+            using (var game = new HostSession(data))
+            {
+                game.Play();
+                Assert.DoesNotContain("PromoPopupState", game.Do("wait 5", "look"));
+                Assert.Contains("state: PromoPopupState", game.Do("wait 6", "look"));
+                Assert.Contains("OpenURL: market://details?id=com.example.skytown", game.Do("tap PromoPopupView.OnPromoClicked"));
+
+                // Once shown, no other promo comes; the list leaves out this game itself.
+                Assert.DoesNotContain("PromoPopupState", game.Do("tap PromoPopupView.OnCloseClicked", "wait 3", "look"));
+                string list = game.Do("tap HUDView.OnSettingsClicked", "tap SettingsPopupView.OnOtherGamesClicked", "look");
+                Assert.Contains("Grid/00/titleLabel: Sky Town", list);
+                Assert.DoesNotContain("This game", list);
+                Assert.Contains("OpenURL: market://details?id=com.example.skytown", game.Do("tap OtherGameItem.OnDownloadButtonClick #1"));
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
         public void TheRatingRequestComesAtAQuietMomentAndYesOpensTheStorePage()
         {
             using (var game = Island())

@@ -8,6 +8,18 @@ namespace IXBERO.Promo
     /// </summary>
     public class QuanoTroGame
     {
+        private readonly string _packageName;
+        private readonly Action<string> _openAppInStore;
+        private readonly Func<string, bool> _isAppInstalled;
+
+        public QuanoTroGame(string packageName, string displayName, Action<string> openAppInStore, Func<string, bool> isAppInstalled)
+        {
+            _packageName = packageName;
+            DisplayName = displayName;
+            _openAppInStore = openAppInStore;
+            _isAppInstalled = isAppInstalled;
+        }
+
         public string DisplayName { get; private set; }
 
         public Texture AppIcon { get; private set; }
@@ -16,12 +28,12 @@ namespace IXBERO.Promo
 
         public bool IsInstalled
         {
-            get { throw new NotImplementedException(); }
+            get { return _isAppInstalled(_packageName); }
         }
 
         public void OpenInAppStore()
         {
-            throw new NotImplementedException();
+            _openAppInStore(_packageName);
         }
     }
 }
