@@ -306,6 +306,7 @@ namespace Host
             roads.walkwayPrefab = prefabs.Road(ROADTYPE.WALKWAY);
             roads.riverPrefab = prefabs.Road(ROADTYPE.RIVER);
             roads.railPrefab = prefabs.Road(ROADTYPE.RAILROAD);
+            SceneKit.Set(fsmObject.GetComponentInChildren<QuanoTroMenuPopupState>(), "faqURL", "http://www.studio.example/faq/");
             // The promotion's states each fetch the studio's games; the other-games list has its grid.
             foreach (State promo in new State[] { fsmObject.GetComponentInChildren<PromoPopupState>(), fsmObject.GetComponentInChildren<OtherGamesPopupState>() })
             {

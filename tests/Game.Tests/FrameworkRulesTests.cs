@@ -114,6 +114,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithoutTheNativeConsentPluginEachConsentCallLogsAndGivesItsFallback()
+        {
+            var errors = new List<string>();
+            Application.LogCallback log = (condition, stackTrace, type) => { if (type == LogType.Error) errors.Add(condition); };
+            Application.logMessageReceived += log;
+            try
+            {
+                CIG.ConsentRequester.ShowConsentDialog("title", "message", "terms", "accept", "Consent", "OnConsent");
+                CIG.ConsentRequester.ResetConsent();
+                Assert.True(CIG.ConsentRequester.IsAvailableOnPlatform);
+                Assert.True(CIG.ConsentRequester.IsLocatedInEU);
+                Assert.False(CIG.ConsentRequester.HasRequestedConsent);
+                Assert.False(CIG.ConsentRequester.HasConsent);
+                Assert.Equal(0, CIG.ConsentRequester.ConsentRequestTimeStamp);
+                Assert.False(CIG.ConsentRequester.IsShowingConsentDialog);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Equal(7, errors.Count);
+            Assert.StartsWith("[AndroidConsentRequester] Failed to show the Consent Dialog.", errors[0]);
+        }
+
+        [Fact]
         public void ScheduledRoutinesWaitOnGameTimeAndAStoppedInnerOneResumesItsParent()
         {
             var scheduler = new GameObject("Scheduler").AddComponent<Scheduler>();

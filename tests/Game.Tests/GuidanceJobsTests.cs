@@ -170,8 +170,9 @@ namespace Game.Tests
                 game.Do("tap CIGLoadingScreen.OnPlayClick", "wait 6", "tap GenericPopupView.OnCloseClicked", "wait 1",
                     "tap HUDView.OnQuitTutorialClicked", "wait 1", "tap GenericPopupView.OnGreenButtonClicked", "wait 1");
                 Assert.Contains("OpenURL: http://social.example/studio-page", game.Do("tap HUDView.OnFacebookClicked"));
-                string social = game.Do("wait 1", "tap HUDView.OnSocialClicked", "wait 1", "tap QuanoTroMenuPopupView.OnGiftsClicked", "wait 1",
+                string social = game.Do("wait 1", "tap HUDView.OnSocialClicked", "wait 1", "tap QuanoTroMenuPopupView.OnFAQClicked", "tap QuanoTroMenuPopupView.OnGiftsClicked", "wait 1",
                     "tap SocialPopupView.OnFacebookClicked", "tap SocialPopupView.OnTwitterClicked");
+                Assert.Contains("OpenURL: http://www.studio.example/faq/", social);
                 Assert.Contains("OpenURL: https://www.facebook.com/ExampleCityStudio", social);
                 Assert.Contains("OpenURL: https://twitter.com/ExampleCityStudio", social);
                 game.Do("quit");
