@@ -16,7 +16,10 @@ namespace Game.Tests
         {
             using (var game = new HostSession())
             {
-                string loading = game.Do("wait 3", "look");
+                // The cross-sell card shows 1.5 s in.
+                Assert.DoesNotContain("CrossSell(Clone)", game.Do("wait 1", "look"));
+                string loading = game.Do("wait 2", "look");
+                Assert.Contains("CrossSell(Clone)/_label: Ad", loading);
                 Assert.Contains("state: loading screen", loading);
                 Assert.Contains("[tap CIGLoadingScreen.OnPlayClick]", loading);
 
