@@ -311,6 +311,10 @@ namespace Host
             foreach (State promo in new State[] { fsmObject.GetComponentInChildren<PromoPopupState>(), fsmObject.GetComponentInChildren<OtherGamesPopupState>() })
             {
                 SceneKit.Set(promo, "ssGames", promo.gameObject.AddComponent<IXBERO.Promo.QuanoTroGames>());
+                if (promo is OtherGamesPopupState)
+                {
+                    SceneKit.Set(promo, "Grid", SceneKit.Placeholder(promo.View.gameObject, "Grid", typeof(UIGrid)));
+                }
                 SceneKit.Fill(promo, true);
             }
 
