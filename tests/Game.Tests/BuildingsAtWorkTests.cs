@@ -86,6 +86,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AVideoSpeedsUpAnUpgradeWhoseGoldCostRoundsToNothing()
+        {
+            // With the server's gold multiplier at 0.1, 16 to 30 minutes left cost no gold (under 15 always 1).
+            HostSession.Post("/properties", "upspeed_cost_gold_multiplier=0.1");
+            try
+            {
+                string data = SavedIsland(save =>
+                {
+                    save["GameState"]["v"]["Level"] = new JsonObject { ["t"] = "int", ["v"] = 5 };
+                    SetBalance(save, "Cash", 1000000);
+                });
+                using (var game = new HostSession(data))
+                {
+                    game.Play();
+                    var free = FreeCorners(game, 3);
+                    string at = "touch " + free[0].u + " " + free[0].v;
+                    game.Do(BuyAt(free[0], "Commercial").Select(command => command.Replace("#1", "#4")).ToArray());   // the world bank
+                    game.Do(at, "wait 1", "tap BuildingPopupView.OnSpeedupGoldClicked", "wait 1", "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1",
+                        at, "wait 1", "tap BuildingPopupView.OnUpgradeClicked", "wait 1", "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
+                    Assert.DoesNotContain("OnSpeedupVideoClicked", game.Do(at, "wait 1", "look"));   // two hours of activation left
+
+                    game.Do(new[] { "tap BuildingPopupView.OnCloseClicked", "wait 5700" }.Concat(Dismiss).ToArray());
+                    Assert.Contains("[tap BuildingPopupView.OnSpeedupVideoClicked]", game.Do(at, "wait 1", "look"));
+                    string done = game.Do("tap BuildingPopupView.OnSpeedupVideoClicked", "wait 2", "look");
+                    Assert.Contains("world_bank, Normal, level 1, shows", done);
+                    Assert.Contains("HUDView/GoldLabel: 9", done);   // the video is free
+                    game.Do("quit");
+                }
+            }
+            finally
+            {
+                HostSession.Post("/properties", "upspeed_cost_gold_multiplier=");
+            }
+        }
+
+        [Fact]
         public void AnExchangeDealTurnsCashIntoGoldAfterItsDuration()
         {
             // As if the player had activated the exchange office and saved up.
