@@ -387,5 +387,24 @@ namespace Game.Tests
             // Nothing was paid (the XP may have brought level and achievement rewards).
             Assert.True(gameState.Balance.GetValue("Cash") >= 20000m && gameState.Balance.GetValue("Gold") >= 10m);
         }
-    }
+
+        [Fact]
+        public void TheAdCodeReadsTheAppThePlayerAndTheServerSettingsThroughTheGameInterface()
+        {
+            IXBERO.Core.IGameInterface game = IXBERO.Core.ServiceLocator.Find<IXBERO.Core.IGameInterface>();
+            IXBERO.Core.IAppInfo app = IXBERO.Core.ServiceLocator.Find<IXBERO.Core.IAppInfo>();
+            Assert.Equal((CIGGameConstants.PackageName, "1.2.9", 21208), (app.GetApplicationId(), app.GetApplicationVersion(), app.GetApplicationBuildNumber()));
+
+            CIGWebService web = CIGWebService.Instance;
+            Assert.True(game.IsWebServiceAvailable());
+            Assert.Equal(8, game.GetUserKey().Length);
+            Assert.Equal((web.UserId, web.UserKey), (game.GetUserId(), game.GetUserKey()));
+            Assert.Same(web.Properties, game.GetServerSettings());
+            Assert.IsType<LanvoRix.Ads.AdMobProvider>(game.GetProviders<LanvoRix.Ads.IInterstitialProvider>().Single());
+            Assert.Equal(2, game.GetProviders<LanvoRix.Ads.IVideoProvider>().Count());
+
+            Host.Commands.Execute("wait 61");
+            Assert.Equal(1, game.GetTotalMinutesPlayed());
+        }
+}
 }
