@@ -1,4 +1,4 @@
-// Stand-in for GoogleMobileAds.Api.InterstitialAd (Google Mobile Ads plugin): loads a frame later, shows and closes at once; no network.
+// Stand-in for GoogleMobileAds.Api.InterstitialAd (Google Mobile Ads plugin): loads a frame later, shows (printing its ad unit) and closes at once; no network.
 using System;
 using UnityEngine;
 
@@ -10,9 +10,11 @@ namespace GoogleMobileAds.Api
         private bool _loading;
         private bool _loaded;
         private bool _destroyed;
+        private readonly string _adUnitId;
 
         public InterstitialAd(string adUnitId)
         {
+            _adUnitId = adUnitId;
         }
 
         public event EventHandler<EventArgs> OnAdClosed;
@@ -45,7 +47,7 @@ namespace GoogleMobileAds.Api
             return _loaded;
         }
 
-        /// <summary>A loaded ad shows and is closed at once: OnAdClosed is raised before Show returns. Otherwise nothing happens.</summary>
+        /// <summary>A loaded ad shows (its ad unit is printed) and is closed at once: OnAdClosed is raised before Show returns. Otherwise nothing happens.</summary>
         public void Show()
         {
             if (!_loaded)
@@ -53,6 +55,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             _loaded = false;
+            Console.WriteLine("Interstitial: " + _adUnitId);
             EventHandler<EventArgs> closed = OnAdClosed;
             if (closed != null)
             {

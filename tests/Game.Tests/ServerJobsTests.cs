@@ -51,6 +51,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePullsPayingUserFlagChoosesTheInterstitialsAdUnit()
+        {
+            using (var game = new HostSession())
+            {
+                Assert.Contains("Interstitial: YOUR_ANDROID_ADMOB_NON_PAYER_AD_UNIT_ID", game.Play());
+                game.Do("quit");
+            }
+            HostSession.Post("/properties", "is_paying_user=true");
+            try
+            {
+                using (var game = new HostSession())
+                {
+                    Assert.Contains("Interstitial: YOUR_ANDROID_ADMOB_PAYER_AD_UNIT_ID", game.Play());
+                    game.Do("quit");
+                }
+            }
+            finally
+            {
+                HostSession.Post("/properties", "is_paying_user=");
+            }
+        }
+
+        [Fact]
         public void AServerSaleShowsOnTheHudAndANewerVersionOffersItsUpdate()
         {
             long expiry = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7200;
