@@ -183,10 +183,11 @@ namespace Game.Tests
                 Assert.Contains("LevelUpPopupView/TitleLabel: You have reached level 2!", level);
                 Assert.Contains("LevelUpPopupView/BuildingLabel1: Fountain", level);
                 Assert.Contains("HUDView/GoldLabel: 11", level);
+                Assert.DoesNotContain("Interstitial:", level);   // not over a popup
 
                 // Leaving it with no other popup open shows an interstitial, which is tracked.
                 int hits = System.Text.Json.JsonDocument.Parse(HostSession.Get("/analytics")).RootElement.GetArrayLength();
-                game.Do("tap LevelUpPopupView.OnCloseClicked", "wait 2");
+                Assert.Contains("Interstitial:", game.Do("tap LevelUpPopupView.OnCloseClicked", "wait 2"));
                 Assert.Contains("AdMob Interstitial", System.Text.Json.JsonDocument.Parse(HostSession.Get("/analytics")).RootElement.EnumerateArray()
                     .Skip(hits).Select(hit => hit.GetProperty("action").GetString()));
                 game.Do("quit");
