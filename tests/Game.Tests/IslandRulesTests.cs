@@ -389,7 +389,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheAdCodeReadsTheAppThePlayerAndTheServerSettingsThroughTheGameInterface()
+        public void TheAdCodeReadsTheAppThePlayerAndTheServerSettingsAndMutesAndCountsVideosThroughTheGameInterface()
         {
             IXBERO.Core.IGameInterface game = IXBERO.Core.ServiceLocator.Find<IXBERO.Core.IGameInterface>();
             IXBERO.Core.IAppInfo app = IXBERO.Core.ServiceLocator.Find<IXBERO.Core.IAppInfo>();
@@ -405,6 +405,14 @@ namespace Game.Tests
 
             Host.Commands.Execute("wait 61");
             Assert.Equal(1, game.GetTotalMinutesPlayed());
+
+            game.MuteAudio();
+            Assert.True(CIGAudioManager.Instance.Muted);
+            game.RestoreAudio();
+            Assert.False(CIGAudioManager.Instance.Muted);
+            int watched = Singleton<LanvoRix.Ads.VideoRewards2Manager>.Instance.VideosRewardsThisTimespan;
+            ((GameInterface)game).AddVideoWatched();
+            Assert.Equal(watched + 1, Singleton<LanvoRix.Ads.VideoRewards2Manager>.Instance.VideosRewardsThisTimespan);
         }
 }
 }
