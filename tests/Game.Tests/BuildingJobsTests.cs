@@ -15,12 +15,12 @@ namespace Game.Tests
     /// </summary>
     public class BuildingJobsTests
     {
-        /// <summary>Buys the first building of the shop and drags it so its far corner is at the cell.</summary>
-        internal static string[] BuyAt((int u, int v) cell, string shop = "Residential")
+        /// <summary>Buys the shop's item (the first by default) and drags it so its far corner is at the cell.</summary>
+        internal static string[] BuyAt((int u, int v) cell, string shop = "Residential", int item = 1)
         {
             return new[]
             {
-                "tap HUDView.OnShopClicked", "tap ShopPopupView.On" + shop + "Clicked", "tap ShopItem.OnClicked #1",
+                "tap HUDView.OnShopClicked", "tap ShopPopupView.On" + shop + "Clicked", "tap ShopItem.OnClicked #" + item,
                 "tap BuyBuildingPopupView.OnBuildClicked", "drag " + cell.u + " " + cell.v, "tap HUDConfirmView.OnOKButtonClicked",
             };
         }

@@ -102,7 +102,7 @@ namespace Game.Tests
                     game.Play();
                     var free = FreeCorners(game, 3);
                     string at = "touch " + free[0].u + " " + free[0].v;
-                    game.Do(BuyAt(free[0], "Commercial").Select(command => command.Replace("#1", "#4")).ToArray());   // the world bank
+                    game.Do(BuyAt(free[0], "Commercial", 4));   // the world bank
                     game.Do(at, "wait 1", "tap BuildingPopupView.OnSpeedupGoldClicked", "wait 1", "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1",
                         at, "wait 1", "tap BuildingPopupView.OnUpgradeClicked", "wait 1", "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
                     Assert.DoesNotContain("OnSpeedupVideoClicked", game.Do(at, "wait 1", "look"));   // two hours of activation left
