@@ -11,16 +11,16 @@ namespace Game.Tests
     /// </summary>
     public class BuildingsAtWorkTests
     {
-        /// <summary>A house and a farm side by side on the road row v 44, and the road.</summary>
+        /// <summary>A house and a farm side by side on a road row (where the random rocks leave room), and the road.</summary>
         static ((int u, int v) house, (int u, int v) farm) HouseFarmAndRoad(HostSession game)
         {
-            var corners = FreeCorners(game, 3).Where(c => c.v == 43).ToList();
+            var corners = FreeCorners(game, 3).GroupBy(c => c.v).First(row => row.Count() > 1).ToList();
             var house = corners[0];
             var farm = corners[1];
             game.Do(BuyAt(house));
             game.Do(BuyAt(farm, "Commercial"));
             game.Do("wait 21", "tap HUDView.OnRoadsClicked", "tap RoadSelectionPopupView.OnRoadClicked",
-                "touch " + (house.u - 1) + " 44", "drag " + farm.u + " 44", "tap HUDConfirmView.OnOKButtonClicked");
+                "touch " + (house.u - 1) + " " + (house.v + 1), "drag " + farm.u + " " + (farm.v + 1), "tap HUDConfirmView.OnOKButtonClicked");
             return (house, farm);
         }
 
