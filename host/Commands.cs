@@ -261,6 +261,8 @@ namespace Host
                 return "the field " + name + " is not shown";
             }
             input.value = text;
+            // The scene wires each input's change to its view's OnInputChanged.
+            target.gameObject.SendMessage("OnInputChanged", null, SendMessageOptions.DontRequireReceiver);
             Engine.Frame();
             return string.Empty;
         }

@@ -23,6 +23,7 @@ namespace Host
             { "PlingPrefab", typeof(Pling) },
             { "MissionPrefab", typeof(Icon) },
             { "OtherGameItemPrefab", typeof(OtherGameItem) },
+            { "LeaderboardItemPrefab", typeof(LeaderboardItem) },
         };
 
         private static readonly Dictionary<string, GameObject> s_itemPrefabs = new Dictionary<string, GameObject>();
@@ -172,7 +173,7 @@ namespace Host
         /// The item prefab of that field: its component with blank widgets, its tap handlers wired
         /// on it. Made once, again after Engine.Reset destroyed it.
         /// </summary>
-        private static GameObject ItemPrefab(string field)
+        public static GameObject ItemPrefab(string field)
         {
             GameObject prefab;
             if (!s_itemPrefabs.TryGetValue(field, out prefab) || prefab == null)

@@ -258,7 +258,7 @@ namespace Host
             {
                 typeof(CIGAudioManager), typeof(IXBERO.Scheduling.Scheduler), typeof(CIGLocalNotificationManager),
                 typeof(CIGVariables), typeof(InputManager), typeof(CIGFeedbackManager), typeof(CIGSessionRestarter),
-                typeof(CIGCityAdvisor), typeof(CIGStoreManager), typeof(IXBERO.Promo.QuanoTroGamesPopupScheduler),
+                typeof(CIGCityAdvisor), typeof(CIGStoreManager), typeof(IXBERO.Promo.QuanoTroGamesPopupScheduler), typeof(CIGQuanoTroServices),
             })
             {
                 if (!persistent.Contains(type))
@@ -397,6 +397,15 @@ namespace Host
             else if (view is AchievementPopupView achievement)
             {
                 SceneKit.Obj("Label", achievement.VideoButton).AddComponent<UILabel>();
+            }
+            else if (view is LeaderboardsPopupView leaderboards)
+            {
+                // The rows are leaderboard items; the footer's text is the login button, pressable while its button is enabled.
+                leaderboards.recyclerView.itemPrefab = SceneKit.ItemPrefab("LeaderboardItemPrefab");
+                ClickTarget login = ((UILabel)SceneKit.FindField(typeof(LeaderboardsPopupView), "footerTextLabel").GetValue(leaderboards)).gameObject.AddComponent<ClickTarget>();
+                login.target = leaderboards;
+                login.method = "OnLoginClicked";
+                login.button = (UIButton)SceneKit.FindField(typeof(LeaderboardsPopupView), "footerTextButton").GetValue(leaderboards);
             }
             else if (view is LanguagePopupView)
             {

@@ -172,11 +172,15 @@ public sealed class CIGQuanoTroServices : SingletonMonobehaviour<CIGQuanoTroServ
     IEnumerator periodicUpdate()
     {
         // The first refresh comes 15 seconds after Start, then every 900 seconds (15 minutes), the
-        // same interval given to the controller. The loop ends only when the coroutine's object
-        // stops or is destroyed.
+        // same interval given to the controller, each with the scores the leaderboards popup shows.
+        // The loop ends only when the coroutine's object stops or is destroyed.
         yield return new WaitForSeconds(15f);
         while (true)
         {
+            if (CIGGameState.IsAvailable)
+            {
+                UpdateScore(CIGGameState.Instance.Level, CIGGameState.Instance.Population, (int)Mathf.Round(CIGGameState.Instance.LevelProgress * 100), 0);
+            }
             Leaderboards.UpdateLeaderboards();
             yield return new WaitForSeconds(900f);
         }

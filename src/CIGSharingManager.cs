@@ -17,6 +17,13 @@ public class CIGSharingManager :
     private Timer _timer;
     private bool _shareEventsRegistered;
 
+    /// <summary>
+    /// The first check starts the timer that repeats it.
+    /// </summary>
+    public CIGSharingManager()
+    {
+        CheckShareAvailable();
+    }
 
 
     protected override void OnNewGameState()

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers (its web service, the analytics collector, the crash-report endpoint): a small HTTP program on 127.0.0.1 that keeps what it is sent in memory and answers from that.
+// Stand-in for the game's servers (its web service, the analytics collector, the crash-report endpoint, the cloud of player names, messages and leaderboards): a small HTTP program on 127.0.0.1 that keeps what it is sent in memory and answers from that.
 using System;
 using System.IO;
 using System.Net;

@@ -29,6 +29,19 @@ namespace Server
     /// <item>GET, POST /cig2-loc/error.php: crash reports, listed in the order they came.</item>
     /// <item>GET, POST /codes (code, currency=amount fields, expired=true): the gift codes a
     /// player may redeem once each; the code FRIENDCODE holds what a friend code gives.</item>
+    /// <item>POST /cloud/register (device, game): a new install, answered {"install"}; GET
+    /// /cloud/installs lists them.</item>
+    /// <item>POST /cloud/create and /cloud/link (install, name, password): a new player name, or
+    /// the one whose password matches; answered {"player", "name"}.</item>
+    /// <item>POST /cloud/send (install, recipient, type, data), /cloud/inbox (player, type),
+    /// /cloud/update (id, version, data; the version must be the current one, which it then
+    /// raises) and /cloud/message (id): the players' messages, each {"id", "version", "from",
+    /// "recipient", "type", "data"}.</item>
+    /// <item>POST /cloud/score (sagid, username, country, primary to quaternary, any other
+    /// fields): a player's scores, replacing the earlier ones of that sagid. POST /cloud/boards
+    /// (sagid, country, size): {"rank", "global_top", "global_local", "country_top",
+    /// "country_local"}, each board {"first_rank", "entries"}, best first; a local board is the
+    /// size entries around that sagid.</item>
     /// <item>POST /redeem (user_id, user_key, code): a gift code, or another player's key as a
     /// friend code (each once, at most 50 friend codes). Answers the reward as a JSON dictionary
     /// of currencies, or a word: GIFTCODE_ALREADY_USED, GIFTCODE_EXPIRED, FRIENDCODE_ALREADY_USED,
@@ -47,6 +60,10 @@ namespace Server
         private readonly List<Dictionary<string, string>> _crashReports = new List<Dictionary<string, string>>();
         private readonly Dictionary<string, Dictionary<string, string>> _codes = new Dictionary<string, Dictionary<string, string>>();
         private const int FriendCodeLimit = 50;
+        private readonly List<string> _installs = new List<string>();
+        private readonly Dictionary<string, Dictionary<string, string>> _playerNames = new Dictionary<string, Dictionary<string, string>>();
+        private readonly List<Dictionary<string, object>> _messages = new List<Dictionary<string, object>>();
+        private readonly Dictionary<string, Dictionary<string, object>> _scores = new Dictionary<string, Dictionary<string, object>>();
         private readonly Random _random = new Random();
 
         /// <summary>Answers one request; returns the HTTP status.</summary>
@@ -120,6 +137,39 @@ namespace Server
                     break;
                 case "POST /redeem":
                     answer = Redeem(form);
+                    break;
+                case "POST /cloud/register":
+                    _installs.Add(Guid.NewGuid().ToString());
+                    answer = new Dictionary<string, string> { { "install", _installs.Last() } };
+                    break;
+                case "GET /cloud/installs":
+                    answer = _installs;
+                    break;
+                case "POST /cloud/create":
+                case "POST /cloud/link":
+                    answer = Join(form, path == "/cloud/create");
+                    break;
+                case "POST /cloud/send":
+                    _messages.Add(new Dictionary<string, object>
+                    {
+                        { "id", Guid.NewGuid().ToString() }, { "version", 1 }, { "from", form.GetValueOrDefault("install") },
+                        { "recipient", form.GetValueOrDefault("recipient") }, { "type", form.GetValueOrDefault("type") }, { "data", form.GetValueOrDefault("data") },
+                    });
+                    answer = _messages.Last();
+                    break;
+                case "POST /cloud/inbox":
+                    answer = new Dictionary<string, object> { { "messages", _messages.Where(m => (string)m["recipient"] == form.GetValueOrDefault("player") && (string)m["type"] == form.GetValueOrDefault("type")) } };
+                    break;
+                case "POST /cloud/update":
+                case "POST /cloud/message":
+                    answer = Message(form, path == "/cloud/update");
+                    break;
+                case "POST /cloud/score":
+                    _scores[form.GetValueOrDefault("sagid") ?? string.Empty] = form.ToDictionary(field => field.Key, field => field.Key.EndsWith("ary") && int.TryParse(field.Value, out int score) ? score : (object)field.Value);
+                    answer = form;
+                    break;
+                case "POST /cloud/boards":
+                    answer = Boards(form);
                     break;
                 default:
                     answer = null;
@@ -234,6 +284,81 @@ namespace Server
                 }
             }
             return JsonSerializer.Serialize(currencies);
+        }
+
+        private object Join(Dictionary<string, string> form, bool create)
+        {
+            string name = form.GetValueOrDefault("name") ?? string.Empty;
+            _playerNames.TryGetValue(name, out Dictionary<string, string> player);
+            if (create && player != null)
+            {
+                return Error("DuplicatePlayername");
+            }
+            if (create)
+            {
+                player = new Dictionary<string, string> { { "player", Guid.NewGuid().ToString() }, { "name", name }, { "password", form.GetValueOrDefault("password") } };
+                _playerNames[name] = player;
+            }
+            else if (player == null || player["password"] != form.GetValueOrDefault("password"))
+            {
+                return Error(player == null ? "PlayernameNotFound" : "IncorrectPassword");
+            }
+            return new Dictionary<string, string> { { "player", player["player"] }, { "name", name } };
+        }
+
+        private object Message(Dictionary<string, string> form, bool update)
+        {
+            Dictionary<string, object> message = _messages.FirstOrDefault(m => (string)m["id"] == form.GetValueOrDefault("id"));
+            if (message == null)
+            {
+                return Error("GeneralError");
+            }
+            if (update)
+            {
+                if (message["version"].ToString() != form.GetValueOrDefault("version"))
+                {
+                    return Error("ConcurrencyError");
+                }
+                message["version"] = (int)message["version"] + 1;
+                message["data"] = form.GetValueOrDefault("data");
+            }
+            return new Dictionary<string, object> { { "message", message } };
+        }
+
+        private object Boards(Dictionary<string, string> form)
+        {
+            string sagid = form.GetValueOrDefault("sagid");
+            int.TryParse(form.GetValueOrDefault("size"), out int size);
+            List<Dictionary<string, object>> global = _scores.Values.OrderByDescending(s => Score(s, "primary")).ThenByDescending(s => Score(s, "secondary"))
+                .ThenByDescending(s => Score(s, "tertiary")).ThenByDescending(s => Score(s, "quaternary")).ToList();
+            List<Dictionary<string, object>> country = global.Where(s => s.GetValueOrDefault("country") as string == form.GetValueOrDefault("country")).ToList();
+            return new Dictionary<string, object>
+            {
+                { "rank", global.FindIndex(s => s["sagid"] as string == sagid) + 1 },
+                { "global_top", Board(global, 0, size) }, { "global_local", Around(global, sagid, size) },
+                { "country_top", Board(country, 0, size) }, { "country_local", Around(country, sagid, size) },
+            };
+        }
+
+        private static int Score(Dictionary<string, object> scores, string name)
+        {
+            return scores.GetValueOrDefault(name) as int? ?? 0;
+        }
+
+        private static object Around(List<Dictionary<string, object>> board, string sagid, int size)
+        {
+            int index = board.FindIndex(s => s["sagid"] as string == sagid);
+            return index < 0 ? Board(board, 0, 0) : Board(board, Math.Max(0, index - size / 2), size);
+        }
+
+        private static object Board(List<Dictionary<string, object>> board, int first, int size)
+        {
+            return new Dictionary<string, object> { { "first_rank", first + 1 }, { "entries", board.Skip(first).Take(size) } };
+        }
+
+        private static object Error(string word)
+        {
+            return new Dictionary<string, string> { { "error", word } };
         }
 
         private static object AddOrReplace(List<Dictionary<string, string>> list, Dictionary<string, string> form, string key)

@@ -1,10 +1,18 @@
-using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using IXBERO.Cloud.Crypto;
+using IXBERO.Storage;
+using UnityEngine;
 
 namespace IXBERO.Cloud
 {
     /// <summary>
-    /// Leaderboards on the game's cloud server, kept under storageKey and refreshed every
-    /// updateIntervalLB seconds.
+    /// Leaderboards on the game's cloud server: the server's last answer is kept under storageKey
+    /// in the Player storage (written with the game's next save), and each getter makes a fresh
+    /// board from it.
     /// </summary>
     public class LeaderboardController : ILeaderboardController
     {
@@ -27,41 +35,97 @@ namespace IXBERO.Cloud
             _gameId = game_id;
         }
 
-        public int GlobalRank { get; private set; }
+        /// <summary>The install's place on the global board, 0 while it has none.</summary>
+        public int GlobalRank
+        {
+            get
+            {
+                JsonNode boards = Boards;
+                return boards == null ? 0 : (int)boards["rank"];
+            }
+        }
 
         public Leaderboard GetGlobalTop()
         {
-            throw new NotImplementedException();
+            return Board("global_top");
         }
 
         public Leaderboard GetGlobalLocal()
         {
-            throw new NotImplementedException();
+            return Board("global_local");
         }
 
         public Leaderboard GetCountryTop()
         {
-            throw new NotImplementedException();
+            return Board("country_top");
         }
 
         public Leaderboard GetCountryLocal()
         {
-            throw new NotImplementedException();
+            return Board("country_local");
         }
 
+        /// <summary>HMAC-SHA256 of the record's fields, in lowercase hex.</summary>
         public string SignRecord(ScoreRecord record, string secret)
         {
-            throw new NotImplementedException();
+            string data = string.Join("|", record.Sagid, record.Sauid, record.Username, record.PrimaryScore, record.SecondaryScore,
+                record.TertiaryScore, record.QuaternaryScore, record.GameUuid, record.CountryCode);
+            byte[] hash = new HmacSha256(Encoding.UTF8.GetBytes(secret)).ComputeHash(Encoding.UTF8.GetBytes(data));
+            return string.Concat(hash.Select(b => b.ToString("x2")));
         }
 
+        /// <summary>Sends the record, then refreshes the boards.</summary>
         public void UpdateScore(ScoreRecord record)
         {
-            throw new NotImplementedException();
+            CloudRequestRunner.StartCoroutine(CoUpdateScore(record));
         }
 
         public void UpdateLeaderboards()
         {
-            throw new NotImplementedException();
+            CloudRequestRunner.StartCoroutine(CoUpdateLeaderboards());
+        }
+
+        private IEnumerator CoUpdateScore(ScoreRecord record)
+        {
+            WWW request = PlayernameController.Post("score", "sagid", record.Sagid, "sauid", record.Sauid, "username", record.Username,
+                "primary", record.PrimaryScore.ToString(), "secondary", record.SecondaryScore.ToString(), "tertiary", record.TertiaryScore.ToString(),
+                "quaternary", record.QuaternaryScore.ToString(), "game", record.GameUuid, "country", record.CountryCode, "signature", record.Signature);
+            yield return request;
+            UpdateLeaderboards();
+        }
+
+        private IEnumerator CoUpdateLeaderboards()
+        {
+            WWW request = PlayernameController.Post("boards", "sagid", _playernames.InstallUuid, "country", _countryCode, "size", _maxEntries.ToString());
+            yield return request;
+            if (PlayernameController.Failure<PlayernameErrors>(request) != null)
+            {
+                Debug.LogWarning("LeaderboardController: the boards were not loaded (" + (request.error ?? request.text) + ").");
+                yield break;
+            }
+            Storage.Storage.Get(StorageLifecycle.Player).GetDictionary(_storageKey)["boards"] = request.text;
+        }
+
+        private JsonNode Boards
+        {
+            get
+            {
+                object boards;
+                return Storage.Storage.Get(StorageLifecycle.Player).GetDictionary(_storageKey).TryGetValue("boards", out boards) ? JsonNode.Parse((string)boards) : null;
+            }
+        }
+
+        /// <summary>Empty until the server has answered once.</summary>
+        private Leaderboard Board(string name)
+        {
+            JsonNode boards = Boards;
+            if (boards == null)
+            {
+                return new Leaderboard(_maxEntries, 1);
+            }
+            List<LeaderboardEntry> entries = boards[name]["entries"].AsArray().Select(entry => new LeaderboardEntry((string)entry["sagid"], (string)entry["username"],
+                (int)entry["primary"], (int)entry["secondary"], (int)entry["tertiary"], (int)entry["quaternary"], 0, true)).ToList();
+            return new Leaderboard(_maxEntries, (int)boards[name]["first_rank"], entries);
         }
     }
 }

@@ -4,7 +4,7 @@ namespace IXBERO.Cloud
 {
     /// <summary>
     /// A message of some type with its data, sent to a player; FromInstallUuid is the sender's
-    /// install, filled in for messages read from the server.
+    /// install, and Id and Version the server's, filled in for messages read from the server.
     /// </summary>
     public class Message
     {
@@ -19,5 +19,7 @@ namespace IXBERO.Cloud
         public string MessageType { get; private set; }
         public IDictionary<string, object> Data { get; private set; }
         public string FromInstallUuid { get; set; }
+        public string Id { get; set; }
+        public int Version { get; set; }
     }
 }
