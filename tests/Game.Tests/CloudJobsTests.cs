@@ -39,6 +39,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSocialMenuShowsTheFriendCodeAndComingSoonForFriendsAndTheNewsletter()
+        {
+            using (var game = Island())
+            {
+                Assert.Matches("friendcodeLabel: Your friend code: [A-Z0-9]{8}", game.Do("tap HUDView.OnSocialClicked", "wait 1", "look"));
+                string friends = game.Do("tap QuanoTroMenuPopupView.OnFriendsClicked", "wait 1", "look");
+                Assert.Contains("GenericPopupView/titleLabel: Friends", friends);
+                Assert.Contains("GenericPopupView/bodyLabel: Coming soon!", friends);
+                string newsletter = game.Do("tap GenericPopupView.OnGreenButtonClicked", "wait 1", "tap QuanoTroMenuPopupView.OnNewsletterClicked", "wait 1", "look");
+                Assert.Contains("GenericPopupView/titleLabel: Newsletter", newsletter);
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
         public void APlayerNameIsCreatedLoggedInWithOnTheNextStartAndLoggedOut()
         {
             string name = NewName();
@@ -74,12 +89,13 @@ namespace Game.Tests
         [Fact]
         public void TheLeaderboardsListTheServersScoresWithThePlayersRowOnceItsScoreIsSubmitted()
         {
-            string country = new System.Globalization.RegionInfo(System.Globalization.CultureInfo.CurrentCulture.Name.Length > 0 ? System.Globalization.CultureInfo.CurrentCulture.Name : "en-US").TwoLetterISORegionName;
+            string country = new NativeAndroidBindings().CountryCode;
             string rival = NewName();
             for (int i = 1; i <= 6; i++)
             {
                 HostSession.Post("/cloud/score", "sagid=" + rival + i + "&username=" + rival + i + "&country=" + country + "&primary=" + (90 + i) + "&secondary=5&tertiary=50&quaternary=0");
             }
+            HostSession.Post("/cloud/score", "sagid=" + rival + "X&username=" + rival + "X&country=ZZ&primary=99&secondary=0&tertiary=0&quaternary=0");
             using (var game = Island())
             {
                 string install = JsonDocument.Parse(HostSession.Get("/cloud/installs")).RootElement.EnumerateArray().Last().GetString();
@@ -105,7 +121,11 @@ namespace Game.Tests
                 Assert.Contains("nameLabel: " + rival + "\n", personal);
                 Assert.Contains("nameLabel: " + rival + "4", personal);
                 Assert.DoesNotContain("nameLabel: " + rival + "5", personal);
-                game.Do("tap LeaderboardsPopupView.OnLocalClicked", "quit");
+                Assert.Contains("nameLabel: " + rival + "X", boards);
+                string national = game.Do("tap LeaderboardsPopupView.OnLocalClicked", "look");
+                Assert.Contains("nameLabel: " + rival + "6", national);
+                Assert.DoesNotContain("nameLabel: " + rival + "X", national);
+                game.Do("quit");
             }
         }
 
