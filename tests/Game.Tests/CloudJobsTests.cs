@@ -22,11 +22,14 @@ namespace Game.Tests
             return "P" + Guid.NewGuid().ToString("N").Substring(0, 12);
         }
 
-        static string Create(string name, string password)
+        static string[] Create(string name, string password)
         {
-            return string.Join("\n", "tap HUDView.OnSocialClicked", "wait 1", "tap QuanoTroMenuPopupView.OnYouClicked", "wait 1", "tap SSPLoginPopupView.OnCreateClicked", "wait 1",
+            return new[]
+            {
+                "tap HUDView.OnSocialClicked", "wait 1", "tap QuanoTroMenuPopupView.OnYouClicked", "wait 1", "tap SSPLoginPopupView.OnCreateClicked", "wait 1",
                 "type SSPCreatePopupView.PlayerNameInputbox " + name, "type SSPCreatePopupView.PasswordInputbox " + password, "tap SSPCreatePopupView.OnTickClicked",
-                "tap SSPCreatePopupView.OnCreateClicked", "wait 1");
+                "tap SSPCreatePopupView.OnCreateClicked", "wait 1", "look",
+            };
         }
 
         static string[] Login(string name, string password)
@@ -63,7 +66,7 @@ namespace Game.Tests
             {
                 data = game.Data;
                 Assert.Equal(installs + 1, JsonDocument.Parse(HostSession.Get("/cloud/installs")).RootElement.GetArrayLength());
-                string form = game.Do(Create(name, "abc").Split('\n').Append("look").ToArray());
+                string form = game.Do(Create(name, "abc"));
                 Assert.Contains("[tap SSPCreatePopupView.OnTickClicked]", form);
                 Assert.DoesNotContain("[tap SSPCreatePopupView.OnCreateClicked]", form);   // a password of 3 letters is too short
                 game.Do("type SSPCreatePopupView.PasswordInputbox secret12", "tap SSPCreatePopupView.OnCreateClicked", "wait 1");
@@ -78,7 +81,7 @@ namespace Game.Tests
 
                 Assert.Contains("GenericPopupView/bodyLabel: Wrong player name or password.", game.Do(Login(name, "wrong123")));
                 game.Do("tap GenericPopupView.OnCloseClicked", "wait 1");
-                Assert.Contains("GenericPopupView/bodyLabel: This player name is taken.", game.Do(Create(name, "secret12").Split('\n').Append("look").ToArray()));
+                Assert.Contains("GenericPopupView/bodyLabel: This player name is taken.", game.Do(Create(name, "secret12")));
                 game.Do("tap GenericPopupView.OnCloseClicked", "wait 1");
                 game.Do(Login(name, "secret12"));
                 Assert.Contains("[b]" + name + "[/b]", game.Do("tap HUDView.OnSocialClicked", "wait 1", "tap QuanoTroMenuPopupView.OnYouClicked", "wait 1", "look"));

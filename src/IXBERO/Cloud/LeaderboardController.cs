@@ -23,6 +23,7 @@ namespace IXBERO.Cloud
         private int _updateInterval;
         private string _quanoTroGameId;
         private int _gameId;
+        private WWW _scoreRequest;
 
         public LeaderboardController(IPlayernameController playernames, string storageKey, string countryCode, int maxEntries, int updateIntervalLB, string quanotro_game_id, int game_id)
         {
@@ -74,10 +75,12 @@ namespace IXBERO.Cloud
             return string.Concat(hash.Select(b => b.ToString("x2")));
         }
 
-        /// <summary>Sends the record, then refreshes the boards.</summary>
+        /// <summary>Sends the record; the next refresh of the boards waits for it.</summary>
         public void UpdateScore(ScoreRecord record)
         {
-            CloudRequestRunner.StartCoroutine(CoUpdateScore(record));
+            _scoreRequest = PlayernameController.Post("score", "sagid", record.Sagid, "sauid", record.Sauid, "username", record.Username,
+                "primary", record.PrimaryScore.ToString(), "secondary", record.SecondaryScore.ToString(), "tertiary", record.TertiaryScore.ToString(),
+                "quaternary", record.QuaternaryScore.ToString(), "game", record.GameUuid, "country", record.CountryCode, "signature", record.Signature);
         }
 
         public void UpdateLeaderboards()
@@ -85,20 +88,15 @@ namespace IXBERO.Cloud
             CloudRequestRunner.StartCoroutine(CoUpdateLeaderboards());
         }
 
-        private IEnumerator CoUpdateScore(ScoreRecord record)
-        {
-            WWW request = PlayernameController.Post("score", "sagid", record.Sagid, "sauid", record.Sauid, "username", record.Username,
-                "primary", record.PrimaryScore.ToString(), "secondary", record.SecondaryScore.ToString(), "tertiary", record.TertiaryScore.ToString(),
-                "quaternary", record.QuaternaryScore.ToString(), "game", record.GameUuid, "country", record.CountryCode, "signature", record.Signature);
-            yield return request;
-            UpdateLeaderboards();
-        }
-
         private IEnumerator CoUpdateLeaderboards()
         {
+            if (_scoreRequest != null)
+            {
+                yield return _scoreRequest;
+            }
             WWW request = PlayernameController.Post("boards", "sagid", _playernames.InstallUuid, "country", _countryCode, "size", _maxEntries.ToString());
             yield return request;
-            if (PlayernameController.Failure<PlayernameErrors>(request) != null)
+            if (request.error != null)
             {
                 Debug.LogWarning("LeaderboardController: the boards were not loaded (" + (request.error ?? request.text) + ").");
                 yield break;
