@@ -422,7 +422,7 @@ namespace Host
                 {
                     line.Append(", hidden");
                 }
-                if (building != null && Array.IndexOf(island.destroyer.SelectedBuildings, building) >= 0)
+                if (building != null && island.destroyer.isDestroying && Array.IndexOf(island.destroyer.SelectedBuildings, building) >= 0)
                 {
                     line.Append(", selected");
                 }

@@ -258,7 +258,7 @@ namespace Host
             {
                 typeof(CIGAudioManager), typeof(IXBERO.Scheduling.Scheduler), typeof(CIGLocalNotificationManager),
                 typeof(CIGVariables), typeof(InputManager), typeof(CIGFeedbackManager), typeof(CIGSessionRestarter),
-                typeof(CIGCityAdvisor), typeof(CIGStoreManager), typeof(IXBERO.Promo.QuanoTroGamesPopupScheduler), typeof(CIGQuanoTroServices),
+                typeof(CIGCityAdvisor), typeof(CIGStoreManager), typeof(IXBERO.Promo.QuanoTroGamesPopupScheduler), typeof(CIGQuanoTroServices), typeof(IXBERO.Core.Timing),
             })
             {
                 if (!persistent.Contains(type))

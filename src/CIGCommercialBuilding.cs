@@ -139,8 +139,8 @@ public class CIGCommercialBuilding : CIGBuilding
     }
 
     /// <summary>
-    /// Waits for each profit, shows it and collects it when the player taps it; saved after each
-    /// collection.
+    /// Waits for each profit, shows it and collects it when the player taps it; each new wait is
+    /// saved as it starts (WaitForProfit).
     /// </summary>
     protected virtual IEnumerator ProfitLoopBehaviour()
     {
@@ -162,16 +162,20 @@ public class CIGCommercialBuilding : CIGBuilding
 
             HideProfitIcon();
             CollectProfit(profit, maxed);
-            serializing.Serialize();
         }
     }
 
     /// <summary>
-    /// Yields the absolute time at which the next profit is ready.
+    /// Yields the absolute time at which the next profit is ready; a new one is saved at once.
     /// </summary>
     protected virtual IEnumerator WaitForProfit()
     {
-        double readyTime = _profitReadyTime >= 0 ? _profitReadyTime : Timing.time + profitTime;
+        if (_profitReadyTime < 0)
+        {
+            _profitReadyTime = Timing.time + profitTime;
+            serializing.Serialize();
+        }
+        double readyTime = _profitReadyTime;
         _profitReadyTime = -1;
         yield return readyTime;
     }
@@ -332,7 +336,7 @@ public class CIGCommercialBuilding : CIGBuilding
         base.OnSerialize(values);
         if (profitRoutine != null)
         {
-            values["profitReady"] = (double)profitRoutine.Current;
+            values["profitReady"] = profitRoutine.Current is double ? (double)profitRoutine.Current : _profitReadyTime;
         }
         else if (clickRoutine != null)
         {

@@ -141,6 +141,12 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
             SetValue("Balance", new Currencies(initialBalance ?? Currencies.Zero));
             SetValue("Level", 1);
         }
+        // Chests bought but not collected before the last quit pay out now.
+        if (UnprocessedChestGold > 0m)
+        {
+            EarnCurrencies(new Currencies("Gold", UnprocessedChestGold));
+            UnprocessedChestGold = 0m;
+        }
     }
 
     /// <summary>
@@ -229,8 +235,8 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
 
     /// <summary>
     /// Recomputes the city totals from the buildings on the island: at start, and whenever a house
-    /// or a commercial building changes what it gives. The employees come last, since each
-    /// commercial building's share follows the population and the jobs.
+    /// or a commercial building changes what it gives. The employees are the people the jobs
+    /// take: as many as there are, or as many as there are jobs.
     /// </summary>
     public void LoadValuesFromBuildings()
     {
@@ -268,15 +274,7 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
         SetValue("Housing", housing);
         SetValue("Population", population);
         SetValue("Jobs", jobs);
-        int employees = 0;
-        foreach (CIGBuilding building in buildings)
-        {
-            if (building is CIGCommercialBuilding)
-            {
-                employees += ((CIGCommercialBuilding)building).Employees;
-            }
-        }
-        SetValue("Employees", employees);
+        SetValue("Employees", Math.Min(population, jobs));
     }
 
     /// <summary>
@@ -302,10 +300,9 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     public void EarnCurrencies(Currencies currencies)
     {
         SetValue("Balance", Balance + currencies);
-        int level = Level;
-        while (Balance.GetValue("XP") >= XPForLevel(level + 1))
+        while (Balance.GetValue("XP") >= XPForLevel(Level + 1))
         {
-            level++;
+            int level = Level + 1;
             SetValue("Level", level);
             OnLevelReached(level);
         }
@@ -367,7 +364,7 @@ public class CIGGameState : SingletonMonobehaviour<CIGGameState>
     /// </summary>
     private void OnLevelReached(int level)
     {
-        EarnCurrencies(LevelUpReward);
+        SetValue("Balance", Balance + LevelUpReward);
         PopupManager popupManager = PopupManager.Instance;
         if (popupManager != null)
         {

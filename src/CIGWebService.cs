@@ -45,7 +45,25 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
         public decimal UpspeedCostGoldMultiplier = 1m;
     }
 
-    public event Action PullRequestCompleted;
+    private Action _pullRequestCompleted;
+    private bool _pulled;
+
+    /// <summary>
+    /// Raised when a pull succeeds; a listener added after one has succeeded hears of it at once,
+    /// so what the first pull brought reaches scripts that start later.
+    /// </summary>
+    public event Action PullRequestCompleted
+    {
+        add
+        {
+            _pullRequestCompleted += value;
+            if (_pulled)
+            {
+                value();
+            }
+        }
+        remove { _pullRequestCompleted -= value; }
+    }
 
     /// <summary>
     /// The player's id, -1 until the server has given one. Id and friend code are kept in the
@@ -91,14 +109,18 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
     public bool UseBadge { get; private set; }
 
     /// <summary>
-    /// Currencies the server holds for the player; the island delivers them, then calls
-    /// ClearUndelivered.
+    /// Currencies the server has handed over for the player, kept in the Player storage until the
+    /// island delivers them and calls ClearUndelivered.
     /// </summary>
-    public Currencies Undelivered { get; private set; } = new Currencies();
+    public Currencies Undelivered
+    {
+        get { return Storage.Get(StorageLifecycle.Player).Root.Get("undelivered", null) as Currencies ?? new Currencies(); }
+    }
 
     public void ClearUndelivered()
     {
-        Undelivered = new Currencies();
+        Storage.Get(StorageLifecycle.Player).Root.Remove("undelivered");
+        Storage.SaveLifecycle(StorageLifecycle.Player, true);
     }
 
     /// <summary>
@@ -200,9 +222,10 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
             _eglError &= !(succeeded && eglError);
             if (succeeded)
             {
-                if (PullRequestCompleted != null)
+                _pulled = true;
+                if (_pullRequestCompleted != null)
                 {
-                    PullRequestCompleted();
+                    _pullRequestCompleted();
                 }
             }
             else
@@ -234,6 +257,7 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
                 Dictionary<string, object> player = Storage.Get(StorageLifecycle.Player).Root;
                 player["userId"] = reply.GetProperty("user_id").GetInt64();
                 player["userKey"] = reply.GetProperty("user_key").GetString();
+                player["undelivered"] = Undelivered + ParseCurrencies(reply.GetProperty("undelivered").GetRawText());
                 Storage.SaveLifecycle(StorageLifecycle.Player, true);
 
                 Dictionary<string, string> properties = new Dictionary<string, string>();
@@ -242,7 +266,6 @@ public class CIGWebService : SingletonMonobehaviour<CIGWebService>
                     properties[property.Name] = property.Value.GetString();
                 }
                 Properties = properties;
-                Undelivered += ParseCurrencies(reply.GetProperty("undelivered").GetRawText());
             }
         }
         catch (Exception e) when (e is JsonException || e is InvalidOperationException || e is KeyNotFoundException || e is FormatException)

@@ -15,6 +15,18 @@ public class FiniteStateMachine : MonoBehaviour
         private set;
     }
 
+    /// <summary>
+    /// Until the states are ready, popups requested wait in the popup queue; entering the HUD
+    /// opens it.
+    /// </summary>
+    private void Awake()
+    {
+        if (PopupManager.IsAvailable)
+        {
+            PopupManager.Instance.PopupsMayOpen = false;
+        }
+    }
+
     private void Start()
     {
         foreach (State state in GetComponentsInChildren<State>(true))

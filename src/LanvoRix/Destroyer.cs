@@ -6,7 +6,8 @@ namespace LanvoRix
     /// <summary>
     /// The island's demolition mode (island.destroyer): StartDestroying enters it, the player
     /// selects buildings, FinishDestroying demolishes the selection and CancelDestroying leaves
-    /// it untouched.
+    /// it untouched. The selection is kept until the next StartDestroying, so an OK whose cost is
+    /// paid later (gold for missing cash, after the confirmation has closed) still demolishes it.
     /// </summary>
     public class Destroyer : MonoBehaviour
     {
@@ -50,12 +51,12 @@ namespace LanvoRix
                     building.StartDemolishing();
                 }
             }
+            _selected.Clear();
             CancelDestroying();
         }
 
         public void CancelDestroying()
         {
-            _selected.Clear();
             isDestroying = false;
         }
     }

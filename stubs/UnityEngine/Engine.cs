@@ -311,20 +311,40 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// OnDestroy reaches the whole tree before any of it counts as destroyed, so a child's
+        /// OnDestroy still finds the components of its parents, as in Unity.
+        /// </summary>
         private static void DestroyTree(GameObject go)
         {
-            foreach (Component c in go.components.ToArray())
+            List<GameObject> tree = new List<GameObject>();
+            Collect(go, tree);
+            foreach (GameObject part in tree)
             {
-                if (c is MonoBehaviour behaviour)
+                foreach (Component c in part.components.ToArray())
                 {
-                    Finish(behaviour, true);
+                    if (c is MonoBehaviour behaviour && !behaviour.destroyed)
+                    {
+                        SendDestroy(behaviour);
+                    }
                 }
-                c.destroyed = true;
             }
-            go.destroyed = true;
+            foreach (GameObject part in tree)
+            {
+                foreach (Component c in part.components)
+                {
+                    c.destroyed = true;
+                }
+                part.destroyed = true;
+            }
+        }
+
+        private static void Collect(GameObject go, List<GameObject> tree)
+        {
+            tree.Add(go);
             foreach (Transform child in go.transform.children.ToArray())
             {
-                DestroyTree(child.gameObject);
+                Collect(child.gameObject, tree);
             }
         }
 
@@ -338,13 +358,18 @@ namespace UnityEngine
             }
             if (destroy && !behaviour.destroyed)
             {
-                behaviour.StopAllCoroutines();
-                behaviour.CancelInvoke();
-                if (behaviour.awoken)
-                {
-                    behaviour.Send("OnDestroy");
-                }
+                SendDestroy(behaviour);
                 behaviour.destroyed = true;
+            }
+        }
+
+        private static void SendDestroy(MonoBehaviour behaviour)
+        {
+            behaviour.StopAllCoroutines();
+            behaviour.CancelInvoke();
+            if (behaviour.awoken)
+            {
+                behaviour.Send("OnDestroy");
             }
         }
 

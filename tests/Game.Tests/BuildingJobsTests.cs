@@ -192,10 +192,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RocksWhoseCashIsPartlyPaidWithGoldAreRemoved()
+        {
+            string data = SavedIsland(save => SetBalance(save, "Cash", 1000));
+            using (var game = new HostSession(data))
+            {
+                var rocks = Cells(game.Play(), "rock_small|rock_large|palm_tree").Take(2).ToList();
+                game.Do(new[] { "tap HUDView.OnDemolishClicked" }.Concat(rocks.Select(c => "touch " + c.u + " " + c.v)).ToArray());
+                Assert.Contains("PaymentButton(Clone)/Amount1Label: 1", game.Do("tap HUDConfirmView.OnOKButtonClicked", "tap GenericPopupView.OnGreenButtonClicked", "wait 1", "look"));
+                string removed = game.Do("tap BuyMoreCurrencyButton.OnButtonClicked", "wait 3", "look");
+                Assert.Contains("HUDView/GoldLabel: 9", removed);
+                Assert.DoesNotContain(rocks, c => Cells(removed, "rock_small|rock_large|palm_tree").Contains(c));
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
         public void ABoughtBlockOpensWithItsBridgeAndItsChestPaysOnATap()
         {
+            string data;
             using (var game = Island())
             {
+                data = game.Data;
                 string offer = game.Do("touch 25 55", "look");
                 Assert.Contains("BuyExpansionPopupView/GoldLabel: Buy for 1 gold", offer);
                 Assert.Contains("BuyExpansionPopupView/CashLabel: Buy for 10,000 cash", offer);
@@ -211,8 +229,14 @@ namespace Game.Tests
                 Assert.Contains("HUDView/GoldLabel: 10", collected);
                 Assert.DoesNotContain("25 55: chest", collected);
 
-                // The next block costs a quarter more.
+                // The next block costs a quarter more. A chest not collected before a quit pays at
+                // the next start.
                 Assert.Contains("Buy for 12,500 cash", game.Do("touch 15 55", "look"));
+                game.Do("tap BuyExpansionPopupView.OnBuyWithGoldClicked", "quit");
+            }
+            using (var game = new HostSession(data))
+            {
+                Assert.Contains("HUDView/GoldLabel: 10", game.Play());
                 game.Do("quit");
             }
         }

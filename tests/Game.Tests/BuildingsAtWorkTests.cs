@@ -27,9 +27,12 @@ namespace Game.Tests
         [Fact]
         public void PeopleMoveInTheFarmEmploysThemAndItsProfitIsCollectedByATap()
         {
+            string data;
+            (int u, int v) farm;
             using (var game = Island())
             {
-                var (house, farm) = HouseFarmAndRoad(game);
+                data = game.Data;
+                (_, farm) = HouseFarmAndRoad(game);
                 string working = game.Do("look");
                 Assert.Contains("HUDView/PopulationLabel: 10/10", working);
                 Assert.Contains("HUDView/JobsLabel: 10/10", working);
@@ -38,6 +41,14 @@ namespace Game.Tests
                 string ready = game.Do("wait 61", "look");
                 Assert.Contains(farm.u + " " + farm.v + ": farm, Normal, level 0, shows cashProfitIcon (cash_green)", ready);
                 Assert.Contains("HUDView/MoneyLabel: 19,850", game.Do("touch " + farm.u + " " + farm.v, "look"));
+
+                // The next profit's progress is saved as it starts, so it goes on after a restart.
+                game.Do("wait 40", "quit");
+            }
+            using (var game = new HostSession(data))
+            {
+                game.Play();
+                Assert.Matches("Next profit: 1?[0-9]s", game.Do("touch " + farm.u + " " + farm.v, "look"));
                 game.Do("quit");
             }
         }
@@ -158,15 +169,26 @@ namespace Game.Tests
         [Fact]
         public void ATimewarpForGoldBringsTheNextProfitSooner()
         {
+            string data;
+            (int u, int v) farm;
             using (var game = Island())
             {
-                var (house, farm) = HouseFarmAndRoad(game);
+                data = game.Data;
+                (_, farm) = HouseFarmAndRoad(game);
                 Assert.DoesNotContain("farm, Normal, level 0, shows cashProfitIcon", game.Do("look"));
                 Assert.Contains("[tap SpeedupPopupView.OnConfirmClicked]", game.Do("tap HUDView.OnSpeedUpTimeClicked", "wait 1", "look"));
                 string warped = game.Do("tap SpeedupPopupView.OnConfirmClicked", "wait 15", "look");
                 Assert.Contains("HUDView/GoldLabel: 8", warped);
                 Assert.Contains("farm, Normal, level 0, shows cashProfitIcon", warped);
                 Assert.Contains("GenericPopupView/bodyLabel: Time warp done (15:00)", game.Do("wait 10", "look"));
+
+                // The next profit, waited for in the warped time, stays a minute away after a restart.
+                game.Do("tap GenericPopupView.OnCloseClicked", "wait 1", "touch " + farm.u + " " + farm.v, "quit");
+            }
+            using (var game = new HostSession(data))
+            {
+                game.Play();
+                Assert.Matches("Next profit: [0-9]+s", game.Do("touch " + farm.u + " " + farm.v, "look"));
                 game.Do("quit");
             }
         }

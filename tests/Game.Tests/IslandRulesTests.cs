@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using LanvoRix;
 using UnityEngine;
@@ -91,7 +92,7 @@ namespace Game.Tests
             CIGCommercialBuilding farm = Built<CIGCommercialBuilding>("farm", 15, 43);
             CIGCommercialBuilding bakery = Built<CIGCommercialBuilding>("bakery", 19, 43);
             LayRoad(Enumerable.Range(10, 10).Select(u => (u, 44)).ToArray());
-            Assert.Equal((10, 10, 30, 9), (gameState.Population, gameState.Housing, gameState.Jobs, gameState.Employees));
+            Assert.Equal((10, 10, 30, 10), (gameState.Population, gameState.Housing, gameState.Jobs, gameState.Employees));
             Assert.Equal(new Currencies("Cash", 30m), farm.Profit);   // 3 of 10 jobs filled
             Assert.False(farm.IsProfitPotentialMaxed);
             Assert.Equal(100, bakery.PowerShortagePercentage);         // it needs 5 power and there is none
@@ -145,6 +146,13 @@ namespace Game.Tests
             gameState.EarnCurrencies(new Currencies("XP", 1m));
             Assert.Equal((3, 0f), (gameState.Level, gameState.LevelProgress));
             Assert.Equal(12m, gameState.Balance.GetValue("Gold"));
+
+            // Several levels at once: each is reached and paid once, in order.
+            var levels = new List<object>();
+            gameState.ValueChanged += (key, oldValue, newValue) => { if (key == "Level") levels.Add(newValue); };
+            gameState.EarnCurrencies(new Currencies("XP", 700m));
+            Assert.Equal(new object[] { 4, 5 }, levels);
+            Assert.Equal(14m, gameState.Balance.GetValue("Gold"));
         }
 
         [Fact]
@@ -187,6 +195,12 @@ namespace Game.Tests
             Assert.Empty(station.TrainStops);
             Lay("Rail", (28, 41));
             Assert.Equal(new[] { new GridIndex(28, 41), new GridIndex(28, 43) }, station.TrainStops.Keys.OrderBy(k => k.v));
+
+            // Quitting tears the island down with the station still able to reach its vehicles.
+            var exceptions = new List<string>();
+            Application.logMessageReceived += (condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); };
+            Engine.Quit();
+            Assert.Empty(exceptions);
         }
 
         [Fact]
@@ -201,7 +215,7 @@ namespace Game.Tests
             popups.RequestFirstPopup<ShopPopupState>(null);
             Assert.IsType<HUDState>(popups.fsm.CurrentState);
             popups.PopupsMayOpen = true;
-            var opened = new System.Collections.Generic.List<State>();
+            var opened = new List<State>();
             for (int i = 0; i < 3; i++)
             {
                 opened.Add(popups.fsm.CurrentState);
@@ -277,7 +291,7 @@ namespace Game.Tests
                 return new CIG.TROTOStoreProduct(new System.Collections.Generic.Dictionary<string, object> { { "identifier", "pack_" + category }, { "price", "1" }, { "gold_value", "20" }, { "category", category } });
             }
             CIG.PurchaseHandler purchases = CIGStoreManager.Instance.PurchaseHandler;
-            var given = new System.Collections.Generic.List<bool>();
+            var given = new List<bool>();
             purchases.Purchase(Pack("shop"), given.Add);                 // not paid
             UnityEngine.Purchasing.StoreBilling.PayNextPurchase();
             purchases.Purchase(Pack("shopSale"), given.Add);
@@ -349,7 +363,7 @@ namespace Game.Tests
         {
             Host.Commands.Execute("wait 1");
             PopupManager.Instance.CloseRecursive();
-            PopupManager.Instance.OpenShopWithBuildings("shop_power", new System.Collections.Generic.List<string> { "statue", "house_small" });
+            PopupManager.Instance.OpenShopWithBuildings("shop_power", new List<string> { "statue", "house_small" });
             Host.Commands.Execute("wait 1");
             ShopItemsPopupView view = (ShopItemsPopupView)PopupManager.Instance.fsm.CurrentState.View;
             Assert.Equal("Power", view.TitleLabel.text);

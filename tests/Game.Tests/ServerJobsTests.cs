@@ -31,9 +31,13 @@ namespace Game.Tests
         [Fact]
         public void CurrenciesPushedByTheServerArriveWithTheNextPull()
         {
+            string data;
+            long id;
             using (var game = Island())
             {
-                HostSession.Post("/give", "user_id=" + UserId(game) + "&Gold=7");
+                data = game.Data;
+                id = UserId(game);
+                HostSession.Post("/give", "user_id=" + id + "&Gold=7");
                 // The next pull comes 5 minutes on, after the rating request and the rewards for
                 // the time played, which are closed in turn.
                 string delivered = game.Do("wait 301");
@@ -46,6 +50,20 @@ namespace Game.Tests
                 Assert.Contains("ReceiveRewardPopupView/TitleLabel: You received", delivered);
                 Assert.Contains("HUDView/GoldLabel: 17", game.Do("look"));
                 Assert.Contains("HUDView/GoldLabel: 17", game.Do("wait 301", "look"));   // delivered once
+                game.Do("quit");
+            }
+            // Given while the game is closed, handed over by the loading screen's pull and kept
+            // through a quit there, they are delivered as the island starts.
+            HostSession.Post("/give", "user_id=" + id + "&Gold=3");
+            using (var game = new HostSession(data))
+            {
+                game.Do("wait 3", "quit");
+            }
+            using (var game = new HostSession(data))
+            {
+                string start = game.Play();
+                Assert.Contains("ReceiveRewardPopupView/TitleLabel: You received", start);
+                Assert.Contains("HUDView/GoldLabel: 20", start);
                 game.Do("quit");
             }
         }
@@ -80,19 +98,13 @@ namespace Game.Tests
             HostSession.Post("/properties", "sale=cash&sale_expiry=" + expiry + "&latest_version=9.9");
             try
             {
-                using (var game = Island())
+                using (var game = new HostSession())
                 {
-                    // Both come with the next pull, five minutes on.
-                    string seen = game.Do("wait 301");
-                    for (int i = 0; i < 6 && !seen.Contains("OpenURL: market://"); i++)
-                    {
-                        string look = game.Do("look");
-                        seen += look;
-                        seen += game.Do(look.Contains("older version") ? "tap GenericPopupView.OnGreenButtonClicked" : look.Contains("[tap GenericPopupView.OnRedButtonClicked") ? "tap GenericPopupView.OnRedButtonClicked" : "tap ReceiveRewardPopupView.OnCloseClicked", "wait 1");
-                    }
-                    Assert.Contains("You are playing an older version.", seen);
-                    string hud = game.Do("look");
-                    Assert.Contains("HUDView/SaleLabel: 1h 5", hud);   // the countdown of the 2 hours
+                    // Both come with the loading screen's pull, which the island hears of as it starts.
+                    Assert.Contains("You are playing an older version.", game.Play());
+                    string seen = game.Do("tap GenericPopupView.OnGreenButtonClicked", "wait 1", "look");
+                    Assert.Contains("OpenURL: market://", seen);
+                    Assert.Contains("HUDView/SaleLabel: 1h 5", seen);   // the countdown of the 2 hours
                     game.Do("quit");
                 }
             }
@@ -116,7 +128,7 @@ namespace Game.Tests
             }
             var hits = JsonDocument.Parse(HostSession.Get("/analytics")).RootElement.EnumerateArray().Skip(before)
                 .Select(hit => hit.GetProperty("category").GetString() + "/" + hit.GetProperty("action").GetString()).ToList();
-            foreach (string hit in new[] { "Game/First run", "Screen/Loadingscreen", "Screen/Tutorial", "Tutorial/Completed", "Building/Construction",
+            foreach (string hit in new[] { "Game/First run", "Screen/Loadingscreen", "Screen/Tutorial", "Tutorial/Skipped", "Building/Construction",
                 "Gold spent/Speedup construction", "Building/Destroy", "Screen/Timewarp", "Gold spent/Timewarp" })
             {
                 Assert.Contains(hit, hits);

@@ -1,11 +1,11 @@
 namespace LanvoRix.Tracking
 {
     /// <summary>
-    /// The tutorial's end: completed, or skipped when completed is false.
+    /// The tutorial's end: skipped when the player quit it, completed otherwise.
     /// </summary>
     public class CompletedTutorial : TrackingEvent
     {
-        public CompletedTutorial(bool completed) : base("Tutorial", completed ? "Completed" : "Skipped")
+        public CompletedTutorial(bool skipped) : base("Tutorial", skipped ? "Skipped" : "Completed")
         {
         }
     }
