@@ -194,6 +194,12 @@ namespace Host
             {
                 return "the button for " + name + " is not shown or is disabled; nothing happens";
             }
+            // The pressed button's own click listeners (its click sound) hear the tap too.
+            Clickable clickable = wired.Count > 0 ? wired.Find(Pressable).GetComponent<Clickable>() : null;
+            if (clickable != null)
+            {
+                clickable.OnClick(clickable.gameObject);
+            }
             MethodInfo method = null;
             foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
             {
@@ -269,7 +275,8 @@ namespace Host
 
         /// <summary>
         /// A tap on cell (u, v) of the island, or a drag there from what is being placed (from the
-        /// last road piece laid, while roads are laid): the
+        /// last road piece laid, while roads are laid; from the middle of the screen, panning the
+        /// island, while nothing is placed): the
         /// finger goes down and up through the engine's input at the cell's place on screen (by
         /// the island camera), and NGUI, finding no widget there, passes OnPress to its
         /// fall-through object, the game's InputManager.
@@ -285,12 +292,10 @@ namespace Host
             Vector3 from = to;
             if (drag)
             {
+                // From what is placed; with nothing placed, from the middle of the screen, so the
+                // island pans with the finger.
                 GridTile tile = island.builder.currentTile;
-                if (tile == null && !island.builder.isBuildingRoad)
-                {
-                    return "nothing is being placed";
-                }
-                from = tile == null ? to : ScreenPoint(island, tile.index);
+                from = tile != null ? ScreenPoint(island, tile.index) : island.builder.isBuildingRoad ? to : new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             }
             Press(from, true);
             Engine.Frame();

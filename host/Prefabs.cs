@@ -188,6 +188,13 @@ namespace Host
                     {
                         part = Engine.CreatePrefab(name);
                         part.AddComponent<SpriteRenderer>().sprite = Sprite.Create(name, new Rect(0f, 0f, 100f, 100f));
+                        if (name == "MissingRailsBalloon")
+                        {
+                            // A balloon a tap reaches, telling of the rails the station needs.
+                            Icon icon = (Icon)part.AddComponent(typeof(Icon).Assembly.GetType("MissingRailsIcon"));
+                            icon.SpriteRenderer = part.GetComponent<SpriteRenderer>();
+                            icon.ClickHandler = part.AddComponent<LanvoRix.Clickable>();
+                        }
                         if (name == "cashProfitIcon")
                         {
                             // Red while the building earns less than it could, green when maxed.

@@ -241,7 +241,9 @@ namespace Host
         /// <summary>
         /// Wires the component's tap handlers (public parameterless On…Click / On…Clicked methods)
         /// to buttons, as the scene did: the button field of the same name (PlayButton for
-        /// OnPlayClick, greenButton for OnGreenButtonClicked), else a new button under it.
+        /// OnPlayClick, greenButton for OnGreenButtonClicked), else a new button under it. In a
+        /// scene with the audio manager (the island's), each button plays the click sound
+        /// (CIGPlayOnClick).
         /// </summary>
         public static void WireButtons(MonoBehaviour view)
         {
@@ -269,6 +271,10 @@ namespace Host
                 ClickTarget click = button.AddComponent<ClickTarget>();
                 click.target = view;
                 click.method = method.Name;
+                if (CIGAudioManager.IsAvailable && button.GetComponent<CIGPlayOnClick>() == null)
+                {
+                    Set(button.AddComponent<CIGPlayOnClick>(), "_clip", CIGEnums.AudioClipType.Pling);
+                }
             }
         }
 

@@ -269,6 +269,7 @@ namespace Host
             SceneKit.Set(managers.GetComponent<CIGStoreManager>(), "_purchaseHandler", managers.AddComponent<CIG.PurchaseHandler>());
             CIGAudioManager audio = managers.GetComponent<CIGAudioManager>();
             audio.clips = Array.ConvertAll((CIGEnums.AudioClipType[])Enum.GetValues(typeof(CIGEnums.AudioClipType)), clip => AudioClip.Create(clip.ToString(), 0, 1, 44100, false));
+            audio.music = AudioClip.Create("Music", 0, 1, 44100, false);
             SceneKit.Set(managers.AddComponent<RandomSfxPlayer>(), "_clip", CIGEnums.AudioClipType.Applause);
             SceneKit.Apply(managers.GetComponent<CIGFeedbackManager>(), data.Balloons);
             IconManager icons = SceneKit.Add<IconManager>(managers, true);
@@ -392,6 +393,17 @@ namespace Host
                     ClickTarget upgrade = button.gameObject.AddComponent<ClickTarget>();
                     upgrade.target = building;
                     upgrade.method = "OnUpgradeClicked";
+                }
+            }
+            else if (view is LevelUpPopupView levelUp)
+            {
+                // Each unlocked building's icon and name stand in a slot of their own, which the
+                // view hides for a level that unlocks nothing.
+                foreach (Component[] slot in new[] { new Component[] { levelUp.BuildingIcon1, levelUp.BuildingLabel1 }, new Component[] { levelUp.BuildingIcon2, levelUp.BuildingLabel2 } })
+                {
+                    GameObject parent = SceneKit.Obj(slot[0].name.Replace("Icon", string.Empty), view.gameObject);
+                    slot[0].transform.SetParent(parent.transform);
+                    slot[1].transform.SetParent(parent.transform);
                 }
             }
             else if (view is AchievementPopupView achievement)

@@ -13,7 +13,13 @@ public class CIGAudioManager : SingletonMonobehaviour<CIGAudioManager>
     /// </summary>
     public AudioClip[] clips = new AudioClip[0];
 
+    /// <summary>
+    /// The game's music, looped while music is on and sound is not muted.
+    /// </summary>
+    public AudioClip music;
+
     private AudioSource _source;
+    private AudioSource _musicSource;
 
     public bool MusicEnabled { get; private set; }
 
@@ -43,6 +49,7 @@ public class CIGAudioManager : SingletonMonobehaviour<CIGAudioManager>
     public void EnableMusic(bool enable)
     {
         MusicEnabled = enable;
+        UpdateMusic();
     }
 
     public void EnableSFX(bool enable)
@@ -56,10 +63,31 @@ public class CIGAudioManager : SingletonMonobehaviour<CIGAudioManager>
     public void Mute()
     {
         Muted = true;
+        UpdateMusic();
     }
 
     public void Unmute()
     {
         Muted = false;
+        UpdateMusic();
+    }
+
+    private void UpdateMusic()
+    {
+        if (_musicSource == null)
+        {
+            _musicSource = gameObject.AddComponent<AudioSource>();
+            _musicSource.clip = music;
+            _musicSource.loop = true;
+        }
+        bool play = MusicEnabled && !Muted;
+        if (play && !_musicSource.isPlaying)
+        {
+            _musicSource.Play();
+        }
+        else if (!play && _musicSource.isPlaying)
+        {
+            _musicSource.Stop();
+        }
     }
 }

@@ -23,7 +23,7 @@ public class CIGDecoration : CIGBuilding
 	{
 		// Before placement the base happiness value is listed. In normal state the live Happiness
 		// is shown and needs no refresh.
-		if(state == BuildingState.Uninitialized) {
+		if(state == BuildingState.Available) {
 			string text = base.InfoText(out requireRefresh, out canSpeedup);
 			text += "\n" + string.Format(Localization.Get("happiness_points", true), baseHappinessValue);
 			return text;

@@ -49,10 +49,37 @@ public class CIGSpeechBalloon
         stats = SingletonMonobehaviour<CIGGameStats>.Instance;
     }
 
+    private bool _needOnly;
+
+    /// <summary>
+    /// Whether the city needs what the balloon asks for, whatever the gifts and the cooldowns say
+    /// (the city advisor's question).
+    /// </summary>
+    public bool IsNeeded
+    {
+        get
+        {
+            _needOnly = true;
+            try
+            {
+                return IsAvailable;
+            }
+            finally
+            {
+                _needOnly = false;
+            }
+        }
+    }
+
     public virtual bool IsAvailable
     {
         get
         {
+            if (_needOnly)
+            {
+                return true;
+            }
+
 	        // While gifts are active, every balloon that calls this base check is hidden.
 	        if (achievementManager.CitizenGifts.IsActive)
 	        {

@@ -85,7 +85,7 @@ public class Building : MonoBehaviour {
     /// </summary>
     public string stringReference;
 	
-	BuildingState _state;
+	BuildingState _state = BuildingState.Available;
 	/// <summary>
 	/// Assigned in Awake; HasRoad's setter calls Serialize on it, so the setter must not run before
 	/// Awake.

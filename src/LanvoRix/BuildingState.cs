@@ -2,7 +2,7 @@ namespace LanvoRix
 {
     /// <summary>
     /// Where a building is in its life. Saved as an int (Building.OnSerialize), so the order is fixed:
-    /// a fresh component (a prefab, a shop item) is Uninitialized; a placed one goes Preview,
+    /// a fresh component (a prefab, a shop item) is Available; a placed one goes Preview,
     /// Constructing, Normal, and from Normal to Moving or Demolishing.
     /// </summary>
     public enum BuildingState

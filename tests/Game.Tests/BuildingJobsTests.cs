@@ -93,7 +93,8 @@ namespace Game.Tests
                 Assert.Contains("[tap ShopItem.OnClicked \"Small House\"]", shop);
                 Assert.Contains("item(Clone)/Price: Level 2", shop);
 
-                string placing = game.Do("tap ShopItem.OnClicked #1", "tap BuyBuildingPopupView.OnBuildClicked", "drag 12 42", "look");
+                Assert.Contains("BuyBuildingPopupView/InfoLabel: Price: 100 Cash\nSize: 2x2\nXP: 5 XP", game.Do("tap ShopItem.OnClicked #1", "look").Replace("\r", string.Empty));
+                string placing = game.Do("tap BuyBuildingPopupView.OnBuildClicked", "drag 12 42", "look");
                 Assert.Contains("placing: can build here no", placing);   // partly on road land
                 Assert.Contains("12 42: house_small, Preview", placing);
 
@@ -237,6 +238,25 @@ namespace Game.Tests
             using (var game = new HostSession(data))
             {
                 Assert.Contains("HUDView/GoldLabel: 10", game.Play());
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
+        public void ADragWithNothingPlacedPansTheIslandWhileNoPopupIsOpen()
+        {
+            using (var game = Island())
+            {
+                // The tiles in view (vehicles, which move by themselves, left out).
+                string tiles = @"\w+,";
+                var before = Cells(game.Do("look"), tiles);
+                game.Do("tap HUDView.OnSettingsClicked", "wait 1", "drag 5 45", "tap SettingsPopupView.OnCloseClicked", "wait 1");
+                Assert.Equal(before, Cells(game.Do("look"), tiles));
+                var panned = Cells(game.Do("drag 5 45", "look"), tiles);
+                Assert.NotEqual(before, panned);
+                // The island follows the finger from the middle towards the sign at 5 45, which leaves the view.
+                Assert.Contains((5, 45), before);
+                Assert.DoesNotContain((5, 45), panned);
                 game.Do("quit");
             }
         }

@@ -194,6 +194,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelThatUnlocksNothingShowsItsPopupWithoutBuildings()
+        {
+            string data = SavedIsland(save =>
+            {
+                save["GameState"]["v"]["Level"] = new JsonObject { ["t"] = "int", ["v"] = 6 };
+                SetBalance(save, "XP", 2098);
+            });
+            using (var game = new HostSession(data))
+            {
+                game.Play();
+                string level = game.Do(BuyAt(FreeCorners(game)[0]).Append("wait 1").Append("look").ToArray());
+                Assert.Contains("LevelUpPopupView/TitleLabel: You have reached level 7!", level);
+                Assert.Contains("[tap LevelUpPopupView.OnCloseClicked]", level);
+                Assert.DoesNotContain("BuildingLabel", level);
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
         public void ReachingALevelOpensItsPopupWithTheBuildingsItUnlocksAndItsGold()
         {
             string data = SavedIsland(save => SetBalance(save, "XP", 98));
@@ -203,7 +222,7 @@ namespace Game.Tests
                 var free = FreeCorners(game);
                 string level = game.Do(BuyAt(free[0]).Append("wait 1").Append("look").ToArray());
                 Assert.Contains("LevelUpPopupView/TitleLabel: You have reached level 2!", level);
-                Assert.Contains("LevelUpPopupView/BuildingLabel1: Fountain", level);
+                Assert.Contains("LevelUpPopupView/Building1/BuildingLabel1: Fountain", level);
                 Assert.Contains("HUDView/GoldLabel: 11", level);
                 Assert.DoesNotContain("Interstitial:", level);   // not over a popup
 

@@ -104,6 +104,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AShopBuildingTellsItsPriceAndAFinishedSchoolItsRoadHappinessAndLevel()
+        {
+            bool refresh, speedup;
+            Assert.Equal("Price: 50 Cash\nSize: 1x1\nXP: 2 XP\nHappiness: 5", Prefab("park").GetComponent<CIGDecoration>().InfoText(out refresh, out speedup));
+
+            Clear(12, 40, 16, 44);
+            CIGCommunityBuilding school = Built<CIGCommunityBuilding>("school", 15, 43);
+            Assert.Equal("This building needs a road.", school.InfoText(out refresh, out speedup));
+            LayRoad((13, 44), (14, 44), (15, 44));
+            Assert.Equal("Happiness: 50\nLevel 0 of 5\nUpgrade to level 1: 200 Cash", school.InfoText(out refresh, out speedup));
+        }
+
+        [Fact]
         public void AnUpgradeCostsMoreEachLevelAndTakesItsTime()
         {
             Clear(8, 40, 16, 46);

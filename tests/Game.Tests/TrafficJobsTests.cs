@@ -103,6 +103,8 @@ namespace Game.Tests
                 // One rail beside it is a way in, but the rails must run along its whole side.
                 string missing = game.Do(Lay("Rail", (u + 1) + " " + v).Split('\n').Append("look").ToArray());
                 Assert.Contains(u + " " + v + ": train_station, Normal, level 0, shows MissingRailsBalloon", missing);
+                Assert.Contains("GenericPopupView/bodyLabel: This station needs a railway.", game.Do("touch " + u + " " + v, "wait 1", "look"));
+                game.Do("tap GenericPopupView.OnCloseClicked", "wait 1");
 
                 game.Do(Lay("Rail", (u + 1) + " 40", (u + 1) + " 44", (u - 3) + " 44", (u - 3) + " 40", u + " 40").Split('\n'));
                 Assert.DoesNotContain("MissingRailsBalloon", game.Do("look"));
@@ -121,7 +123,8 @@ namespace Game.Tests
         [Fact]
         public void TheAdvisorLeadsToWhatTheCityNeeds()
         {
-            using (var game = IslandWithoutChristmas())
+            // In the city's first minutes, whatever the season and the balloons' timing.
+            using (var game = Island())
             {
                 string advice = game.Do("tap HUDView.OnCityAdvisorClicked", "wait 1", "look");
                 Assert.Contains("GenericPopupView/bodyLabel: Citizens want more roads. Build some?", advice);
@@ -155,7 +158,11 @@ namespace Game.Tests
         {
             using (var game = Island())
             {
-                Assert.Contains("Sound: Popup", game.Do("tap HUDView.OnSettingsClicked", "wait 1"));
+                string tapped = game.Do("tap HUDView.OnSettingsClicked", "wait 1");
+                Assert.Contains("Sound: Pling", tapped);   // the button's click
+                Assert.Contains("Sound: Popup", tapped);
+                Assert.Contains("Sound stopped: Music", game.Do("tap SettingsPopupView.OnMusicClicked"));
+                Assert.Contains("Sound: Music (looping)", game.Do("tap SettingsPopupView.OnMusicClicked"));
                 game.Do("tap SettingsPopupView.OnEffectsClicked", "tap SettingsPopupView.OnCloseClicked", "wait 1");
                 Assert.DoesNotContain("Sound:", game.Do("tap HUDView.OnSettingsClicked", "wait 1"));
                 game.Do("quit");

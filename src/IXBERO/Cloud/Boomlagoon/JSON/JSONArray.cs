@@ -96,7 +96,17 @@ namespace IXBERO.Cloud.Boomlagoon.JSON
             // The text becomes the value of a one-key object, so jsonString must be a whole JSON
             // array; when the object parse returns null, this returns null too.
             JSONObject jsonObject = JSONObject.Parse("{ \"array\" :" + jsonString + "}");
-            return jsonObject?.GetValue("array").Array is { } array ? [.. array] : null;
+            if (jsonObject == null)
+            {
+                return null;
+            }
+
+            JSONArray array = new JSONArray();
+            foreach (var item in jsonObject.GetValue("array").Array)
+            {
+                array.Add(item);
+            }
+            return array;
         }
 
         #endregion
