@@ -76,6 +76,15 @@ public class AchievementPopupState : PopupBaseState
 		{
 			Debug.LogWarning("HUDState not found.");
 		}
+		// One of the share lines and the image; a share that was made counts as an invite.
+		string line = ShareStrings[Random.Range(0, ShareStrings.Length)];
+		Singleton<MultiplatformManager>.Instance.SocialBindings.Share(line, LoadIconFile(), shared =>
+		{
+			if (shared)
+			{
+				CIGSharingManager.Instance.SetShared();
+			}
+		});
 	}
 	private byte[] LoadIconFile()
 	{

@@ -190,6 +190,9 @@ public class CityIsland : MonoBehaviour, IHasNotification
 		yield return new WaitForSeconds(2);
 		// Up to 10 rewarded videos a day, 5 minutes apart.
 		LanvoRix.Singleton<LanvoRix.Ads.VideoRewards2Manager>.Instance.Initialise(TimeSpan.FromDays(1), 10, TimeSpan.FromMinutes(5));
+		// The achievement popup's other action, the invite: the sharing manager's checks show its
+		// button once two hours have passed since the last share.
+		CIGSharingManager sharing = CIGSharingManager.Instance;
 		LanvoRix.Singleton<CrashWatchingVideoManager>.Instance.InitProviders();
 	}
 	

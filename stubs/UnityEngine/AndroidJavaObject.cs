@@ -1,17 +1,20 @@
-// Stand-in for UnityEngine.AndroidJavaObject (Unity engine): there is no Java VM here, so every use throws, as on a desktop player.
+// Stand-in for UnityEngine.AndroidJavaObject (Unity engine): there is no Java VM here, so every use throws, as on a desktop player; only the consent plugin's class (stubs/AndroidPlugins) answers its static calls.
 using System;
 
 namespace UnityEngine
 {
     /// <summary>
     /// A handle to a Java object. No Java VM runs on this platform: creating one throws, so the
-    /// scripts' own catch blocks run.
+    /// scripts' own catch blocks run; a handle to the consent plugin's class is the exception.
     /// </summary>
     public class AndroidJavaObject : IDisposable
     {
-        internal AndroidJavaObject(string kind)
+        internal AndroidJavaObject(string kind, string className = null)
         {
-            throw NoJavaVm(kind);
+            if (className != AndroidPlugins.ConsentPlugin.ClassName)
+            {
+                throw NoJavaVm(kind);
+            }
         }
 
         public void Call(string methodName, params object[] args)
@@ -21,12 +24,12 @@ namespace UnityEngine
 
         public void CallStatic(string methodName, params object[] args)
         {
-            throw NoJavaVm(GetType().Name);
+            AndroidPlugins.ConsentPlugin.Call(methodName, args);
         }
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            throw NoJavaVm(GetType().Name);
+            return (ReturnType)AndroidPlugins.ConsentPlugin.Call(methodName, args);
         }
 
         public FieldType GetStatic<FieldType>(string fieldName)

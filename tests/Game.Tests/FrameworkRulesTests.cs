@@ -114,28 +114,36 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithoutTheNativeConsentPluginEachConsentCallLogsAndGivesItsFallback()
+        public void TheConsentDialogsAnswerIsKeptUntilReset()
         {
-            var errors = new List<string>();
-            Application.LogCallback log = (condition, stackTrace, type) => { if (type == LogType.Error) errors.Add(condition); };
-            Application.logMessageReceived += log;
-            try
+            GameObject callback = new GameObject("Consent");
+            ConsentListener listener = callback.AddComponent<ConsentListener>();
+            CIG.ConsentRequester.ResetConsent();
+            CIG.ConsentRequester.ShowConsentDialog("title", "message", "terms", "accept", "Consent", "OnConsent");
+            Assert.True(CIG.ConsentRequester.IsShowingConsentDialog);
+            Assert.False(CIG.ConsentRequester.HasRequestedConsent);
+
+            AndroidPlugins.ConsentPlugin.Answer(true);   // the player accepts
+            Assert.Equal("accepted", listener.Answer);
+            Assert.False(CIG.ConsentRequester.IsShowingConsentDialog);
+            Assert.True(CIG.ConsentRequester.HasRequestedConsent);
+            Assert.True(CIG.ConsentRequester.HasConsent);
+            Assert.InRange(CIG.ConsentRequester.ConsentRequestTimeStamp, System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 60000, System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+
+            CIG.ConsentRequester.ResetConsent();
+            Assert.False(CIG.ConsentRequester.HasRequestedConsent);
+            Assert.False(CIG.ConsentRequester.HasConsent);
+            Assert.Equal(0, CIG.ConsentRequester.ConsentRequestTimeStamp);
+        }
+
+        class ConsentListener : MonoBehaviour
+        {
+            public string Answer;
+
+            void OnConsent(string answer)
             {
-                CIG.ConsentRequester.ShowConsentDialog("title", "message", "terms", "accept", "Consent", "OnConsent");
-                CIG.ConsentRequester.ResetConsent();
-                Assert.True(CIG.ConsentRequester.IsAvailableOnPlatform);
-                Assert.True(CIG.ConsentRequester.IsLocatedInEU);
-                Assert.False(CIG.ConsentRequester.HasRequestedConsent);
-                Assert.False(CIG.ConsentRequester.HasConsent);
-                Assert.Equal(0, CIG.ConsentRequester.ConsentRequestTimeStamp);
-                Assert.False(CIG.ConsentRequester.IsShowingConsentDialog);
+                Answer = answer;
             }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
-            Assert.Equal(7, errors.Count);
-            Assert.StartsWith("[AndroidConsentRequester] Failed to show the Consent Dialog.", errors[0]);
         }
 
         [Fact]

@@ -84,6 +84,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnInviteSharesALinePaysItsAchievementAndHidesItsButtonForTwoHours()
+        {
+            using (var game = Island())
+            {
+                // The sharing manager's check shows the HUD's invite button within 20 seconds.
+                Assert.Contains("[tap HUDView.OnProgressInviteFriendsClicked]", game.Do("wait 21", "look"));
+                string shared = game.Do("tap HUDView.OnProgressInviteFriendsClicked", "wait 1", "tap AchievementPopupView.OnVideoClicked", "wait 1", "look");
+                Assert.Matches("Share: [A-Z].+", shared);   // one of Resources/share_lines
+                Assert.Contains("ReceiveRewardPopupView/TitleLabel: Invite 1 friend", shared);
+                Assert.Contains("HUDView/MoneyLabel: 21,000", shared);
+                Assert.DoesNotContain("[tap HUDView.OnProgressInviteFriendsClicked]", game.Do("tap ReceiveRewardPopupView.OnCloseClicked", "wait 61", "look"));
+                game.Do("quit");
+            }
+        }
+
+        [Fact]
         public void FiveBuildingsReachTheBuildingsAchievementsFirstLevelAndItPays()
         {
             using (var game = Island())

@@ -441,38 +441,5 @@ namespace Game.Tests
             ((GameInterface)game).AddVideoWatched();
             Assert.Equal(watched + 1, Singleton<LanvoRix.Ads.VideoRewards2Manager>.Instance.VideosRewardsThisTimespan);
         }
-
-        [Fact]
-        public void AShareCountsAsAnInviteAndItsButtonStaysHiddenForTwoHours()
-        {
-            // The last share was three hours ago: the sharing manager's first check brings the
-            // invite button back, which the HUD hides on entering.
-            IXBERO.Storage.Storage.Get(IXBERO.Storage.StorageLifecycle.Player).GetDictionary("CIGSharingManager")["_lastShareTime"] = DateTime.UtcNow.AddHours(-3).ToFileTimeUtc();
-            GameObject invite = GameObject.FindObjectOfType<HUDView>().AchievementButtons.Single(b => b.Achievement == CIGEnums.AchievementType.InviteFriends).LocalGO;
-            foreach (string command in new[] { "wait 1", "tap GenericPopupView.OnCloseClicked", "wait 1", "tap HUDView.OnQuitTutorialClicked", "wait 1", "tap GenericPopupView.OnGreenButtonClicked", "wait 1" })
-            {
-                Host.Commands.Execute(command);
-            }
-            Assert.False(invite.activeSelf);
-            CIGSharingManager sharing = CIGSharingManager.Instance;
-            Assert.True(invite.activeSelf);
-
-            // Its popup's invite button only closes the popup and hides the button; the next check
-            // brings it back.
-            Host.Commands.Execute("tap HUDView.OnProgressInviteFriendsClicked");
-            Host.Commands.Execute("wait 1");
-            Assert.Equal(string.Empty, Host.Commands.Execute("tap AchievementPopupView.OnVideoClicked"));
-            Host.Commands.Execute("wait 1");
-            Assert.False(invite.activeSelf);
-            Host.Commands.Execute("wait 20");
-            Assert.True(invite.activeSelf);
-
-            float invited = UnityEngine.Object.FindObjectOfType<CIGAchievementManager>().InviteFriends.Value;
-            sharing.SetShared();
-            Assert.Equal(invited + 1, UnityEngine.Object.FindObjectOfType<CIGAchievementManager>().InviteFriends.Value);
-            Assert.False(invite.activeSelf);
-            Host.Commands.Execute("wait 41");
-            Assert.False(invite.activeSelf);
-        }
     }
 }
