@@ -190,12 +190,13 @@ namespace Host
             {
                 wired.AddRange(Array.FindAll(go.GetComponents<ClickTarget>(), click => click.target == target && click.method == methodName));
             }
-            if (wired.Count > 0 && !wired.Exists(Pressable))
+            ClickTarget pressed = wired.Find(Pressable);
+            if (wired.Count > 0 && pressed == null)
             {
                 return "the button for " + name + " is not shown or is disabled; nothing happens";
             }
             // The pressed button's own click listeners (its click sound) hear the tap too.
-            Clickable clickable = wired.Count > 0 ? wired.Find(Pressable).GetComponent<Clickable>() : null;
+            Clickable clickable = pressed != null ? pressed.GetComponent<Clickable>() : null;
             if (clickable != null)
             {
                 clickable.OnClick(clickable.gameObject);

@@ -9,8 +9,8 @@ namespace IXBERO.Core
     /// what time warps have put it ahead, and moves by scale × the engine's game time (Time.time,
     /// so Time.timeScale counts too). UtcNow is wall-clock seconds since 1970: the real UTC when
     /// first read, plus the engine's unscaled time since, so it moves with the engine's
-    /// (simulated) clock. Both are kept in PlayerPrefs when the app pauses or quits (and the warp
-    /// when the scale changes), so timers saved in time last across a restart.
+    /// (simulated) clock. Both are kept in PlayerPrefs when the app pauses or quits, so timers saved
+    /// in time last across a restart.
     /// </summary>
     public class Timing : MonoBehaviour
     {
@@ -58,7 +58,6 @@ namespace IXBERO.Core
             {
                 Advance();
                 _scale = value;
-                Keep(AheadKey, _ahead);
             }
         }
 
