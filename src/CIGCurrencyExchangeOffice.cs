@@ -240,7 +240,7 @@ public class CIGCurrencyExchangeOffice : CIGBuilding
 		}
 		if(tradingCenter.reference.CurrentLevel <= Math.Min(5, CurrentLevel)) {
 			title = Localization.Get("steps_to_complete_to_be_able_to_upgrade_this_building", true);
-			return string.Format(Localization.Get("upgrade_trading_center_to_level", true), Math.Min(5, CurrentLevel));
+			return string.Format(Localization.Get("upgrade_trading_center_to_level", true), Math.Min(5, CurrentLevel) + 1);
 		}
 
 		return base.ReasonWhyCantUpgrade(out title);
@@ -390,7 +390,8 @@ public class CIGCurrencyExchangeOffice : CIGBuilding
 		else if(text == Localization.Get("activate_trading_center", true))
 		{
 			SingletonMonobehaviour<PopupManager>.Instance.RequestFirstGenericPopup(string.Empty, title, text, Localization.Get("ok", true), null, delegate() {
-				island.input.CenterViewOn(this.tradingCenter.reference.gameObject, true);
+				if(this.tradingCenter.reference != null)
+					island.input.CenterViewOn(this.tradingCenter.reference.gameObject, true);
 			});
 			return true;
 		}

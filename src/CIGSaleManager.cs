@@ -249,6 +249,14 @@ public sealed class CIGSaleManager : SingletonMonobehaviour<CIGSaleManager>
         StartCoroutine(CheckPrivateSaleRoutine());
         IsometricIsland.Current(this).gameState.ValueChanged += GameStateValueChanged;
     }
+
+    void OnDestroy()
+    {
+        if (CIGWebService.IsAvailable)
+        {
+            CIGWebService.Instance.PullRequestCompleted -= PullRequestCompleted;
+        }
+    }
     #endregion
 
 

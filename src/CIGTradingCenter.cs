@@ -26,7 +26,8 @@ public class CIGTradingCenter: CIGCommunityBuilding
 	void SetGreyShader (bool enabled)
 	{
 		SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer> ();
-		// Each call creates a new material.
+		// Each call creates a new material and destroys the one it replaces.
+		Destroy (spriteRenderer.material);
 		if (enabled)
 		{
 			spriteRenderer.material = new Material (Shader.Find ("Sprites/Greyscale"));

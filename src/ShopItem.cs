@@ -74,6 +74,11 @@ public class ShopItem : MonoBehaviour
 		_greyMaterial = new Material(Shader.Find("Unlit/Transparent Greyscale (SoftClip)"));
 	}
 
+	private void OnDestroy()
+	{
+		Destroy(_greyMaterial);
+	}
+
 	#endregion
 
 	#region Public
@@ -299,15 +304,15 @@ public class ShopItem : MonoBehaviour
 
 			// Sale packs are graded by half their amount, so a doubled sale pack keeps the icon of
 			// its base size.
-			decimal calcAmount = product_is_sale ? amount / Decimal.Parse("2.0") : amount;
+			decimal calcAmount = product_is_sale ? amount / 2.0m : amount;
 
 			// Grades 1 to 6 are picked by upper bounds; for example, 400000 cash becomes
 			// "cash_pack2".
-			if (calcAmount < Decimal.Parse("300000.0")) index = 1;
-			else if (calcAmount < Decimal.Parse("1000000.0")) index = 2;
-			else if (calcAmount < Decimal.Parse("2500000.0")) index = 3;
-			else if (calcAmount < Decimal.Parse("5000000.0")) index = 4;
-			else if (calcAmount < Decimal.Parse("10000000.0")) index = 5;
+			if (calcAmount < 300000.0m) index = 1;
+			else if (calcAmount < 1000000.0m) index = 2;
+			else if (calcAmount < 2500000.0m) index = 3;
+			else if (calcAmount < 5000000.0m) index = 4;
+			else if (calcAmount < 10000000.0m) index = 5;
 			else index = 6;
 
 			calcDiscount("Cash");
@@ -317,13 +322,13 @@ public class ShopItem : MonoBehaviour
 			amount = cost.GetValue("Gold");
 			resourcePrefix = "gold_pack";
 
-			decimal calcAmount = product_is_sale ? amount / Decimal.Parse("2.0") : amount;
+			decimal calcAmount = product_is_sale ? amount / 2.0m : amount;
 
-			if (calcAmount < Decimal.Parse("20.0")) index = 1;
-			else if (calcAmount < Decimal.Parse("50.0")) index = 2;
-			else if (calcAmount < Decimal.Parse("100.0")) index = 3;
-			else if (calcAmount < Decimal.Parse("300.0")) index = 4;
-			else if (calcAmount < Decimal.Parse("750.0")) index = 5;
+			if (calcAmount < 20.0m) index = 1;
+			else if (calcAmount < 50.0m) index = 2;
+			else if (calcAmount < 100.0m) index = 3;
+			else if (calcAmount < 300.0m) index = 4;
+			else if (calcAmount < 750.0m) index = 5;
 			else index = 6;
 
 			calcDiscount("Gold");

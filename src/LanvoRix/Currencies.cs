@@ -15,7 +15,7 @@ public class Currencies : IStorable {
     [SerializeField]
     List<CurrencyValue> values = new List<CurrencyValue>();
 	/// <summary>
-	/// Cached hash of ToString; 0 means not yet worked out, and SetValue resets it.
+	/// Cached hash of the non-zero values; 0 means not yet worked out, and SetValue resets it.
 	/// </summary>
 	int hash;
 
@@ -266,8 +266,12 @@ public class Currencies : IStorable {
     #region Object implementation
     public override int GetHashCode() {
         if (hash == 0) {
-            // Based on ToString, so zero entries change the hash though Equals ignores them.
-            hash = ToString ().GetHashCode ();
+            // Zero entries are left out, as Equals ignores them.
+            foreach (var value in values) {
+                if (value.Value != 0.0m) {
+                    hash = hash * 31 + value.GetHashCode ();
+                }
+            }
         }
 		return hash;
 	}

@@ -21,7 +21,7 @@ public class CurrencyValue {
 	public CurrencyValue(string currency, decimal value) {
 		this.currency = currency;
 		this.value = value;
-		this.stringValue = value.ToString();
+		this.stringValue = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	public string Currency {
@@ -37,7 +37,7 @@ public class CurrencyValue {
 					value = 0;
 					stringValue = value.ToString();
 				} else {
-					value = decimal.Parse(stringValue);
+					value = decimal.Parse(stringValue, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 			return value; 
@@ -73,7 +73,8 @@ public class CurrencyValue {
 	
 	public override int GetHashCode() {
 		if( hash == 0 ){
-			hash = ToString().GetHashCode();
+			// The value's own hash, as 1 and 1.0 are equal but print differently.
+			hash = (Currency ?? string.Empty).GetHashCode() ^ Value.GetHashCode();
 		}
 		return hash;
 	}

@@ -32,6 +32,7 @@ namespace Game.Tests
             Assert.True(C("Gold", 0m) == new Currencies());
             Assert.True(C("Gold", 0m) == null);
             Assert.True(C("Gold", 1m, "Cash", 2m) == C("Cash", 2m, "Gold", 1m));
+            Assert.Contains(C("Cash", 1.0m), new System.Collections.Generic.HashSet<Currencies> { C("Cash", 1m) });
             Assert.True(C("Gold", 1m) != C("Gold", 2m));
             Assert.True(C("Cash", 1m) != null);
             Assert.Throws<System.ArgumentException>(() => C("Gold", 5));

@@ -187,6 +187,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheOfficeAsksForTheTradingCenterLevelItsUpgradeNeeds()
+        {
+            CIGCurrencyExchangeOffice office = UnityEngine.Object.FindObjectOfType<CIGCurrencyExchangeOffice>();
+            CIGTradingCenter center = UnityEngine.Object.FindObjectOfType<CIGTradingCenter>();
+            CIGExpansions expansions = island.GetComponent<CIGExpansions>();
+            expansions.UnlockBlock(expansions.GetBlock(5, 6), new Currencies());
+            LayRoad((52, 68), (53, 68));
+            typeof(UpgradableBuilding).GetProperty("CurrentLevel").SetValue(office, 2);
+            typeof(UpgradableBuilding).GetProperty("CurrentLevel").SetValue(center, 2);
+            string title;
+            Assert.Equal("Upgrade the trading center to level 3.", office.ReasonWhyCantUpgrade(out title));
+
+            // With no trading center, OK on the guide only closes it.
+            island.builder.DestroyTile(center.Tile);
+            Host.Commands.Execute("back");   // the tutorial's welcome
+            Host.Commands.Execute("wait 1");
+            Assert.True(office.StartUpgrade());
+            Host.Commands.Execute("wait 1");
+            var exceptions = new List<string>();
+            Application.logMessageReceived += (condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); };
+            Host.Commands.Execute("tap GenericPopupView.OnGreenButtonClicked");
+            Host.Commands.Execute("wait 1");
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void TrafficFollowsTheRoadAreaOfEachType()
         {
             LayRoad(Enumerable.Range(10, 20).Select(u => (u, 44)).ToArray());
