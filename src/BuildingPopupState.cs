@@ -79,8 +79,7 @@ public class BuildingPopupState : PopupBaseState
 		if (ciGameObject != null)
 		{
 			island = ciGameObject.GetComponent<CityIsland>();
-			// island is dereferenced before its null check, so a missing CityIsland throws here.
-			isoIsland = island.GetComponent<IsometricIsland>();
+			isoIsland = ciGameObject.GetComponent<IsometricIsland>();
 
 			if (island == null)
 			{

@@ -39,7 +39,7 @@ public class CIGChristmasGiftBalloon : CIGSpeechBalloon
 	{
 		get
 		{
-			return achievementManager.CitizenGifts.IsActive;
+			return achievementManager.ChristmasGifts.IsActive;
 		}
 	}
 	

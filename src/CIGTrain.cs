@@ -147,6 +147,7 @@ class CIGTrain : Vehicle
 		}
 
 		UnbindStationEvents();
+		CIGSettings.Instance.ChristmasSettingChanged -= OnChristmasSettingChanged;
 	}
 
 	public void Stop()
@@ -215,9 +216,9 @@ class CIGTrain : Vehicle
 		if (IsLocomotive) {
 			sprites = CIGSettings.Instance.IsChristmas ? XMasLocomotiveSprites.WagonSprites : LocomotiveSprites.WagonSprites;
 		} else if (IsLastWagon) {
-			sprites = CIGSettings.Instance.IsChristmas ? XMasWagonSprites[Random.Range(0, WagonSprites.Length - 1)].WagonSprites : LastWagonSprites.WagonSprites;
+			sprites = CIGSettings.Instance.IsChristmas ? XMasWagonSprites[Random.Range(0, XMasWagonSprites.Length)].WagonSprites : LastWagonSprites.WagonSprites;
 		} else {
-			sprites = CIGSettings.Instance.IsChristmas ? XMasWagonSprites[Random.Range(0, WagonSprites.Length - 1)].WagonSprites : WagonSprites[Random.Range(0, WagonSprites.Length - 1)].WagonSprites;
+			sprites = CIGSettings.Instance.IsChristmas ? XMasWagonSprites[Random.Range(0, XMasWagonSprites.Length)].WagonSprites : WagonSprites[Random.Range(0, WagonSprites.Length)].WagonSprites;
 		}
 
 		// Copies exactly four sprites, so every sprite set needs at least four entries.
@@ -294,7 +295,7 @@ class CIGTrain : Vehicle
 				var wagon = CreateWagon(_WagonPrefab, location, targetLocation, 
 					                direction, roadType, 
 					                _wagonList.Count == 0);
-				wagon.WagonId = _wagonList.Count;
+				wagon.WagonId = _wagonList.Max(x => x.WagonId) + 1;
 				// Inserted at the locomotive's index, so the locomotive stays at the end of the
 				// list when not reversed.
 				_wagonList.Insert(_Index, wagon);

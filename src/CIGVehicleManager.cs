@@ -102,6 +102,11 @@ public class CIGVehicleManager : VehicleManager
 		CIGSettings.Instance.ChristmasSettingChanged += OnChristmasSettingChanged;
 	}
 
+	void OnDestroy()
+	{
+		CIGSettings.Instance.ChristmasSettingChanged -= OnChristmasSettingChanged;
+	}
+
 	protected override void Start()
 	{
 		base.Start();
@@ -327,7 +332,7 @@ public class CIGVehicleManager : VehicleManager
 			else if(_santaCraft != null)
 			{
 				_santaCraft.gameObject.SetActive(false);
-				Destroy(_santaCraft);
+				Destroy(_santaCraft.gameObject);
 				_santaCraft = null;
 			}
 		}

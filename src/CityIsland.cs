@@ -817,7 +817,7 @@ public class CityIsland : MonoBehaviour, IHasNotification
 	
 	public void StartBuildScript()
 	{
-		StartCoroutine("BuildScriptRoutine", BuildScriptRoutine());
+		StartCoroutine("BuildScriptRoutine");
 	}
 
 	public void StopBuildScript()

@@ -122,6 +122,7 @@ public class HUDState : State {
 	}
 
 	private void OnDestroy() {
+		CIGSettings.Instance.ChristmasSettingChanged -= OnChristmasSettingChanged;
 		if (achievements != null) {
 			achievements.AchievementOrderChanged -= AchievementOrderChanged;
 			achievements.AchievementShownChanged -= AchievementShownChanged;

@@ -396,12 +396,12 @@ public class HUDView : GUIView
         if (string.IsNullOrEmpty(timeleft))
         {
             // The active check avoids needless SetActive calls on every timer tick.
-            if (SaleLabel.cachedGameObject.activeInHierarchy)
+            if (SaleLabel.cachedGameObject.activeSelf)
                 SaleLabel.cachedGameObject.SetActive(false);
         }
         else
         {
-            if (!SaleLabel.cachedGameObject.activeInHierarchy)
+            if (!SaleLabel.cachedGameObject.activeSelf)
                 SaleLabel.cachedGameObject.SetActive(true);
 
             SaleLabel.text = timeleft;

@@ -46,7 +46,7 @@ public sealed class PopupManager : SingletonMonobehaviour<PopupManager> {
 		{
 			this._popupsAreSuppressed = value;
 			
-			if (value)
+			if (!value && this.PopupsMayOpen)
 			{
 				OpenNextPopup();
 			}

@@ -41,6 +41,15 @@ public class SocialPopupState : PopupBaseState
 		}
 	}
 
+	public override void Leave(State newState)
+	{
+		base.Leave(newState);
+		if(webService != null)
+		{
+			webService.PullRequestCompleted -= UpdateView;
+		}
+	}
+
 	private void UpdateView()
 	{
 		if(webService != null && webService.UserKey != null && webService.UserKey.Length > 0)
@@ -167,6 +176,8 @@ public class SocialPopupState : PopupBaseState
 				}
 			}
 		}
+
+		request.Dispose();
 
 		// EnableInput only acts while the state is still entered, because most branches above have
 		// already closed the popup.

@@ -50,6 +50,7 @@ namespace CIG
             if (!PopupManager.IsAvailable)
             {
                 Debug.LogError("[CIGRatingPopupManager] Failed to show popup: PopupManager was unavailable.");
+                return;
             }
             
             // The popup content is filled in through the callback once the requested state is

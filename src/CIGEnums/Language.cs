@@ -43,7 +43,7 @@ namespace CIGEnums
 		public static readonly Language Danish = new Language(ELanguage.Danish, "Danish", "Danish", "da-DK", "lang_da");
 		public static readonly Language Japanese = new Language(ELanguage.Japanese, "Japanese", "Japanese", "ja-JP", "lang_ja");
 		public static readonly Language Chinese_Simplified = new Language(ELanguage.Chinese_Simplified, "Chinese_Simplified", "Chinese_Simplified", "zh-CN", "lang_zh_cn");
-		public static readonly Language Chinese_Traditional = new Language(ELanguage.Chinese_Traditional, "Chinese_Traditional", "Chinese_Traditional", "zh-CN", "lang_zh_tw");
+		public static readonly Language Chinese_Traditional = new Language(ELanguage.Chinese_Traditional, "Chinese_Traditional", "Chinese_Traditional", "zh-Hant", "lang_zh_tw");
 		public static readonly Language Chinese_Traditional_HK = new Language(ELanguage.Chinese_Traditional, "Chinese_Traditional", "Chinese_Traditional", "zh-HK", "lang_zh_tw");
 		public static readonly Language Chinese_Taiwan = new Language(ELanguage.Chinese_Taiwan, "Chinese_Taiwan", "Chinese_Taiwan", "zh-TW", "lang_zh_tw");
 		public static readonly Language Thai = new Language(ELanguage.Thai, "Thai", "Thai", "th-TH", "lang_th");
@@ -52,7 +52,7 @@ namespace CIGEnums
 		public static readonly Language Farsi = new Language(ELanguage.Farsi, "Farsi", "Farsi", "fa-IR", "lang_fa");
 		public static readonly Language Filipino = new Language(ELanguage.Filipino, "Filipino", "Filipino", "en-PH", "lang_tl");
 		public static readonly Language Indonesian = new Language(ELanguage.Indonesian, "Indonesian", "Indonesian", "id-ID", "lang_id");
-		public static readonly Language Malay = new Language(ELanguage.Malay, "Malay", "Malay", "en-PH", "lang_ms");
+		public static readonly Language Malay = new Language(ELanguage.Malay, "Malay", "Malay", "ms-MY", "lang_ms");
 		public static readonly Language Polish = new Language(ELanguage.Polish, "Polish", "Polish", "pl-PL", "lang_pl");
 		public static readonly Language Vietnamese = new Language(ELanguage.Vietnamese, "Vietnamese", "Vietnamese", "vi-VN", "lang_vn");
 

@@ -32,7 +32,8 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value)
         {
             MethodInfo method = FindMethod(GetType(), methodName, value != null);
-            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
+            // As in Unity, a value needs a method that takes one.
+            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType) || (value != null && method.GetParameters().Length == 0))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;

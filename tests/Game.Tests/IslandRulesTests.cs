@@ -243,6 +243,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WagonsAddedAfterOthersLeftGetIdsOfTheirOwn()
+        {
+            Clear(20, 36, 30, 46);
+            CIGTrainStation station = Built<CIGTrainStation>("train_station", 27, 43);
+            Lay("Rail", (28, 43), (28, 42), (28, 41), (28, 40), (28, 39), (27, 39), (26, 39), (25, 39), (24, 39), (24, 40), (24, 41), (24, 42), (24, 43), (24, 44), (25, 44), (26, 44), (27, 44), (28, 44));
+            foreach (int level in new[] { 3, 0, 3 })   // three wagons, then one, then three again
+            {
+                typeof(UpgradableBuilding).GetProperty("CurrentLevel").SetValue(station, level);
+                Host.Commands.Execute("wait 4");
+            }
+            Type train = typeof(CIGTrainStation).Assembly.GetType("CIGTrain");
+            var ids = UnityEngine.Object.FindObjectsOfType(train).Select(car => train.GetField("WagonId").GetValue(car)).ToList();
+            Assert.Equal(4, ids.Count);
+            Assert.Equal(ids.Count, ids.Distinct().Count());
+        }
+
+        [Fact]
         public void QueuedPopupsOpenInOrderOnceTheyMayAndAFirstRequestGoesAhead()
         {
             Host.Commands.Execute("wait 6");
@@ -263,6 +280,33 @@ namespace Game.Tests
             }
             Assert.Equal(new[] { typeof(ShopPopupState), typeof(SettingsPopupState), typeof(RoadSelectionPopupState) }, opened.Select(state => state.GetType()));
             Assert.IsType<HUDState>(popups.fsm.CurrentState);
+
+            // What waited while the queue was suppressed opens once it is lifted.
+            popups.PopupsMayOpen = false;
+            popups.SuppressQueue = true;
+            popups.RequestPopup<SettingsPopupState>(null);
+            popups.PopupsMayOpen = true;
+            Assert.IsType<HUDState>(popups.fsm.CurrentState);
+            popups.SuppressQueue = false;
+            Assert.IsType<SettingsPopupState>(popups.fsm.CurrentState);
+        }
+
+        [Fact]
+        public void TheChristmasGiftBalloonFollowsTheChristmasGifts()
+        {
+            CIGAchievementManager achievements = island.GetComponent<CIGAchievementManager>();
+            achievements.CitizenGifts.IsActive = false;
+            achievements.ChristmasGifts.IsActive = true;
+            Assert.True(UnityEngine.Object.FindObjectOfType<CIGFeedbackManager>().ChristmasGiftBalloon.IsAvailable);
+        }
+
+        [Fact]
+        public void LeavingTheIslandLetsGoOfTheChristmasSetting()
+        {
+            SceneManager.LoadScene(Host.Scenes.LoadingScreen);
+            Host.Commands.Execute("wait 1");
+            var changed = (Delegate)typeof(CIGSettings).GetField("ChristmasSettingChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CIGSettings.Instance);
+            Assert.DoesNotContain(changed?.GetInvocationList() ?? new Delegate[0], handler => handler.Target is UnityEngine.Object target && target == null);
         }
 
         [Fact]
