@@ -208,6 +208,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GiftRecordsOfAnotherTypeAreStartedAfresh()
+        {
+            PlayernameController alice = Player();
+            var storage = new SSPStorageController(alice, alice, new Dictionary<string, object>());
+            storage.Get("SSP_Gift_Storage").Contents["Sent_Gifts"] = new List<object>();
+            storage.Get("SSP_Gift_Storage").Contents["Claimed_Gifts"] = new Dictionary<string, object>();
+            var gifts = new GiftController(storage, alice, alice, new Dictionary<string, object> { ["PlayerIndependentSendGifts"] = new List<object>() });
+            IFriend bob = Friend(Player());
+            Assert.Null(Done(gifts.SendGift(new Gift("g1", alice.PlayerName, "Gold", 5), bob)).Error);
+            Assert.False(gifts.CanSendGift(bob));
+            Assert.Single(Done(gifts.ClaimGifts(new List<IGift> { new Gift("g0", "Bob", "Gold", 5) })).Result);
+        }
+
+        static System.Collections.IEnumerator WrongType()
+        {
+            yield return new YieldResult<string>("not a number");
+        }
+
+        [Fact]
+        public void ARequestWhoseRoutineThrowsStillEnds()
+        {
+            var request = new CloudRequest<int, string>(WrongType());
+            for (int i = 0; i < 3 && request.keepWaiting; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.True(request.IsDone);
+        }
+
+        [Fact]
         public void AClaimTheServerDoesNotSaveIsRolledBack()
         {
             PlayernameController bob = Player();

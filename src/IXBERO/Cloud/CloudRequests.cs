@@ -394,20 +394,27 @@ namespace IXBERO.Cloud
 
             private IEnumerator Routine(IEnumerator routine)
             {
-                while (routine.MoveNext())
+                try
                 {
-                    object yielded = routine.Current;
-                    if (yielded != null && (_scheduler.IsSupportedYieldable(yielded) == false))
+                    while (routine.MoveNext())
                     {
-                        // Unsupported values only raise a warning and are still yielded to Unity.
-                        UnityEngine.Debug.LogWarning(string.Format("The coroutine '{0}' yielded '{1}' which is not supported by '{2}'!", _innerRoutine, (yielded ?? "null"), _scheduler));
+                        object yielded = routine.Current;
+                        if (yielded != null && (_scheduler.IsSupportedYieldable(yielded) == false))
+                        {
+                            // Unsupported values only raise a warning and are still yielded to Unity.
+                            UnityEngine.Debug.LogWarning(string.Format("The coroutine '{0}' yielded '{1}' which is not supported by '{2}'!", _innerRoutine, (yielded ?? "null"), _scheduler));
+                        }
+                        yield return yielded;
                     }
-                    yield return yielded;
                 }
-                // Completion is reported before the flag clears, so the same routine can be
-                // started again by the time keepWaiting returns false.
-                _scheduler.OnRoutineCompleted(_innerRoutine);
-                _isRunning = false;
+                finally
+                {
+                    // Completion is reported before the flag clears, so the same routine can be
+                    // started again by the time keepWaiting returns false; a routine that throws
+                    // completes too.
+                    _scheduler.OnRoutineCompleted(_innerRoutine);
+                    _isRunning = false;
+                }
             }
         }
 

@@ -102,7 +102,7 @@ namespace IXBERO.Cloud
 
         private IEnumerator CoClaimFriendRewards(List<IFriend> newlyClaimedFriends)
         {
-            // No break follows, so an empty claim still goes on to save to the server.
+            // The request ends at the first result or error yielded, so an empty claim saves nothing.
             if(newlyClaimedFriends.Count == 0) 
             {
                 yield return new YieldResult<IList<IFriend>>(new List<IFriend>());
@@ -134,8 +134,6 @@ namespace IXBERO.Cloud
                                 return friendEl.AccountUuid == (string)element;
                             }) != null;
                     });
-                // No break follows this error either, so the result with the friends is yielded
-                // afterwards too.
                 yield return new YieldError<MessageErrors?>(MessageErrors.GeneralError);
             }
             yield return new YieldResult<IList<IFriend>>(newlyClaimedFriends);

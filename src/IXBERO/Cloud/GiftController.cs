@@ -58,10 +58,9 @@ namespace IXBERO.Cloud
 		{
 			get
 			{
-				// When the key holds a value of another type, Add throws because the key already
-				// exists; only a missing key is replaced.
+				// A missing or wrongly typed entry is replaced with an empty list.
 				if (!CurrentStorage.ContainsKey(SSP_Gift_ClaimedGiftsKey) || !(CurrentStorage[SSP_Gift_ClaimedGiftsKey] is List<object>))
-					CurrentStorage.Add(SSP_Gift_ClaimedGiftsKey, new List<object>());
+					CurrentStorage[SSP_Gift_ClaimedGiftsKey] = new List<object>();
 
 				return (List<object>)CurrentStorage[SSP_Gift_ClaimedGiftsKey];
 			}
@@ -80,7 +79,7 @@ namespace IXBERO.Cloud
 			get
 			{
 				if (!_playerIndependentStorage.ContainsKey(PlayerIndependentSendGifts_Key) || !(_playerIndependentStorage[PlayerIndependentSendGifts_Key] is Dictionary<string, object>))
-					_playerIndependentStorage.Add(PlayerIndependentSendGifts_Key, new Dictionary<string, object>());
+					_playerIndependentStorage[PlayerIndependentSendGifts_Key] = new Dictionary<string, object>();
 
 				return (Dictionary<string, object>)_playerIndependentStorage[PlayerIndependentSendGifts_Key];
 			}
@@ -109,7 +108,7 @@ namespace IXBERO.Cloud
 			get
 			{
 				if (!CurrentStorage.ContainsKey(Sent_Gifts_Key) || !(CurrentStorage[Sent_Gifts_Key] is Dictionary<string, object>))
-					CurrentStorage.Add(Sent_Gifts_Key, new Dictionary<string, object>());
+					CurrentStorage[Sent_Gifts_Key] = new Dictionary<string, object>();
 
 				return (Dictionary<string, object>)CurrentStorage[Sent_Gifts_Key];
 			}
