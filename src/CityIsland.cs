@@ -166,6 +166,14 @@ public class CityIsland : MonoBehaviour, IHasNotification
 		IXBERO.Core.SingletonMonobehaviour<CIGLocalNotificationManager>.Instance.HasNotification(this);		
 	}
 
+	void OnDestroy()
+	{
+		if(SingletonMonobehaviour<CIGWebService>.IsAvailable)
+		{
+			SingletonMonobehaviour<CIGWebService>.Instance.PullRequestCompleted -= PullRequestFinished;
+		}
+	}
+
 	/// <summary>
 	/// Starts at 0, so the first autosave happens once 60 real seconds have passed since startup.
 	/// </summary>

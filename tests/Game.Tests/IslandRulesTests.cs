@@ -301,12 +301,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LeavingTheIslandLetsGoOfTheChristmasSetting()
+        public void LeavingTheIslandLetsGoOfTheChristmasSettingAndTheWebService()
         {
             SceneManager.LoadScene(Host.Scenes.LoadingScreen);
             Host.Commands.Execute("wait 1");
-            var changed = (Delegate)typeof(CIGSettings).GetField("ChristmasSettingChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CIGSettings.Instance);
-            Assert.DoesNotContain(changed?.GetInvocationList() ?? new Delegate[0], handler => handler.Target is UnityEngine.Object target && target == null);
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            foreach (var handlers in new[] { typeof(CIGSettings).GetField("ChristmasSettingChanged", flags).GetValue(CIGSettings.Instance), typeof(CIGWebService).GetField("_pullRequestCompleted", flags).GetValue(CIGWebService.Instance) })
+            {
+                Assert.DoesNotContain(((Delegate)handlers)?.GetInvocationList() ?? new Delegate[0], handler => handler.Target is UnityEngine.Object target && target == null);
+            }
         }
 
         [Fact]
